@@ -1,0 +1,21 @@
+using System.Collections;
+using UnityEngine;
+
+public static class CoroutineUtilities 
+{
+    /// <summary>
+    /// Uses unscaled real time, so the wait still ends while Time.timeScale is zero.
+    /// </summary>
+    public static IEnumerator WaitForRealTime(float delay)
+    {
+        while (true)
+        {
+            float pauseEndTime = Time.realtimeSinceStartup + delay;
+            while (Time.realtimeSinceStartup < pauseEndTime)
+            {
+                yield return 0;
+            }
+            break;
+        }
+    }
+}
