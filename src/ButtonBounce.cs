@@ -54,7 +54,7 @@ public class ButtonBounce : MonoBehaviour {
 
                 // The clone takes the button's size, position and sibling index, and then the
                 // button becomes its child, so the clone's animation scales the button too.
-                GameObject clone = Instantiate(_MCS.Master.buttonBouncePrefab, transform);
+                GameObject clone = Instantiate(GameManager.Master.buttonBouncePrefab, transform);
 
                 anim = clone.GetComponent<Animator>();
                 anim.GetComponent<RectTransform>().sizeDelta = transform.GetComponent<RectTransform>().sizeDelta;

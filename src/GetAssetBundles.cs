@@ -89,7 +89,7 @@ public class GetAssetBundles : MonoBehaviour {
 
         buildType = c.Find("BuildType").GetComponent<Text>();
         buildType.enabled = true;
-        buildType.text = "Beta " + _MCS.Master.Version;
+        buildType.text = "Beta " + GameManager.Master.Version;
     }
 
     public void OnSelectLanguage(int l)
@@ -130,7 +130,7 @@ public class GetAssetBundles : MonoBehaviour {
 
     private void CreateInitMenu()
     {
-        Transform i = Instantiate(_MCS.Master.InitMenuPrefabs[currentSelectedLanguage], c).transform;
+        Transform i = Instantiate(GameManager.Master.InitMenuPrefabs[currentSelectedLanguage], c).transform;
         // Index 2 places the menu at a fixed layer among the canvas children.
         i.SetSiblingIndex(2);
         currentBundleText = i.Find("CurrentBundleText").GetComponent<Text>();
@@ -287,13 +287,13 @@ public class GetAssetBundles : MonoBehaviour {
 
     IEnumerator GetBundleUWR(string bundleName)
     {
-        string uri = "https://bundles.example/game/" + PlatformDisambiguate() + "/" + _MCS.Master.Version + "/" + bundleName;
+        string uri = "https://bundles.example/game/" + PlatformDisambiguate() + "/" + GameManager.Master.Version + "/" + bundleName;
 
         // Each pack decides again. The network state is read fresh, and a cached pack needs no
         // network at all.
         bool wifiAccessible = (Application.internetReachability == NetworkReachability.ReachableViaLocalAreaNetwork) ? true : false;
         bool carrierDataAccessible = (Application.internetReachability == NetworkReachability.ReachableViaCarrierDataNetwork) ? true : false;
-        bool isCached = Caching.IsVersionCached(uri, _MCS.Master.BuildVersion);
+        bool isCached = Caching.IsVersionCached(uri, GameManager.Master.BuildVersion);
 
         // With only mobile data and no saved consent, this shows the prompt. OnCellularDataYes
         // then resumes the flow.
@@ -320,7 +320,7 @@ public class GetAssetBundles : MonoBehaviour {
             if (!isCached && !removedLoadingScreen)
             {
                 Caching.CleanCache();
-                _MCS.Master.adManager.RequestBanner();
+                GameManager.Master.adManager.RequestBanner();
                 FadeOut(GameObject.Find("LoadingScreen").GetComponent<Animator>());
                 removedLoadingScreen = true;
             }
@@ -334,7 +334,7 @@ public class GetAssetBundles : MonoBehaviour {
             
             // The version check against BuildVersion decides between the cached copy and a new
             // download.
-            request = UnityWebRequest.GetAssetBundle(uri, (uint)_MCS.Master.BuildVersion, 0);
+            request = UnityWebRequest.GetAssetBundle(uri, (uint)GameManager.Master.BuildVersion, 0);
             yield return request.Send();
             AssetBundle bundle = DownloadHandlerAssetBundle.GetContent(request);
             bundles.Add(bundle);
@@ -348,13 +348,13 @@ public class GetAssetBundles : MonoBehaviour {
     IEnumerator GetBundleWWW(string bundleName)
     {
         // This path has no platform folder in it and keeps the loaded bundle nowhere.
-        var BundleURL = "https://bundles.example/game/" + _MCS.Master.Version + "/" + bundleName;
+        var BundleURL = "https://bundles.example/game/" + GameManager.Master.Version + "/" + bundleName;
 
         // Wait for the Caching system to be ready
         while (!Caching.ready)
             yield return null;
 
-        using (WWW www = WWW.LoadFromCacheOrDownload(BundleURL, _MCS.Master.BuildVersion))
+        using (WWW www = WWW.LoadFromCacheOrDownload(BundleURL, GameManager.Master.BuildVersion))
         {
             yield return www;
             if (www.error != null)
@@ -512,12 +512,12 @@ public class GetAssetBundles : MonoBehaviour {
                 // before, and the banner is marked for removal.
                 if (removedLoadingScreen)
                 {
-                    _MCS.Master.adManager.removeBanner = true;
+                    GameManager.Master.adManager.removeBanner = true;
                     FadeIn(GameObject.Find("LoadingScreen").GetComponent<Animator>());
                 }
 
-                _MCS.Master.masterLoader.loadSceneName = "MainMenu";
-                StartCoroutine(_MCS.Master.masterLoader.LoadNewScene());
+                GameManager.Master.masterLoader.loadSceneName = "MainMenu";
+                StartCoroutine(GameManager.Master.masterLoader.LoadNewScene());
                 currentBundleText.text = "finishing up";
                 break;
         }

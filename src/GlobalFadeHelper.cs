@@ -16,6 +16,6 @@ public class GlobalFadeHelper : MonoBehaviour {
         Camera.main.GetComponent<Animator>().SetTrigger("Start");
         GameObject.Find("BookRoot").GetComponent<Animator>().SetTrigger("Start");
         GameObject.Find("candlestick").GetComponent<Animator>().SetTrigger("Start");
-        _MCS.Master.didIntro = true;
+        GameManager.Master.didIntro = true;
     }
 }

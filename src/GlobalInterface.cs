@@ -192,10 +192,10 @@ public class GlobalInterface : MonoBehaviour
         levelMaster.e_OnStarAwarded += OnStarAwarded;
 
         // Custom Progress Bar Head
-        progressSlider.Find("Handle Slide Area/Handle").GetComponent<Image>().sprite = progressSliderHeads[_MCS.Master.currentCharacter];
+        progressSlider.Find("Handle Slide Area/Handle").GetComponent<Image>().sprite = progressSliderHeads[GameManager.Master.currentCharacter];
 
         // If on, enable debugging objects and detail
-        if (_MCS.Master.isDebugBuild)
+        if (GameManager.Master.isDebugBuild)
         {
             OnEnabledDebugMode();
         }
@@ -203,7 +203,7 @@ public class GlobalInterface : MonoBehaviour
         // Assign build type
         buildType = transform.Find("PauseMenu/BuildType").GetComponent<Text>();
         buildType.enabled = true;
-        buildType.text = "Beta " + _MCS.Master.Version;
+        buildType.text = "Beta " + GameManager.Master.Version;
     }
 
     /// <summary>
@@ -212,7 +212,7 @@ public class GlobalInterface : MonoBehaviour
     void Update ()
     {
         // Handle debugging options
-        if (_MCS.Master.IntToBool(settings.activeDebugSettings.debugEnabled))
+        if (GameManager.Master.IntToBool(settings.activeDebugSettings.debugEnabled))
         {
             DebugUpdate();
         }
@@ -288,8 +288,8 @@ public class GlobalInterface : MonoBehaviour
         }
 
         // Get rune counts
-        runeCounts = new TextMeshProUGUI[_MCS.Master.totalRunes];
-        for (int i = 0; i < _MCS.Master.totalRunes; i++)
+        runeCounts = new TextMeshProUGUI[GameManager.Master.totalRunes];
+        for (int i = 0; i < GameManager.Master.totalRunes; i++)
         {
             // Each hotbar child i holds its count text two levels down. parent.parent of that text
             // is the slot with the Button. Children must follow rune order: 0 protection, 1
@@ -313,24 +313,24 @@ public class GlobalInterface : MonoBehaviour
         bool check = false;
 
         // Check if we've seen the prompt before
-        if (_MCS.Master.currentWorld == 0)
+        if (GameManager.Master.currentWorld == 0)
         {
             // The seen-flags are indexed by level. World 0 uses the first list, and every other
             // world uses the second.
-            check = _MCS.Master.IntToBool(_MCS.Master.w1WarningPromptsSeen[_MCS.Master.currentLevel]);
+            check = GameManager.Master.IntToBool(GameManager.Master.w1WarningPromptsSeen[GameManager.Master.currentLevel]);
         }
         else
         {
-            check = _MCS.Master.IntToBool(_MCS.Master.w2WarningPromptsSeen[_MCS.Master.currentLevel]);
+            check = GameManager.Master.IntToBool(GameManager.Master.w2WarningPromptsSeen[GameManager.Master.currentLevel]);
         }
 
         // If we haven't seen the level prompt before, display informatino
         if (!check)
         {
             // A null entry means this path has no warning prompt, so play resumes straight away.
-            if (levelMaster.watchOutPrompts[_MCS.Master.currentPath] != null)
+            if (levelMaster.watchOutPrompts[GameManager.Master.currentPath] != null)
             {
-                transform.Find("WatchOutPrompt/Background").GetComponent<Image>().sprite = levelMaster.watchOutPrompts[_MCS.Master.currentPath];
+                transform.Find("WatchOutPrompt/Background").GetComponent<Image>().sprite = levelMaster.watchOutPrompts[GameManager.Master.currentPath];
                 FadeIn(transform.Find("WatchOutPrompt").GetComponent<Animator>());
             } else
             {
@@ -354,16 +354,16 @@ public class GlobalInterface : MonoBehaviour
     /// </summary>
     public void OnWatchOutPromptContinue()
     {
-        if (_MCS.Master.currentWorld == 0)
+        if (GameManager.Master.currentWorld == 0)
         {
-            _MCS.Master.w1WarningPromptsSeen[_MCS.Master.currentLevel] = 1;
+            GameManager.Master.w1WarningPromptsSeen[GameManager.Master.currentLevel] = 1;
         }
         else
         {
-            _MCS.Master.w2WarningPromptsSeen[_MCS.Master.currentLevel] = 1;
+            GameManager.Master.w2WarningPromptsSeen[GameManager.Master.currentLevel] = 1;
         }
         // The flag only requests a save.
-        _MCS.Master.saveGame = true;
+        GameManager.Master.saveGame = true;
     }
 
     /// <summary>
@@ -374,7 +374,7 @@ public class GlobalInterface : MonoBehaviour
     void OnStarAwarded(int i)
     {
         // Play star sound effect
-        _MCS.Master.soundManager.NewSound(associatedAudio[0], 0, false, false, 1f, 1f);
+        GameManager.Master.soundManager.NewSound(associatedAudio[0], 0, false, false, 1f, 1f);
 
         transform.Find("InGame/InGameStar").GetComponent<Animator>().SetTrigger("Star");
         // Pause-menu stars are named "Star1" to "Star3", so index 0 maps to "Star1".
@@ -449,7 +449,7 @@ public class GlobalInterface : MonoBehaviour
     /// </summary>
     void HotBarSetRuneCounts()
     {
-        for (int i = 0; i < _MCS.Master.totalRunes; i++)
+        for (int i = 0; i < GameManager.Master.totalRunes; i++)
         {
             // Displays all rune textures and properly displays counts
             runeCounts[i].text = pc.usableRunes[i].ToString();
@@ -498,7 +498,7 @@ public class GlobalInterface : MonoBehaviour
 
         // Prevent interaction with the hotbar icons, denoting that the player
         // cannot use another rune while having an active buff
-        for (int j = 0; j < _MCS.Master.totalRunes; j++)
+        for (int j = 0; j < GameManager.Master.totalRunes; j++)
         {
             // Every slot is disabled while a buff runs, including slots that still have runes.
             runeCounts[j].transform.parent.parent.GetComponent<Button>().interactable = false;
@@ -528,7 +528,7 @@ public class GlobalInterface : MonoBehaviour
         }
 
         // Allow use of hotbar icons again
-        for (int j = 0; j < _MCS.Master.totalRunes; j++)
+        for (int j = 0; j < GameManager.Master.totalRunes; j++)
         {
             // Limit interaction to only the runes that can be interacted with (has at least 1)
             if (pc.usableRunes[j] > 0)
@@ -569,8 +569,8 @@ public class GlobalInterface : MonoBehaviour
             // Take away rune from inventory if not on guide
             if (levelMaster.GetComponent<GuideMaster>() == null)
             {
-                _MCS.Master.runeInventory[3]--;
-                _MCS.Master.saveGame = true;
+                GameManager.Master.runeInventory[3]--;
+                GameManager.Master.saveGame = true;
             }
 
             // Use rune effect
@@ -593,8 +593,8 @@ public class GlobalInterface : MonoBehaviour
             // Take away rune from inventory if not on guide
             if (levelMaster.GetComponent<GuideMaster>() == null)
             {
-                _MCS.Master.runeInventory[1]--;
-                _MCS.Master.saveGame = true;
+                GameManager.Master.runeInventory[1]--;
+                GameManager.Master.saveGame = true;
             }
 
             // Use rune effect
@@ -617,8 +617,8 @@ public class GlobalInterface : MonoBehaviour
             // Take away rune from inventory if not on guide
             if (levelMaster.GetComponent<GuideMaster>() == null)
             {
-                _MCS.Master.runeInventory[2]--;
-                _MCS.Master.saveGame = true;
+                GameManager.Master.runeInventory[2]--;
+                GameManager.Master.saveGame = true;
             }
 
             // Use rune effect
@@ -641,8 +641,8 @@ public class GlobalInterface : MonoBehaviour
             // Take away rune from inventory if not on guide
             if (levelMaster.GetComponent<GuideMaster>() == null)
             {
-                _MCS.Master.runeInventory[0]--;
-                _MCS.Master.saveGame = true;
+                GameManager.Master.runeInventory[0]--;
+                GameManager.Master.saveGame = true;
             }
 
             // Use rune effect
@@ -1010,18 +1010,18 @@ public class GlobalInterface : MonoBehaviour
         {
             int smile = 0;
             // Get total levels contained in the world the player is playing in
-            if (_MCS.Master.currentWorld == 0)
+            if (GameManager.Master.currentWorld == 0)
             {
-                smile = _MCS.Master.totalW1Levels;
+                smile = GameManager.Master.totalW1Levels;
             }
             else
             {
-                smile = _MCS.Master.totalW2Levels;
+                smile = GameManager.Master.totalW2Levels;
             }
 
             // Check multiplier to properly move between values. The lower the number, the
             // lesser the increase
-            if (currentTotalBerries < _MCS.Master.berries)
+            if (currentTotalBerries < GameManager.Master.berries)
             {
                 // Unscaled time is used because the level-end screens run with the time scale at
                 // zero.
@@ -1034,7 +1034,7 @@ public class GlobalInterface : MonoBehaviour
                 int roundValue = Mathf.RoundToInt(currentTotalBerries);
 
                 // Set total berries based on level,
-                if (_MCS.Master.currentLevel < smile - 1)
+                if (GameManager.Master.currentLevel < smile - 1)
                 {
                     levelFinishedPrompt.GetChild(0).Find("BerryCountSection/BerryCount").GetComponent<TextMeshProUGUI>().text = roundValue.ToString();
                 }
@@ -1064,17 +1064,17 @@ public class GlobalInterface : MonoBehaviour
         // Get total levels in world
         int smile = 0;
 
-        if (_MCS.Master.currentWorld == 0)
+        if (GameManager.Master.currentWorld == 0)
         {
-            smile = _MCS.Master.totalW1Levels;
+            smile = GameManager.Master.totalW1Levels;
         }
         else
         {
-            smile = _MCS.Master.totalW2Levels;
+            smile = GameManager.Master.totalW2Levels;
         }
 
         // Check if it's the last level in the world and display the appropriate prompt
-        if (_MCS.Master.currentLevel < smile - 1)
+        if (GameManager.Master.currentLevel < smile - 1)
         {
             levelFinishedPrompt.GetChild(0).Find("Score").GetComponent<TextMeshProUGUI>().text = Mathf.RoundToInt(levelMaster.currentScore).ToString();
             levelFinishedPrompt.GetChild(0).GetComponent<Animator>().enabled = true;
@@ -1086,7 +1086,7 @@ public class GlobalInterface : MonoBehaviour
             worldFinishedPrompt.GetChild(0).GetComponent<Animator>().enabled = true;
 
             // WorldEndText needs one child per world, ordered by world index.
-            worldFinishedPrompt.GetChild(0).Find("ContinueSection/WorldEndText").GetChild(_MCS.Master.currentWorld).gameObject.SetActive(true);
+            worldFinishedPrompt.GetChild(0).Find("ContinueSection/WorldEndText").GetChild(GameManager.Master.currentWorld).gameObject.SetActive(true);
             FadeIn(worldFinishedPrompt.GetComponent<Animator>());
         }
     }
@@ -1099,17 +1099,17 @@ public class GlobalInterface : MonoBehaviour
         // Get total levels
         int smile = 0;
         // Get total levels contained in the current world
-        if (_MCS.Master.currentWorld == 0)
+        if (GameManager.Master.currentWorld == 0)
         {
-            smile = _MCS.Master.totalW1Levels;
+            smile = GameManager.Master.totalW1Levels;
         }
         else
         {
-            smile = _MCS.Master.totalW2Levels;
+            smile = GameManager.Master.totalW2Levels;
         }
 
         // Check if we're on the last level and obtain the appropriate variables
-        if (_MCS.Master.currentLevel < smile - 1)
+        if (GameManager.Master.currentLevel < smile - 1)
         {
             FadeIn(levelFinishedPrompt.GetChild(0).Find("BerryCountSection").GetComponent<Animator>());
         }
@@ -1119,7 +1119,7 @@ public class GlobalInterface : MonoBehaviour
         }
 
         // General variables used in the function
-        currentTotalBerries = _MCS.Master.berries - levelMaster.currentBerries;
+        currentTotalBerries = GameManager.Master.berries - levelMaster.currentBerries;
         addBerries = true;
     }
 
@@ -1138,22 +1138,22 @@ public class GlobalInterface : MonoBehaviour
                 if (levelMaster.stars[currentStar] == 1)
                 {
                     // Play the star sound, rising in pitch with each star
-                    _MCS.Master.soundManager.NewSound(associatedAudio[0], 0, false, false, 0.9f + starPitch, 1f);
+                    GameManager.Master.soundManager.NewSound(associatedAudio[0], 0, false, false, 0.9f + starPitch, 1f);
                     // The pitch rises by 0.1 for each earned star: 0.9, then 1.0, then 1.1.
                     starPitch += 0.1f;
                     int smile = 0;
                     // Get total levels contained in the current world
-                    if (_MCS.Master.currentWorld == 0)
+                    if (GameManager.Master.currentWorld == 0)
                     {
-                        smile = _MCS.Master.totalW1Levels;
+                        smile = GameManager.Master.totalW1Levels;
                     }
                     else
                     {
-                        smile = _MCS.Master.totalW2Levels;
+                        smile = GameManager.Master.totalW2Levels;
                     }
 
                     // Check what level we're on to adjust the star animation properly
-                    if (_MCS.Master.currentLevel < smile - 1)
+                    if (GameManager.Master.currentLevel < smile - 1)
                     {
                         levelFinishedPrompt.GetChild(0).Find("Star" + (currentStar + 1)).GetComponent<Animator>().SetTrigger("Slam");
                     }
@@ -1210,15 +1210,15 @@ public class GlobalInterface : MonoBehaviour
             // Get the level we're on for appropriate continuing prompt display
             int smile = 0;
             // Get total levels contained in the current world
-            if (_MCS.Master.currentWorld == 0)
+            if (GameManager.Master.currentWorld == 0)
             {
-                smile = _MCS.Master.totalW1Levels;
+                smile = GameManager.Master.totalW1Levels;
             }
             else
             {
-                smile = _MCS.Master.totalW2Levels;
+                smile = GameManager.Master.totalW2Levels;
             }
-            if (_MCS.Master.currentLevel < smile - 1)
+            if (GameManager.Master.currentLevel < smile - 1)
             {
                 FadeIn(levelFinishedPrompt.GetChild(0).Find("ContinueSection").GetComponent<Animator>());
             }
@@ -1267,7 +1267,7 @@ public class GlobalInterface : MonoBehaviour
             combineRunesPrompt.Find("RuneShardAnimation/RuneRock/RuneIcon").GetComponent<Image>().sprite = buffIcons[rando];
             // The inventory grows here on every roll, but the save flag is raised only once, when
             // the sequence closes below three shards.
-            _MCS.Master.runeInventory[rando]++;
+            GameManager.Master.runeInventory[rando]++;
 
             // Set combo light colors
             for (int i = 0; i < runeComboLightObjects.Length; i++)
@@ -1280,7 +1280,7 @@ public class GlobalInterface : MonoBehaviour
         {
             // Close prompt
             FadeOut(combineRunesPrompt.GetComponent<Animator>());
-            if (_MCS.Master.currentLevel < _MCS.Master.w1LevelLockState.Length - 1)
+            if (GameManager.Master.currentLevel < GameManager.Master.w1LevelLockState.Length - 1)
             {
                 FadeIn(levelFinishedPrompt.GetChild(0).Find("ContinueSection").GetComponent<Animator>());
             }
@@ -1290,7 +1290,7 @@ public class GlobalInterface : MonoBehaviour
             }
 
             // Save data since we've obtained runes without destruction.
-            _MCS.Master.saveGame = true;
+            GameManager.Master.saveGame = true;
         }
     }
 
@@ -1354,8 +1354,8 @@ public class GlobalInterface : MonoBehaviour
         adManager.removeBanner = true;
 
         // Prepare environmental variables
-        _MCS.Master.currentPath = _MCS.Master.worldInfo[_MCS.Master.currentWorld].levelInfo[_MCS.Master.currentLevel].pathIndex;
-        _MCS.Master.masterLoader.loadSceneName = _MCS.Master.worldInfo[_MCS.Master.currentWorld].levelInfo[_MCS.Master.currentLevel].levelName;
+        GameManager.Master.currentPath = GameManager.Master.worldInfo[GameManager.Master.currentWorld].levelInfo[GameManager.Master.currentLevel].pathIndex;
+        GameManager.Master.masterLoader.loadSceneName = GameManager.Master.worldInfo[GameManager.Master.currentWorld].levelInfo[GameManager.Master.currentLevel].levelName;
 
         FadeIn(transform.Find("LoadingScreen").GetComponent<Animator>());
         // The time scale is restored before loading. The delay that follows uses real time, so it
@@ -1378,9 +1378,9 @@ public class GlobalInterface : MonoBehaviour
         adManager.removeBanner = true;
         // The level index is advanced before the lookups, so the next level's entry must exist in
         // levelInfo.
-        _MCS.Master.currentLevel++;
-        _MCS.Master.currentPath = _MCS.Master.worldInfo[_MCS.Master.currentWorld].levelInfo[_MCS.Master.currentLevel].pathIndex;
-        _MCS.Master.masterLoader.loadSceneName = _MCS.Master.worldInfo[_MCS.Master.currentWorld].levelInfo[_MCS.Master.currentLevel].levelName;
+        GameManager.Master.currentLevel++;
+        GameManager.Master.currentPath = GameManager.Master.worldInfo[GameManager.Master.currentWorld].levelInfo[GameManager.Master.currentLevel].pathIndex;
+        GameManager.Master.masterLoader.loadSceneName = GameManager.Master.worldInfo[GameManager.Master.currentWorld].levelInfo[GameManager.Master.currentLevel].levelName;
 
         FadeIn(transform.Find("LoadingScreen").GetComponent<Animator>());
         Time.timeScale = 1;
@@ -1500,7 +1500,7 @@ public class GlobalInterface : MonoBehaviour
         pc.e_OnFinishInit -= OnFinishInit;
 
         // Call sign up prompt
-        _MCS.Master.attemptSignUpPrompt = true;
+        GameManager.Master.attemptSignUpPrompt = true;
 
         FadeIn(loadingScreen.GetComponent<Animator>());
         // Wait a bit before loading up the level
@@ -1518,8 +1518,8 @@ public class GlobalInterface : MonoBehaviour
         SceneManager.LoadScene("LoadingScene");
         // SceneManager.LoadScene finishes on the next frame, so the loader values set here are in
         // place before the loading scene starts.
-        _MCS.Master.masterLoader.loadSceneName = "MainMenu";
-        _MCS.Master.masterLoader.loadSceneIndex = 0;
+        GameManager.Master.masterLoader.loadSceneName = "MainMenu";
+        GameManager.Master.masterLoader.loadSceneIndex = 0;
     }
     // OBJECTIVE DISPLAY COMMANDS
     ////////////// VVVV
@@ -1553,9 +1553,9 @@ public class GlobalInterface : MonoBehaviour
                 Destroy(objectiveObject.transform.Find("DynamicText_IntCurrent").gameObject);
             }
 
-            if (_MCS.Master.currentWorld == 0)
+            if (GameManager.Master.currentWorld == 0)
             {
-                if (_MCS.Master.w1LevelData[_MCS.Master.currentLevel].stars[i] == 1)
+                if (GameManager.Master.w1LevelData[GameManager.Master.currentLevel].stars[i] == 1)
                 {
                     // Note: The parent is the type and the parent of that is the entire string object, where it can be set to active
 
@@ -1575,7 +1575,7 @@ public class GlobalInterface : MonoBehaviour
                 }
             } else
             {
-                if (_MCS.Master.w2LevelData[_MCS.Master.currentLevel].stars[i] == 1)
+                if (GameManager.Master.w2LevelData[GameManager.Master.currentLevel].stars[i] == 1)
                 {
                     // Note: The parent is the type and the parent of that is the entire string object, where it can be set to active
 
@@ -1712,13 +1712,13 @@ public class GlobalInterface : MonoBehaviour
     private void DebugUpdate()
     {
         // Check for level timer
-        if (_MCS.Master.IntToBool(settings.activeDebugSettings.timerEnabled))
+        if (GameManager.Master.IntToBool(settings.activeDebugSettings.timerEnabled))
         {
             timerText.text = levelMaster.tv.time;
         }
 
         // Check for FPS
-        if (_MCS.Master.IntToBool(settings.activeDebugSettings.fpsEnabled))
+        if (GameManager.Master.IntToBool(settings.activeDebugSettings.fpsEnabled))
         {
             TrackFPS();
         }

@@ -38,11 +38,11 @@ public class GuideMaster : MonoBehaviour {
 
         // Path 1 resumes the tutorial so the first Enter lands on stage 17, with the creature
         // hidden; later paths skip the tutorial, reset the creature and remove this component.
-        if (_MCS.Master.currentPath == 1) {
+        if (GameManager.Master.currentPath == 1) {
             stage = 16;
             Grimmer getm = FindObjectOfType<Grimmer>();
             getm.gameObject.SetActive(false);
-        } else if (_MCS.Master.currentPath > 1) {
+        } else if (GameManager.Master.currentPath > 1) {
             OnActivateGrimmer(1);
             Destroy(this);
         }

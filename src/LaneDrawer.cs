@@ -180,7 +180,7 @@ public class LaneDrawer : MonoBehaviour {
             l = new LineRenderer[4];
             print(transform.parent.Find("SplineControllers").name);
             for (int i = 0; i < 4; i++)
-                l[i] = transform.parent.Find("SplineControllers").GetChild(FindObjectOfType<_MCS>().currentPath).GetChild(i).GetComponent<LineRenderer>();
+                l[i] = transform.parent.Find("SplineControllers").GetChild(FindObjectOfType<GameManager>().currentPath).GetChild(i).GetComponent<LineRenderer>();
 
             BinaryFormatter bf = new BinaryFormatter();
             FileStream fs = File.Open(Application.dataPath + "/LanePositions/LanePositions_" + SceneManager.GetActiveScene().name + additionalDataPathText + ".dat", FileMode.Open);

@@ -26,11 +26,11 @@ public class LevelFinishedHelper : MonoBehaviour {
 	public void RuneCollision () {
         // associatedAudio needs at least two clips: index 0 for the collision and 1 for the
         // ambient sound.
-        _MCS.Master.soundManager.NewSound(associatedAudio[0], 0, false, false, Random.Range(0.8f, 1.1f), 1);
+        GameManager.Master.soundManager.NewSound(associatedAudio[0], 0, false, false, Random.Range(0.8f, 1.1f), 1);
 	}
 
     public void RuneAmbient()
     {
-        _MCS.Master.soundManager.NewSound(associatedAudio[1], 0, false, false, 1, 1);
+        GameManager.Master.soundManager.NewSound(associatedAudio[1], 0, false, false, 1, 1);
     }
 }

@@ -4,7 +4,7 @@ using UnityEngine;
 using TMPro;
 
 /// <summary>
-/// Sets up one level from the selections held on _MCS.Master: keeps only the chosen path, spawns
+/// Sets up one level from the selections held on GameManager.Master: keeps only the chosen path, spawns
 /// the skin and animator, lights the scene, and tracks score, berries and the three objective stars
 /// until the player controller reports completion.
 /// </summary>
@@ -74,20 +74,20 @@ public class LevelMaster : MonoBehaviour
     {
         // Selections are copied once here, so later changes on the master do not affect a level
         // already started.
-        currentWorld = _MCS.Master.currentWorld;
-        currentLevel = _MCS.Master.currentLevel;
-        currentPath = _MCS.Master.currentPath;
-        currentCharacter = _MCS.Master.currentCharacter;
+        currentWorld = GameManager.Master.currentWorld;
+        currentLevel = GameManager.Master.currentLevel;
+        currentPath = GameManager.Master.currentPath;
+        currentCharacter = GameManager.Master.currentCharacter;
         currentScoreMult = 1;
 
         //Load Level Data
         if (currentWorld == 0)
         {
-            data = _MCS.Master.w1LevelData[currentLevel];
+            data = GameManager.Master.w1LevelData[currentLevel];
         }
         else
         {
-            data = _MCS.Master.w2LevelData[currentLevel];
+            data = GameManager.Master.w2LevelData[currentLevel];
         }
 
         // A non-empty saved star array is assumed to hold at least 3 entries. Stars earned on
@@ -98,7 +98,7 @@ public class LevelMaster : MonoBehaviour
             {
                 if (data.stars[i] == 1)
                 {
-                    _MCS.Master.globalInterface.AwardStarEarly(i);
+                    GameManager.Master.globalInterface.AwardStarEarly(i);
                 }
             }
         }
@@ -175,7 +175,7 @@ public class LevelMaster : MonoBehaviour
 
 
 
-        _MCS.Master.timeKeeper.Stopwatch(tv);
+        GameManager.Master.timeKeeper.Stopwatch(tv);
 
         // Score grows by 10 points per second times the multiplier, and only after player init.
         // For example, a multiplier of 2 over 3 seconds adds 60.
@@ -213,7 +213,7 @@ public class LevelMaster : MonoBehaviour
     {
         // Indexed by objective ID, not by slot. An ID at or past the master list length is never
         // tracked.
-        trackedObjectives = new bool[_MCS.Master.objectiveList.Length];
+        trackedObjectives = new bool[GameManager.Master.objectiveList.Length];
 
         for (int i = 0; i < objectives[currentPath].objectives.Length; i++)
         {
@@ -320,14 +320,14 @@ public class LevelMaster : MonoBehaviour
         //Instantiate selected skin into PlayerController
         if (currentCharacter == (int)PlayerController.Characters.Tryggvi)
         {
-            Transform pl = Instantiate(trymSkins[_MCS.Master.currentTrymSkin], pc.transform.GetChild(0)).transform;
+            Transform pl = Instantiate(trymSkins[GameManager.Master.currentTrymSkin], pc.transform.GetChild(0)).transform;
             pc.head = GameObject.FindGameObjectWithTag("TrymHead").transform;
             // The skin becomes the first child under the model root.
             pl.SetAsFirstSibling();
         }
         else if (currentCharacter == (int)PlayerController.Characters.Freydis)
         {
-            Transform pl = Instantiate(freiaSkins[_MCS.Master.currentFreiaSkin], pc.transform.GetChild(0)).transform;
+            Transform pl = Instantiate(freiaSkins[GameManager.Master.currentFreiaSkin], pc.transform.GetChild(0)).transform;
             pc.head = GameObject.FindGameObjectWithTag("FreiaHead").transform;
             pl.SetAsFirstSibling();
             // For Freydis the placeholder takes index 0, which pushes the skin to index 1.
@@ -391,9 +391,9 @@ public class LevelMaster : MonoBehaviour
         }
 
         // Berries are added before notifying the master, so its total already includes this run.
-        _MCS.Master.berries += currentBerries;
+        GameManager.Master.berries += currentBerries;
 
-        _MCS.Master.OnLevelComplete();
+        GameManager.Master.OnLevelComplete();
 
         pc.e_OnLevelComplete -= OnLevelComplete;
     }

@@ -48,7 +48,7 @@ public class MainMenuHelper : MonoBehaviour {
     }
 
     public void BookFlop () {
-        _MCS.Master.soundManager.NewSound(associatedAudio[0], 1, false, false, Random.Range(0.8f, 1.1f), 1);
+        GameManager.Master.soundManager.NewSound(associatedAudio[0], 1, false, false, Random.Range(0.8f, 1.1f), 1);
 	}
 
     public void OnCandleButton()
@@ -61,6 +61,6 @@ public class MainMenuHelper : MonoBehaviour {
         t.Find("Particle System").gameObject.SetActive(!active);
         // The clip index comes from the light's state before toggling, so both possible indices
         // must exist in associatedAudio.
-        _MCS.Master.soundManager.NewSound(associatedAudio[_MCS.Master.BoolToInt(active)], 0, false, false, 1, 1);
+        GameManager.Master.soundManager.NewSound(associatedAudio[GameManager.Master.BoolToInt(active)], 0, false, false, 1, 1);
     }
 }

@@ -191,16 +191,16 @@ public class PlayerController : MonoBehaviour
         }));
 
         //limiting charm charges by upgrade
-        usableRunes = new int[_MCS.Master.runeInventory.Length];
-        for (int i = 0; i < _MCS.Master.runeInventory.Length; i++)
+        usableRunes = new int[GameManager.Master.runeInventory.Length];
+        for (int i = 0; i < GameManager.Master.runeInventory.Length; i++)
         {
-            if (_MCS.Master.currentLevel == 1)
+            if (GameManager.Master.currentLevel == 1)
             {
                 usableRunes[i] = 1;
             }
             else
             {
-                usableRunes[i] = _MCS.Master.runeInventory[i];
+                usableRunes[i] = GameManager.Master.runeInventory[i];
                 if (usableRunes[i] > 2)
                 {
                     usableRunes[i] = 2;
@@ -236,13 +236,13 @@ public class PlayerController : MonoBehaviour
         forceBuff = new bool[buffCooldowns.Length];
         for (int i = 0; i < buffCooldowns.Length; i++)
         {
-            if (_MCS.Master.upgradeStages[i] == 5)
+            if (GameManager.Master.upgradeStages[i] == 5)
             {
-                buffCooldowns[i] = buffCooldowns[i] + (_MCS.Master.upgradeStages[i] + 3);
+                buffCooldowns[i] = buffCooldowns[i] + (GameManager.Master.upgradeStages[i] + 3);
             }
             else
             {
-                buffCooldowns[i] = buffCooldowns[i] + _MCS.Master.upgradeStages[i];
+                buffCooldowns[i] = buffCooldowns[i] + GameManager.Master.upgradeStages[i];
             }
         }
     }
@@ -713,7 +713,7 @@ public class PlayerController : MonoBehaviour
         if (grounded)
         {
             // The integer Random.Range excludes its upper bound, so this picks sound 5 or 6.
-            _MCS.Master.soundManager.NewSound(playerSounds[_MCS.Master.currentCharacter].playerSounds[UnityEngine.Random.Range(5,7)], 0, false, false, 1f, 0.3f);
+            GameManager.Master.soundManager.NewSound(playerSounds[GameManager.Master.currentCharacter].playerSounds[UnityEngine.Random.Range(5,7)], 0, false, false, 1f, 0.3f);
 
             if(GameObject.Find("GlobalAudio").transform.Find("FX/Slide"))
             {
@@ -738,7 +738,7 @@ public class PlayerController : MonoBehaviour
 
     public void OnLand()
     {
-        _MCS.Master.soundManager.NewSound(associatedAudio[18], 0, false, false, 1f, 2f);
+        GameManager.Master.soundManager.NewSound(associatedAudio[18], 0, false, false, 1f, 2f);
         a.SetInteger("vDir", 0);
         // Clearing jumpCheck lets the next jump count toward an objective again.
         jumpCheck = false;
@@ -746,7 +746,7 @@ public class PlayerController : MonoBehaviour
     
     void AttemptSlide()
     {
-        _MCS.Master.soundManager.NewSound(associatedAudio[16], 0, false);
+        GameManager.Master.soundManager.NewSound(associatedAudio[16], 0, false);
         levelMaster.didSlide = true;
 
         a.SetInteger("vDir", -1);
@@ -765,7 +765,7 @@ public class PlayerController : MonoBehaviour
 
     public void OnStep()
     {
-        _MCS.Master.soundManager.NewSound(associatedAudio[17], 0, false, false, UnityEngine.Random.Range(0.8f, 1.1f));
+        GameManager.Master.soundManager.NewSound(associatedAudio[17], 0, false, false, UnityEngine.Random.Range(0.8f, 1.1f));
     }
 
     void SpecialUpdate()
@@ -811,13 +811,13 @@ public class PlayerController : MonoBehaviour
 
         // Upgrade stage 4 is scaled as if it were stage 5. Stage 3 gives a scale of 1.6, and stage
         // 4 gives 2.0.
-        if (_MCS.Master.upgradeStages[3] == 4)
+        if (GameManager.Master.upgradeStages[3] == 4)
         {
-            scaleMult = 1 + ((_MCS.Master.upgradeStages[3] + 1) * 0.2f);
+            scaleMult = 1 + ((GameManager.Master.upgradeStages[3] + 1) * 0.2f);
         } 
         else
         {
-            scaleMult = 1 + (_MCS.Master.upgradeStages[3] * 0.2f);
+            scaleMult = 1 + (GameManager.Master.upgradeStages[3] * 0.2f);
         }
         
         explosionObject.transform.localScale = new Vector3(scaleMult, scaleMult, scaleMult);
@@ -840,7 +840,7 @@ public class PlayerController : MonoBehaviour
 
     void SpecialAbility()
     {
-        _MCS.Master.soundManager.NewSound(playerSounds[_MCS.Master.currentCharacter].playerSounds[9]);
+        GameManager.Master.soundManager.NewSound(playerSounds[GameManager.Master.currentCharacter].playerSounds[9]);
         
         //destroy old special if active
         if (specialObject)
@@ -1001,7 +1001,7 @@ public class PlayerController : MonoBehaviour
             }
             else if(O.transform.parent.name == "Tail" && levelMaster.stars[0] == 0)
             {
-                _MCS.Master.soundManager.NewSound(associatedAudio[UnityEngine.Random.Range(10, 14)], 0, false);
+                GameManager.Master.soundManager.NewSound(associatedAudio[UnityEngine.Random.Range(10, 14)], 0, false);
                 if (e_OnMissedTail != null)
                     e_OnMissedTail();
             }
@@ -1098,7 +1098,7 @@ public class PlayerController : MonoBehaviour
     //basic hazard damage delegation
     void GenericFlinch()
     {
-        _MCS.Master.soundManager.NewSound(playerSounds[_MCS.Master.currentCharacter].playerSounds[UnityEngine.Random.Range(1,5)], 0, false);
+        GameManager.Master.soundManager.NewSound(playerSounds[GameManager.Master.currentCharacter].playerSounds[UnityEngine.Random.Range(1,5)], 0, false);
         StartCoroutine(DelayGrimmerSound(0));
 
         // Paths with an index below dayLevels cost 4 gap and add slowdown and a one-second hit
@@ -1130,15 +1130,15 @@ public class PlayerController : MonoBehaviour
         if(i == 0)
         {
             // Integer Random.Range excludes its upper bound, so this picks clips 0 to 7.
-            _MCS.Master.soundManager.NewSound(associatedAudio[UnityEngine.Random.Range(0, 8)], 0, false, true, 0.9f);
+            GameManager.Master.soundManager.NewSound(associatedAudio[UnityEngine.Random.Range(0, 8)], 0, false, true, 0.9f);
         }
         else if(i == 1)
         {
-            _MCS.Master.soundManager.NewSound(associatedAudio[UnityEngine.Random.Range(8, 14)], 0, false, true, 0.9f);
+            GameManager.Master.soundManager.NewSound(associatedAudio[UnityEngine.Random.Range(8, 14)], 0, false, true, 0.9f);
         }
         else if(i == 2)
         {
-            _MCS.Master.soundManager.NewSound(associatedAudio[UnityEngine.Random.Range(6, 14)], 0, false, true, 0.9f);
+            GameManager.Master.soundManager.NewSound(associatedAudio[UnityEngine.Random.Range(6, 14)], 0, false, true, 0.9f);
         }
     }
 
@@ -1176,8 +1176,8 @@ public class PlayerController : MonoBehaviour
     {
         // The pitfall sound always comes from character 1's set. Character 0 plays it at a lower
         // pitch.
-        AudioSource s = _MCS.Master.soundManager.NewSound(playerSounds[1].playerSounds[10]);
-        if (_MCS.Master.currentCharacter == 0)
+        AudioSource s = GameManager.Master.soundManager.NewSound(playerSounds[1].playerSounds[10]);
+        if (GameManager.Master.currentCharacter == 0)
             s.pitch = 0.78f;
         StartCoroutine(DelayGrimmerSound(1));
 
@@ -1237,7 +1237,7 @@ public class PlayerController : MonoBehaviour
                 berryPitch += 0.05f;
             }
 
-            _MCS.Master.soundManager.NewSound(associatedAudio[14], 0, false, false, 0.8f + berryPitch);
+            GameManager.Master.soundManager.NewSound(associatedAudio[14], 0, false, false, 0.8f + berryPitch);
             lastBerryTime = Time.time;
             levelMaster.AddBerries(1);
             levelMaster.AddToScore(10f, 0);
@@ -1246,7 +1246,7 @@ public class PlayerController : MonoBehaviour
         //scallop
         else if (io.id == 2)
         {
-            _MCS.Master.soundManager.NewSound(associatedAudio[15], 0, false, false, 1f);
+            GameManager.Master.soundManager.NewSound(associatedAudio[15], 0, false, false, 1f);
             levelMaster.AddBerries(5);
             levelMaster.AddToScore(250f, 2);
             specialAttackFillPercent += 0.05f * specialAttackChargeRateMult;
@@ -1255,8 +1255,8 @@ public class PlayerController : MonoBehaviour
         //invic
         else if (io.id == 3)
         {
-            _MCS.Master.soundManager.NewSound(associatedAudio[19], 0, false, false, 1f);
-            _MCS.Master.soundManager.NewSound(associatedAudio[21], 0, false, false, 1f);
+            GameManager.Master.soundManager.NewSound(associatedAudio[19], 0, false, false, 1f);
+            GameManager.Master.soundManager.NewSound(associatedAudio[21], 0, false, false, 1f);
             buffsActive[0] = true;
             //remove rest of cooldown when obtaining another
             transform.GetChild(0).Find("ProtectionSphere").gameObject.SetActive(true);            
@@ -1269,8 +1269,8 @@ public class PlayerController : MonoBehaviour
         //magnet
         else if (io.id == 4)
         {
-            _MCS.Master.soundManager.NewSound(associatedAudio[19], 0, false, false, 1f);
-            _MCS.Master.soundManager.NewSound(associatedAudio[21], 0, false, false, 1f);
+            GameManager.Master.soundManager.NewSound(associatedAudio[19], 0, false, false, 1f);
+            GameManager.Master.soundManager.NewSound(associatedAudio[21], 0, false, false, 1f);
             buffsActive[1] = true;
             transform.GetChild(0).Find("Magnet").gameObject.SetActive(true);
             buffExpirationTime[1] = Time.time + buffCooldowns[1];
@@ -1280,8 +1280,8 @@ public class PlayerController : MonoBehaviour
         //double
         else if (io.id == 5)
         {
-            _MCS.Master.soundManager.NewSound(associatedAudio[19], 0, false, false, 1f);
-            _MCS.Master.soundManager.NewSound(associatedAudio[21], 0, false, false, 1f);
+            GameManager.Master.soundManager.NewSound(associatedAudio[19], 0, false, false, 1f);
+            GameManager.Master.soundManager.NewSound(associatedAudio[21], 0, false, false, 1f);
             buffsActive[2] = true;
             buffExpirationTime[2] = Time.time + buffCooldowns[2];
             if(e_BuffPickup != null)
@@ -1290,8 +1290,8 @@ public class PlayerController : MonoBehaviour
         //burst
         else if (io.id == 6)
         {
-            _MCS.Master.soundManager.NewSound(associatedAudio[19], 0, false, false, 1f);
-            _MCS.Master.soundManager.NewSound(associatedAudio[21], 0, false, false, 1f);
+            GameManager.Master.soundManager.NewSound(associatedAudio[19], 0, false, false, 1f);
+            GameManager.Master.soundManager.NewSound(associatedAudio[21], 0, false, false, 1f);
             buffsActive[3] = true;
 
             // Burst speeds up lane shifts from 8 to 12 until the buff expires.
@@ -1304,7 +1304,7 @@ public class PlayerController : MonoBehaviour
         //tail
         else if (io.id == 7)
         {
-            _MCS.Master.soundManager.NewSound(associatedAudio[15], 0, false, false, 1f);
+            GameManager.Master.soundManager.NewSound(associatedAudio[15], 0, false, false, 1f);
             levelMaster.AddToScore(1250f, 3);
             PickupTracking(io);
             if (e_TailPickup != null)
@@ -1313,7 +1313,7 @@ public class PlayerController : MonoBehaviour
         //rune shard
         else if(io.id == 8)
         {
-            _MCS.Master.soundManager.NewSound(associatedAudio[15], 0, false, false, 1f);
+            GameManager.Master.soundManager.NewSound(associatedAudio[15], 0, false, false, 1f);
             levelMaster.AddToScore(500f, 2);
             levelMaster.currentRuneShards++;
         }
@@ -1510,7 +1510,7 @@ public class PlayerController : MonoBehaviour
                 {
                     if(buffExpirationTime[i] - Time.time < 1)
                     {
-                        _MCS.Master.soundManager.NewSound(associatedAudio[20], 0, false);
+                        GameManager.Master.soundManager.NewSound(associatedAudio[20], 0, false);
                         didExitSound = true;
                     }
                 }
@@ -1520,7 +1520,7 @@ public class PlayerController : MonoBehaviour
     
     void OnLevelComplete()
     {
-        _MCS.Master.soundManager.NewSound(playerSounds[_MCS.Master.currentCharacter].playerSounds[UnityEngine.Random.Range(14,18)], 0, false, true);
+        GameManager.Master.soundManager.NewSound(playerSounds[GameManager.Master.currentCharacter].playerSounds[UnityEngine.Random.Range(14,18)], 0, false, true);
 
         levelMaster.running = false;
         // A time scale of 0 freezes time-scaled gameplay, so listeners need unscaled time.

@@ -68,7 +68,7 @@ public class Settings : MonoBehaviour
 		languagePrompt = transform.Find("LanguagePrompt");
 
 		// set up audio
-		mixer = _MCS.Master.mixer;
+		mixer = GameManager.Master.mixer;
 
 		// get player pref data
 		GetPlayerPrefs();
@@ -108,7 +108,7 @@ public class Settings : MonoBehaviour
 	// play a sound from a generic interface (pause menu, main menu, etc.)
 	public void PlayGenericInterfaceSound(int i)
 	{
-		_MCS.Master.soundManager.NewSound(associatedAudio[i], 0, false, false, 1f, 1f);
+		GameManager.Master.soundManager.NewSound(associatedAudio[i], 0, false, false, 1f, 1f);
 	}
 
 
@@ -199,7 +199,7 @@ public class Settings : MonoBehaviour
 		// apply the mute toggle under settings menu
 		// necessary because this is under the settings object so it
 		// won't receive call if referenced via prefab and not changed here
-		menu.Find("AudioBlock/MuteButton").GetComponent<Toggle>().isOn = _MCS.Master.IntToBool(activeSettings.isMuted);
+		menu.Find("AudioBlock/MuteButton").GetComponent<Toggle>().isOn = GameManager.Master.IntToBool(activeSettings.isMuted);
 		// This saves prefs and updates the cache at once, so a pause-screen mute cannot be undone
 		// by OnCancelChanges.
 		OnApplyChanges();
@@ -262,7 +262,7 @@ public class Settings : MonoBehaviour
 		transform.Find("InGame/Score").localPosition = new Vector3(-transform.Find("InGame/Score").localPosition.x, transform.Find("InGame/Score").localPosition.y, transform.Find("InGame/Score").localPosition.z);
 
 		// runes affect the eye reticle and need to stay facing forws
-		for (int i = 0; i < _MCS.Master.totalRunes; i++)
+		for (int i = 0; i < GameManager.Master.totalRunes; i++)
 		{
 			// Assumes the hotbar has at least totalRunes children, each with two nested first
 			// children; fewer children throw.
@@ -281,7 +281,7 @@ public class Settings : MonoBehaviour
 	// open the create account menu
 	public void OnAttemptCreateNewButton()
 	{
-		if (_MCS.Master.isAccountLocked == 1)
+		if (GameManager.Master.isAccountLocked == 1)
 		{
 			AccountManagementFeedback(7);
 		}
@@ -489,15 +489,15 @@ public class Settings : MonoBehaviour
 
 	public void AttemptToShowSignUpPrompt()
 	{
-		if (_MCS.Master.csm.isSignedIn == false && _MCS.Master.CheckForSignUpPromptReset())
+		if (GameManager.Master.csm.isSignedIn == false && GameManager.Master.CheckForSignUpPromptReset())
 		{
 			mm = FindObjectOfType<MainMenu>();
 			mm.FadeIn(transform.Find("SignUpPrompt").GetComponent<Animator>());
 			// The prompt comes back after 24 hours of local time, set from DateTime.Now, so it
 			// follows device clock changes.
-			_MCS.Master.signUpPromptResetTime = System.DateTime.Now.Add(new System.TimeSpan(24, 0, 0));
+			GameManager.Master.signUpPromptResetTime = System.DateTime.Now.Add(new System.TimeSpan(24, 0, 0));
 			// The flag is set so the new reset time is saved with the game.
-			_MCS.Master.saveGame = true;
+			GameManager.Master.saveGame = true;
 		}
 	}
 
@@ -691,8 +691,8 @@ public class Settings : MonoBehaviour
 		// lock down account
 		if (save)
 		{
-			_MCS.Master.isAccountLocked = 1;
-			_MCS.Master.saveGame = true;
+			GameManager.Master.isAccountLocked = 1;
+			GameManager.Master.saveGame = true;
 		}
 
 		// first we check if this player has saved data on their device
@@ -781,13 +781,13 @@ public class Settings : MonoBehaviour
 		PlayerPrefs.SetInt("LanguageIndex", currentSelectedLanguage);
 		PlayerPrefs.SetInt("DidPickLanguage", 1);
 		// instantiate and destroy
-		_MCS.Master.mainMenu = Instantiate(GameObject.Find("Level").GetComponent<MainMenuHelper>().mainMenuPrefabs[currentSelectedLanguage]).GetComponent<MainMenu>();
+		GameManager.Master.mainMenu = Instantiate(GameObject.Find("Level").GetComponent<MainMenuHelper>().mainMenuPrefabs[currentSelectedLanguage]).GetComponent<MainMenu>();
 		// This destroys the parent, so nothing on this object can run after it. The ad setup below
 		// uses only the global manager.
 		Destroy(transform.parent.gameObject);
 
 		// now that the language has been selected, initialize ads
-		_MCS.Master.adManager.InitMainMenu();
+		GameManager.Master.adManager.InitMainMenu();
     }
 
 
@@ -825,7 +825,7 @@ public class Settings : MonoBehaviour
 
 		// update pause screen if mute was toggled
 		if (transform.Find("PauseMenu") && activeSettings.isMuted == 1)
-			transform.Find("PauseMenu/MuteButton").GetComponent<Toggle>().isOn = _MCS.Master.IntToBool(activeSettings.isMuted);
+			transform.Find("PauseMenu/MuteButton").GetComponent<Toggle>().isOn = GameManager.Master.IntToBool(activeSettings.isMuted);
 		// if theres a change in gameplay hand settings, we need to reverse the interface
 		if (transform.Find("InGame") && activeSettings.isLeftHandMode != cachedSettings.isLeftHandMode) { ReverseInterface(); }
 
@@ -879,7 +879,7 @@ public class Settings : MonoBehaviour
 		}
 
 		// mute
-		menu.Find("AudioBlock/MuteButton").GetComponent<Toggle>().isOn = _MCS.Master.IntToBool(activeSettings.isMuted);
+		menu.Find("AudioBlock/MuteButton").GetComponent<Toggle>().isOn = GameManager.Master.IntToBool(activeSettings.isMuted);
 
 		// data
 		if (activeSettings.canUseData == 1)
@@ -1149,35 +1149,35 @@ public class Settings : MonoBehaviour
 		Transform level = GameObject.Find("Level").transform;
 
 		// check scene tree
-		if (level.Find("Trees")) { level.Find("Trees").gameObject.SetActive(_MCS.Master.IntToBool(activeDebugSettings.treesEnabled)); }
-		if (level.Find("Plants")) { level.Find("Plants").gameObject.SetActive(_MCS.Master.IntToBool(activeDebugSettings.plantsEnabled)); }
-		if (level.Find("Rocks")) { level.Find("Rocks").gameObject.SetActive(_MCS.Master.IntToBool(activeDebugSettings.rocksEnabled)); }
-		if (level.Find("TerrainMesh")) { level.Find("TerrainMesh").gameObject.SetActive(_MCS.Master.IntToBool(activeDebugSettings.terrainEnabled)); }
-		if (level.Find("Structures")) { level.Find("Structures").gameObject.SetActive(_MCS.Master.IntToBool(activeDebugSettings.structuresEnabled)); }
+		if (level.Find("Trees")) { level.Find("Trees").gameObject.SetActive(GameManager.Master.IntToBool(activeDebugSettings.treesEnabled)); }
+		if (level.Find("Plants")) { level.Find("Plants").gameObject.SetActive(GameManager.Master.IntToBool(activeDebugSettings.plantsEnabled)); }
+		if (level.Find("Rocks")) { level.Find("Rocks").gameObject.SetActive(GameManager.Master.IntToBool(activeDebugSettings.rocksEnabled)); }
+		if (level.Find("TerrainMesh")) { level.Find("TerrainMesh").gameObject.SetActive(GameManager.Master.IntToBool(activeDebugSettings.terrainEnabled)); }
+		if (level.Find("Structures")) { level.Find("Structures").gameObject.SetActive(GameManager.Master.IntToBool(activeDebugSettings.structuresEnabled)); }
 		if (level.Find("Obstacles")) 
 		{ 
 			// Sunspots are set before their parent; when obstacles are off, the sunspot state is
 			// kept but hidden.
-			if (level.Find("Obstacles/L3/Sunspots")) { level.Find("Obstacles/L3/Sunspots").gameObject.SetActive(_MCS.Master.IntToBool(activeDebugSettings.sunspotsEnabled)); }
-			level.Find("Obstacles").gameObject.SetActive(_MCS.Master.IntToBool(activeDebugSettings.obstaclesEnabled)); 
+			if (level.Find("Obstacles/L3/Sunspots")) { level.Find("Obstacles/L3/Sunspots").gameObject.SetActive(GameManager.Master.IntToBool(activeDebugSettings.sunspotsEnabled)); }
+			level.Find("Obstacles").gameObject.SetActive(GameManager.Master.IntToBool(activeDebugSettings.obstaclesEnabled)); 
 		}
 
 		// check collision
-		GameObject.Find("Player").GetComponent<PlayerController>().ignoreHazards = !_MCS.Master.IntToBool(activeDebugSettings.collisionEnabled);
+		GameObject.Find("Player").GetComponent<PlayerController>().ignoreHazards = !GameManager.Master.IntToBool(activeDebugSettings.collisionEnabled);
 
 		// enable/disable gameplay time slider
-		transform.Find("InGame/Debug/TimeSlider").gameObject.SetActive(_MCS.Master.IntToBool(activeDebugSettings.timeSliderEnabled));
+		transform.Find("InGame/Debug/TimeSlider").gameObject.SetActive(GameManager.Master.IntToBool(activeDebugSettings.timeSliderEnabled));
 
 		// enable pickup animations
-		if (_MCS.Master.IntToBool(activeDebugSettings.pickupAnimsEnabled))
+		if (GameManager.Master.IntToBool(activeDebugSettings.pickupAnimsEnabled))
 		{
 			InteractableObject[] temp = FindObjectsOfType<InteractableObject>();
 			for (int i = 0; i < temp.Length; i++) { temp[i].StartAnim(); }
 		}
 
 		// switch the debug prop states
-		transform.Find("InGame/Debug/Timer").gameObject.SetActive(_MCS.Master.IntToBool(activeDebugSettings.timerEnabled));
-		transform.Find("InGame/Debug/FPS").gameObject.SetActive(_MCS.Master.IntToBool(activeDebugSettings.fpsEnabled));
+		transform.Find("InGame/Debug/Timer").gameObject.SetActive(GameManager.Master.IntToBool(activeDebugSettings.timerEnabled));
+		transform.Find("InGame/Debug/FPS").gameObject.SetActive(GameManager.Master.IntToBool(activeDebugSettings.fpsEnabled));
 
 	}
 }

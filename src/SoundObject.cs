@@ -55,6 +55,6 @@ public class SoundObject : MonoBehaviour {
         if (minVol < maxVol) {
             myVol = Random.Range(minVol, maxVol);
         }
-        _MCS.Master.soundManager.NewSound(myClip, channel, loop, noOverlap, myPitch, myVol);
+        GameManager.Master.soundManager.NewSound(myClip, channel, loop, noOverlap, myPitch, myVol);
     }
 }

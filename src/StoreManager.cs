@@ -180,7 +180,7 @@ public class StoreManager : MonoBehaviour
 
 		for (int i = 0; i < 4; i++)
 		{
-            if(_BRANELOR.Master.isDebugBuild == false && isc != null && isc.products.all != null && isc.products.all.Length > 0)
+            if(GameManager.Master.isDebugBuild == false && isc != null && isc.products.all != null && isc.products.all.Length > 0)
                 berryPrices[i].text = isc.products.all[i].metadata.localizedPriceString + " " + isc.products.all[i].metadata.isoCurrencyCode;
 		}
 	}
@@ -205,20 +205,20 @@ public class StoreManager : MonoBehaviour
 	{
 		for (int r = 0; r < 4; r++)
 		{
-			int stage = _BRANELOR.Master.upgradeStages[r];
+			int stage = GameManager.Master.upgradeStages[r];
             for (int i = 0; i < stage; i++)
             {
                 worldSpaceStoreRoot.Find("UpgradeStructure").GetChild(r).GetChild(i).gameObject.SetActive(true);
                 worldSpaceStoreRoot.Find("UpgradeStructure").GetChild(r).GetChild(i).GetComponent<Animator>().SetTrigger("Go");
             }
 
-            runesWorldRoot.GetChild(r).Find("PriceText").GetComponent<TextMeshProUGUI>().text = upgradePriceTiers[(int)_BRANELOR.Master.upgradeStages[r]].ToString();
+            runesWorldRoot.GetChild(r).Find("PriceText").GetComponent<TextMeshProUGUI>().text = upgradePriceTiers[(int)GameManager.Master.upgradeStages[r]].ToString();
 			if (r < 3)
-				runesWorldRoot.GetChild(r).Find("StatChangeText").GetComponent<TextMeshProUGUI>().text = runeUpgradeDescriptions[0].strings[_BRANELOR.Master.upgradeStages[r]];
+				runesWorldRoot.GetChild(r).Find("StatChangeText").GetComponent<TextMeshProUGUI>().text = runeUpgradeDescriptions[0].strings[GameManager.Master.upgradeStages[r]];
 			else
-				runesWorldRoot.GetChild(r).Find("StatChangeText").GetComponent<TextMeshProUGUI>().text = runeUpgradeDescriptions[1].strings[_BRANELOR.Master.upgradeStages[r]];
+				runesWorldRoot.GetChild(r).Find("StatChangeText").GetComponent<TextMeshProUGUI>().text = runeUpgradeDescriptions[1].strings[GameManager.Master.upgradeStages[r]];
 
-			if (_BRANELOR.Master.upgradeStages[r] > 3)
+			if (GameManager.Master.upgradeStages[r] > 3)
 			{
 				runesWorldRoot.GetChild(r).Find("PriceText").GetComponent<TextMeshProUGUI>().text = string.Empty;
 				runesWorldRoot.GetChild(r).Find("BerryIcon").gameObject.SetActive(false);
@@ -235,8 +235,8 @@ public class StoreManager : MonoBehaviour
 
 		nextIdle = Time.time + 1;
 
-        currentTrymSkin = _BRANELOR.Master.currentTrymSkin;
-        currentFreiaSkin = _BRANELOR.Master.currentFreiaSkin;
+        currentTrymSkin = GameManager.Master.currentTrymSkin;
+        currentFreiaSkin = GameManager.Master.currentFreiaSkin;
 
 		for (int i = 0; i < changingRoomObject.GetChild(0).childCount; i++)
 		{
@@ -284,7 +284,7 @@ public class StoreManager : MonoBehaviour
 		{
             berryCount.text = skinPrices_Trym[currentTrymSkin].ToString();
 
-            if (_BRANELOR.Master.unlockedTrymSkins[currentTrymSkin] == 1)
+            if (GameManager.Master.unlockedTrymSkins[currentTrymSkin] == 1)
 			{
 				berryCount.text = "0";
 				buyText.SetActive(false);
@@ -295,7 +295,7 @@ public class StoreManager : MonoBehaviour
         {
             berryCount.text = skinPrices_Freia[currentFreiaSkin].ToString();
 
-            if (_BRANELOR.Master.unlockedFreiaSkins[currentFreiaSkin] == 1)
+            if (GameManager.Master.unlockedFreiaSkins[currentFreiaSkin] == 1)
 			{
                 berryCount.text = "0";
                 buyText.SetActive(false);
@@ -329,11 +329,11 @@ public class StoreManager : MonoBehaviour
 
 	public void OnAttemptPurchaseUpgrade(int rIndex)
 	{
-		if (_BRANELOR.Master.upgradeStages[rIndex] > 4)
+		if (GameManager.Master.upgradeStages[rIndex] > 4)
 		{
 			return;
 		}
-		if (_BRANELOR.Master.berries >= upgradePriceTiers[(int)_BRANELOR.Master.upgradeStages[rIndex]])
+		if (GameManager.Master.berries >= upgradePriceTiers[(int)GameManager.Master.upgradeStages[rIndex]])
 		{
 			mm.FadeIn(buyUpgradePrompt.GetComponent<Animator>());
 			mm.FadeOut(worldSpaceStoreRoot.GetComponent<Animator>());
@@ -350,11 +350,11 @@ public class StoreManager : MonoBehaviour
                 buyUpgradePrompt.Find("UpgradeDescription").GetChild(1).gameObject.SetActive(false);
             }
             if (rIndex < 3)
-				buyUpgradePrompt.Find("UpgradeDescription/DynamicText").GetComponent<TextMeshProUGUI>().text = runeUpgradeDescriptions[0].strings[_BRANELOR.Master.upgradeStages[rIndex]];
+				buyUpgradePrompt.Find("UpgradeDescription/DynamicText").GetComponent<TextMeshProUGUI>().text = runeUpgradeDescriptions[0].strings[GameManager.Master.upgradeStages[rIndex]];
 			else
-				buyUpgradePrompt.Find("UpgradeDescription/DynamicText").GetComponent<TextMeshProUGUI>().text = runeUpgradeDescriptions[1].strings[_BRANELOR.Master.upgradeStages[rIndex]];
+				buyUpgradePrompt.Find("UpgradeDescription/DynamicText").GetComponent<TextMeshProUGUI>().text = runeUpgradeDescriptions[1].strings[GameManager.Master.upgradeStages[rIndex]];
 
-			buyUpgradePrompt.Find("BerryPrice").GetComponent<TextMeshProUGUI>().text = upgradePriceTiers[(int)_BRANELOR.Master.upgradeStages[rIndex]].ToString();
+			buyUpgradePrompt.Find("BerryPrice").GetComponent<TextMeshProUGUI>().text = upgradePriceTiers[(int)GameManager.Master.upgradeStages[rIndex]].ToString();
 		}
 		else
 		{
@@ -365,36 +365,36 @@ public class StoreManager : MonoBehaviour
 	{
 		int rIndex = attemptedUpgradeIndex;
 
-		_BRANELOR.Master.berries -= upgradePriceTiers[(int)_BRANELOR.Master.upgradeStages[rIndex]];
+		GameManager.Master.berries -= upgradePriceTiers[(int)GameManager.Master.upgradeStages[rIndex]];
 
-        runesWorldRoot.GetChild(rIndex).GetChild(_BRANELOR.Master.upgradeStages[rIndex]).gameObject.SetActive(true);
-		runesWorldRoot.GetChild(rIndex).GetChild(_BRANELOR.Master.upgradeStages[rIndex]).GetComponent<Animator>().SetTrigger("Go");
-        runesWorldRoot.GetChild(rIndex).Find("PriceText").GetComponent<TextMeshProUGUI>().text = upgradePriceTiers[(int)_BRANELOR.Master.upgradeStages[rIndex] + 1].ToString();
+        runesWorldRoot.GetChild(rIndex).GetChild(GameManager.Master.upgradeStages[rIndex]).gameObject.SetActive(true);
+		runesWorldRoot.GetChild(rIndex).GetChild(GameManager.Master.upgradeStages[rIndex]).GetComponent<Animator>().SetTrigger("Go");
+        runesWorldRoot.GetChild(rIndex).Find("PriceText").GetComponent<TextMeshProUGUI>().text = upgradePriceTiers[(int)GameManager.Master.upgradeStages[rIndex] + 1].ToString();
 		if (rIndex < 3)
-			runesWorldRoot.GetChild(rIndex).Find("StatChangeText").GetComponent<TextMeshProUGUI>().text = runeUpgradeDescriptions[0].strings[_BRANELOR.Master.upgradeStages[rIndex] + 1];
+			runesWorldRoot.GetChild(rIndex).Find("StatChangeText").GetComponent<TextMeshProUGUI>().text = runeUpgradeDescriptions[0].strings[GameManager.Master.upgradeStages[rIndex] + 1];
 		else
-            runesWorldRoot.GetChild(rIndex).Find("StatChangeText").GetComponent<TextMeshProUGUI>().text = runeUpgradeDescriptions[1].strings[_BRANELOR.Master.upgradeStages[rIndex] + 1];
+            runesWorldRoot.GetChild(rIndex).Find("StatChangeText").GetComponent<TextMeshProUGUI>().text = runeUpgradeDescriptions[1].strings[GameManager.Master.upgradeStages[rIndex] + 1];
 
-		if (_BRANELOR.Master.upgradeStages[rIndex] > 3)
+		if (GameManager.Master.upgradeStages[rIndex] > 3)
 		{
             runesWorldRoot.GetChild(rIndex).Find("PriceText").GetComponent<TextMeshProUGUI>().text = string.Empty;
             runesWorldRoot.GetChild(rIndex).Find("BerryIcon").gameObject.SetActive(false);
             runesWorldRoot.GetChild(rIndex).Find("StatChangeText").gameObject.SetActive(false);
 		}
 
-		if (_BRANELOR.Master.upgradeStages[rIndex] < 5)
-			_BRANELOR.Master.upgradeStages[rIndex]++;
+		if (GameManager.Master.upgradeStages[rIndex] < 5)
+			GameManager.Master.upgradeStages[rIndex]++;
 
         SetBerryCount();
 
-        _BRANELOR.Master.saveGame = true;
+        GameManager.Master.saveGame = true;
 	}
 
 	public void OnAttempPurchaseRune(int rIndex)
 	{
-        if (_BRANELOR.Master.berries >= runePrice)
+        if (GameManager.Master.berries >= runePrice)
         {
-			if (_BRANELOR.Master.runeInventory[rIndex] < 50)
+			if (GameManager.Master.runeInventory[rIndex] < 50)
 			{
 				mm.FadeIn(buyRunePrompt.GetComponent<Animator>());
 				mm.FadeOut(worldSpaceStoreRoot.GetComponent<Animator>());
@@ -440,11 +440,11 @@ public class StoreManager : MonoBehaviour
             runeAmountInputField.transform.Find("LessButton").GetChild(0).gameObject.SetActive(true);
         }
 
-        if (currentRuneAmount + _BRANELOR.Master.runeInventory[attemptedRuneIndex] >= 50)
+        if (currentRuneAmount + GameManager.Master.runeInventory[attemptedRuneIndex] >= 50)
         {
             runeAmountInputField.transform.Find("MoreButton").GetComponent<Button>().interactable = false;
             runeAmountInputField.transform.Find("MoreButton").GetChild(0).gameObject.SetActive(false);
-            currentRuneAmount = 50 - _BRANELOR.Master.runeInventory[attemptedRuneIndex];
+            currentRuneAmount = 50 - GameManager.Master.runeInventory[attemptedRuneIndex];
         }
         else
         {
@@ -460,13 +460,13 @@ public class StoreManager : MonoBehaviour
 	{
 		int rIndex = attemptedRuneIndex;
 
-		_BRANELOR.Master.berries -= runePrice * currentRuneAmount;
-        _BRANELOR.Master.runeInventory[rIndex] += currentRuneAmount;
+		GameManager.Master.berries -= runePrice * currentRuneAmount;
+        GameManager.Master.runeInventory[rIndex] += currentRuneAmount;
 
 		SetBerryCount();
         SetRuneCounts();
 
-        _BRANELOR.Master.saveGame = true;
+        GameManager.Master.saveGame = true;
     }
 
 	void SetSkins()
@@ -567,33 +567,33 @@ public class StoreManager : MonoBehaviour
 		{
 			berryCount.text = skinPrices_Trym[currentTrymSkin].ToString();
 
-			if (_BRANELOR.Master.unlockedTrymSkins[currentTrymSkin] == 1)
+			if (GameManager.Master.unlockedTrymSkins[currentTrymSkin] == 1)
 			{
-				_BRANELOR.Master.currentTrymSkin = currentTrymSkin;
+				GameManager.Master.currentTrymSkin = currentTrymSkin;
 				
 				berryCount.text = "0";
 				buyText.SetActive(false);
                 ownedText.SetActive(true);
 			}
 
-			OnSelectSkin((int)_BRANELOR.Master.currentTrymSkin);
-			changingRoomOverlayRoot.Find("SkinWheel").GetChild(currentCharacterPreview + 1).GetChild(0).GetChild(0).GetChild((int)_BRANELOR.Master.currentTrymSkin).GetComponent<Toggle>().isOn = true;
+			OnSelectSkin((int)GameManager.Master.currentTrymSkin);
+			changingRoomOverlayRoot.Find("SkinWheel").GetChild(currentCharacterPreview + 1).GetChild(0).GetChild(0).GetChild((int)GameManager.Master.currentTrymSkin).GetComponent<Toggle>().isOn = true;
 		}
 		else
 		{
             berryCount.text = skinPrices_Freia[currentFreiaSkin].ToString();
 
-            if (_BRANELOR.Master.unlockedFreiaSkins[currentFreiaSkin] == 1)
+            if (GameManager.Master.unlockedFreiaSkins[currentFreiaSkin] == 1)
 			{
-				_BRANELOR.Master.currentFreiaSkin = currentFreiaSkin;
+				GameManager.Master.currentFreiaSkin = currentFreiaSkin;
 				
 				berryCount.text = "0";
 				buyText.SetActive(false);
                 ownedText.SetActive(true);
 			}
 
-			OnSelectSkin((int)_BRANELOR.Master.currentFreiaSkin);
-			changingRoomOverlayRoot.Find("SkinWheel").GetChild(currentCharacterPreview + 1).GetChild(0).GetChild(0).GetChild((int)_BRANELOR.Master.currentFreiaSkin).GetComponent<Toggle>().isOn = true;
+			OnSelectSkin((int)GameManager.Master.currentFreiaSkin);
+			changingRoomOverlayRoot.Find("SkinWheel").GetChild(currentCharacterPreview + 1).GetChild(0).GetChild(0).GetChild((int)GameManager.Master.currentFreiaSkin).GetComponent<Toggle>().isOn = true;
 		}
 	}
 
@@ -624,15 +624,15 @@ public class StoreManager : MonoBehaviour
 
             berryCount.text = skinPrices_Trym[i].ToString();
 
-            if (_BRANELOR.Master.unlockedTrymSkins[i] == 1)
+            if (GameManager.Master.unlockedTrymSkins[i] == 1)
             {
-                _BRANELOR.Master.currentTrymSkin = i;
+                GameManager.Master.currentTrymSkin = i;
 
                 berryCount.text = "0";
                 buyText.SetActive(false);
                 ownedText.SetActive(true);
 
-				_BRANELOR.Master.saveGame = true;
+				GameManager.Master.saveGame = true;
             }
         }
 		else
@@ -641,15 +641,15 @@ public class StoreManager : MonoBehaviour
 
             berryCount.text = skinPrices_Freia[i].ToString();
 
-            if (_BRANELOR.Master.unlockedFreiaSkins[i] == 1)
+            if (GameManager.Master.unlockedFreiaSkins[i] == 1)
             {
-                _BRANELOR.Master.currentFreiaSkin = i;
+                GameManager.Master.currentFreiaSkin = i;
 
                 berryCount.text = "0";
                 buyText.SetActive(false);
 				ownedText.SetActive(true);
                 
-                _BRANELOR.Master.saveGame = true;
+                GameManager.Master.saveGame = true;
             }
         }
 	}
@@ -689,9 +689,9 @@ public class StoreManager : MonoBehaviour
 	{
 		if (currentCharacterPreview == 0)
 		{
-            if (_BRANELOR.Master.unlockedTrymSkins[currentTrymSkin] == 0)
+            if (GameManager.Master.unlockedTrymSkins[currentTrymSkin] == 0)
             {
-                if (_BRANELOR.Master.berries >= skinPrices_Trym[currentTrymSkin])
+                if (GameManager.Master.berries >= skinPrices_Trym[currentTrymSkin])
                 {
 					mm.FadeIn(overlayStoreRoot.Find("BuySkinPrompt").GetComponent<Animator>());
 					overlayStoreRoot.Find("BuySkinPrompt/BerryPrice").GetComponent<TextMeshProUGUI>().text = skinPrices_Trym[currentTrymSkin].ToString();
@@ -706,9 +706,9 @@ public class StoreManager : MonoBehaviour
 		}
 		else
         {
-            if (_BRANELOR.Master.unlockedFreiaSkins[currentFreiaSkin] == 0)
+            if (GameManager.Master.unlockedFreiaSkins[currentFreiaSkin] == 0)
             {
-                if (_BRANELOR.Master.berries >= skinPrices_Freia[currentFreiaSkin])
+                if (GameManager.Master.berries >= skinPrices_Freia[currentFreiaSkin])
                 {
                     mm.FadeIn(overlayStoreRoot.Find("BuySkinPrompt").GetComponent<Animator>());
 					overlayStoreRoot.Find("BuySkinPrompt/BerryPrice").GetComponent<TextMeshProUGUI>().text = skinPrices_Freia[currentFreiaSkin].ToString();
@@ -725,7 +725,7 @@ public class StoreManager : MonoBehaviour
 
 	public void OnPurchaseSkin()
 	{
-        _BRANELOR.Master.soundManager.NewSound(playerSounds[currentCharacterPreview].playerSounds[UnityEngine.Random.Range(0, 4)], 0, false, false, 1, 1);
+        GameManager.Master.soundManager.NewSound(playerSounds[currentCharacterPreview].playerSounds[UnityEngine.Random.Range(0, 4)], 0, false, false, 1, 1);
 
         if (currentCharacterPreview == 0)
 		{
@@ -752,27 +752,27 @@ public class StoreManager : MonoBehaviour
 
         if (currentCharacterPreview == 0)
 		{
-            _BRANELOR.Master.soundManager.NewSound(associatedAudio[0], 0, false, false, 1, 1);
-            _BRANELOR.Master.unlockedTrymSkins[currentTrymSkin] = 1;
-			_BRANELOR.Master.berries -= skinPrices_Trym[currentTrymSkin];
-            _BRANELOR.Master.currentTrymSkin = currentTrymSkin;
+            GameManager.Master.soundManager.NewSound(associatedAudio[0], 0, false, false, 1, 1);
+            GameManager.Master.unlockedTrymSkins[currentTrymSkin] = 1;
+			GameManager.Master.berries -= skinPrices_Trym[currentTrymSkin];
+            GameManager.Master.currentTrymSkin = currentTrymSkin;
 		}
 		else
         {
-            _BRANELOR.Master.soundManager.NewSound(associatedAudio[1], 0, false, false, 1, 1);
-            _BRANELOR.Master.unlockedFreiaSkins[currentFreiaSkin] = 1;
-			_BRANELOR.Master.berries -= skinPrices_Freia[currentFreiaSkin];
-            _BRANELOR.Master.currentFreiaSkin = currentFreiaSkin;
+            GameManager.Master.soundManager.NewSound(associatedAudio[1], 0, false, false, 1, 1);
+            GameManager.Master.unlockedFreiaSkins[currentFreiaSkin] = 1;
+			GameManager.Master.berries -= skinPrices_Freia[currentFreiaSkin];
+            GameManager.Master.currentFreiaSkin = currentFreiaSkin;
 		}
 
-		_BRANELOR.Master.saveGame = true;//save game!
+		GameManager.Master.saveGame = true;//save game!
 
         SetBerryCount();
 	}
 
     public void ShowStoreError(int eIndex, float mult)
     {
-        _BRANELOR.Master.soundManager.NewSound(associatedAudio[4], 0, false, false, 1, 1);
+        GameManager.Master.soundManager.NewSound(associatedAudio[4], 0, false, false, 1, 1);
 
         for (int i = 0; i < storeErrorText.childCount; i++)
             storeErrorText.GetChild(i).gameObject.SetActive(false);
@@ -784,13 +784,13 @@ public class StoreManager : MonoBehaviour
 
 	public void OnAttemptWatchAd()
 	{
-		if(_BRANELOR.Master.adsWatchedToday < 3)
+		if(GameManager.Master.adsWatchedToday < 3)
 		{
 			mm.FadeIn(watchAdPrompt.GetComponent<Animator>());
 		}
 		else
 		{
-			if (_BRANELOR.Master.CheckForVideoAdReset())
+			if (GameManager.Master.CheckForVideoAdReset())
 				mm.FadeIn(watchAdPrompt.GetComponent<Animator>());
 			else
 				ShowStoreError(3, 0.5f);
@@ -808,7 +808,7 @@ public class StoreManager : MonoBehaviour
 
 	public void OnPurchaseSucceeded(Product p)
 	{
-        _BRANELOR.Master.soundManager.NewSound(associatedAudio[2], 0, false, false, 1, 1);
+        GameManager.Master.soundManager.NewSound(associatedAudio[2], 0, false, false, 1, 1);
         int amount = 0;
         if (p.definition.id == "berrypack01")
         {
@@ -830,9 +830,9 @@ public class StoreManager : MonoBehaviour
         mm.FadeIn(berryPurchaseSuccessPrompt.GetComponent<Animator>());
         berryPurchaseSuccessPrompt.Find("AmountText").GetComponent<TextMeshProUGUI>().text = "+" + amount.ToString();
 
-		_BRANELOR.Master.berries += amount;
+		GameManager.Master.berries += amount;
 		
-		_BRANELOR.Master.saveGame = true;
+		GameManager.Master.saveGame = true;
 
 		SetBerryCount();
 	}
@@ -842,7 +842,7 @@ public class StoreManager : MonoBehaviour
 	}
 	public void OnPurchaseFailed(Product p, PurchaseFailureReason pfr)
 	{
-        _BRANELOR.Master.soundManager.NewSound(associatedAudio[4], 0, false, false, 1, 1);
+        GameManager.Master.soundManager.NewSound(associatedAudio[4], 0, false, false, 1, 1);
 
         for (int i = 0; i < berryPurchaseErrorText.childCount; i++)
 			berryPurchaseErrorText.GetChild(i).gameObject.SetActive(false);
@@ -886,14 +886,14 @@ public class StoreManager : MonoBehaviour
 
 	public void SetBerryCount()
 	{
-		overlayStoreRoot.Find("BerryCount").GetComponent<TextMeshProUGUI>().text = _BRANELOR.Master.berries.ToString();
+		overlayStoreRoot.Find("BerryCount").GetComponent<TextMeshProUGUI>().text = GameManager.Master.berries.ToString();
     }
 
     public void SetRuneCounts()
     {
         for (int i = 0; i < 4; i++)
         {
-            overlayStoreRoot.Find("RuneCounts/RuneCount_" + i).GetComponent<TextMeshProUGUI>().text = _BRANELOR.Master.runeInventory[i].ToString();
+            overlayStoreRoot.Find("RuneCounts/RuneCount_" + i).GetComponent<TextMeshProUGUI>().text = GameManager.Master.runeInventory[i].ToString();
         }
     }
 
