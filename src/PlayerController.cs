@@ -909,7 +909,7 @@ public class PlayerController : MonoBehaviour
         UniqueHazardInteraction(hz);
 
         //normal jumpable hazards behave like standard hazards
-        if (hz.hazardType == HazardType.Normal)
+        if (hz.hazardType == HazardType.JumpOver)
         {
             // Normal hazards only hurt while grounded. When airborne they count as a cleared jump.
             if (grounded)
@@ -1591,6 +1591,6 @@ public class PlayerController : MonoBehaviour
 //class for grouping player sounds (we want boxes for our other soundtypes, so the play sounds need a section of their own)
 [Serializable] public class PlayerSounds
 {
-    public List<SoundObject> playerSounds;
+    public List<AudioClip> playerSounds;
 }
 // --- Unity Class End ---

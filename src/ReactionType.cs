@@ -5,7 +5,8 @@ using UnityEngine;
 /// </summary>
 public enum ReactionType
 {
-    GenericFlinch,
+    Flinch,
     Instafail,
-    Pitfall
+    Pitfall,
+    Destroy
 }

@@ -5,7 +5,7 @@ public class SoundManager : MonoBehaviour {
     public AudioMixerGroup[] audioChannels;
     public Transform globalAudio;
 
-    public AudioSource NewSound(AudioClip clip, int channel, bool loop, bool noOverlap, float pitch, float volume) {
+    public AudioSource NewSound(AudioClip clip, int channel = 0, bool loop = false, bool noOverlap = false, float pitch = 1f, float volume = 1f) {
         //next line makes sure the sound isn't already playing    
         if (noOverlap) {
             globalAudio = GameObject.Find("GlobalAudio").transform;
