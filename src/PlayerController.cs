@@ -1587,6 +1587,7 @@ public class PlayerController : MonoBehaviour
            this.GenericFlinch();
         }
     }
+    public enum Characters { Tryggvi, Freydis }
 }
 //class for grouping player sounds (we want boxes for our other soundtypes, so the play sounds need a section of their own)
 [Serializable] public class PlayerSounds
