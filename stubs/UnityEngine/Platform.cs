@@ -1,0 +1,278 @@
+// Stand-in for the game engine's time, scene loading, preferences, logging, application, screen and
+// input. What a device would report (platform, network, paths, keys, mouse, touches) is set by the host.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+namespace UnityEngine
+{
+	public static class Time
+	{
+		public static float time { get; private set; }
+		public static float deltaTime { get; private set; }
+		public static float unscaledTime { get; private set; }
+		public static float unscaledDeltaTime { get; private set; }
+		public static float realtimeSinceStartup { get; private set; }
+		public static float timeSinceLevelLoad { get; internal set; }
+		public static float fixedDeltaTime = 0.02f;
+		public static float timeScale = 1f;
+		public static int frameCount { get; private set; }
+
+		internal static void Advance(float dt)
+		{
+			frameCount++;
+			unscaledDeltaTime = dt;
+			unscaledTime += dt;
+			realtimeSinceStartup += dt;
+			deltaTime = dt * timeScale;
+			time += deltaTime;
+			timeSinceLevelLoad += deltaTime;
+		}
+		internal static void ResetState() { time = deltaTime = unscaledTime = unscaledDeltaTime = realtimeSinceStartup = timeSinceLevelLoad = 0f; timeScale = 1f; frameCount = 0; }
+	}
+
+}
+
+namespace UnityEngine.SceneManagement
+{
+	public enum LoadSceneMode { Single, Additive }
+
+	public struct Scene
+	{
+		public string name { get; internal set; }
+		public int buildIndex { get; internal set; }
+		public bool isLoaded { get { return name != null; } }
+	}
+	public static class SceneManager
+	{
+		static readonly List<KeyValuePair<string, Action>> builders = new List<KeyValuePair<string, Action>>();
+		static Scene active;
+		static string pending;
+		static AsyncOperation pendingOperation;
+		public static event Action<Scene, LoadSceneMode> sceneLoaded;
+
+		/// <summary>For the host: a scene of the build, in build order, and the code that fills it.</summary>
+		public static void Register(string name, Action build) { builders.RemoveAll(b => b.Key == name); builders.Add(new KeyValuePair<string, Action>(name, build)); }
+		internal static void ResetState() { active = default(Scene); pending = null; pendingOperation = null; sceneLoaded = null; }
+
+		public static int sceneCountInBuildSettings { get { return builders.Count; } }
+		public static Scene GetActiveScene() { return active; }
+		public static void LoadScene(string sceneName) { LoadSceneAsync(sceneName); }
+		public static void LoadScene(int sceneBuildIndex) { LoadSceneAsync(builders[sceneBuildIndex].Key); }
+		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) { return LoadSceneAsync(builders[sceneBuildIndex].Key); }
+		public static AsyncOperation LoadSceneAsync(string sceneName)
+		{
+			if (!builders.Any(b => b.Key == sceneName))
+			{
+				Debug.LogError("Scene '" + sceneName + "' couldn't be loaded because it has not been added to the build settings");
+				return null;
+			}
+			pending = sceneName;
+			pendingOperation = new AsyncOperation { progressValue = 0.9f };
+			return pendingOperation;
+		}
+
+		/// <summary>For the host: loads a scene at once, as the engine does with the first scene or the editor's Play.</summary>
+		public static void Boot(string sceneName) { LoadSceneAsync(sceneName); RunPendingLoad(); }
+
+		internal static void RunPendingLoad()
+		{
+			if (pending == null || !pendingOperation.allowSceneActivation) return;
+			string name = pending;
+			AsyncOperation op = pendingOperation;
+			pending = null;
+			Engine.UnloadScene();
+			int index = builders.FindIndex(b => b.Key == name);
+			active = new Scene { name = name, buildIndex = index };
+			Time.timeSinceLevelLoad = 0f;
+			Debug.Log("[scene] " + name + " loaded");
+			Engine.BeginBuild();
+			try { builders[index].Value(); }
+			finally { Engine.EndBuild(); }
+			op.finished = true;
+			sceneLoaded?.Invoke(active, LoadSceneMode.Single);
+		}
+	}
+}
+
+namespace UnityEngine
+{
+	public static class PlayerPrefs
+	{
+		static Dictionary<string, string> values;
+		/// <summary>The file the prefs are kept in; the host may point it elsewhere.</summary>
+		public static string FilePath;
+
+		static Dictionary<string, string> Values
+		{
+			get
+			{
+				if (values != null) return values;
+				values = new Dictionary<string, string>();
+				string path = FilePath ?? Path.Combine(Application.persistentDataPath, "prefs.txt");
+				if (File.Exists(path))
+					foreach (string line in File.ReadAllLines(path))
+					{
+						int tab = line.IndexOf('\t');
+						if (tab > 0) values[line.Substring(0, tab)] = Uri.UnescapeDataString(line.Substring(tab + 1));
+					}
+				return values;
+			}
+		}
+		/// <summary>For the host: read the file again (a new start).</summary>
+		public static void Reload() { values = null; }
+
+		public static int GetInt(string key, int defaultValue = 0) { return Values.TryGetValue(key, out string v) && int.TryParse(v, out int i) ? i : defaultValue; }
+		public static float GetFloat(string key, float defaultValue = 0f) { return Values.TryGetValue(key, out string v) && float.TryParse(v, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float f) ? f : defaultValue; }
+		public static string GetString(string key, string defaultValue = "") { return Values.TryGetValue(key, out string v) ? v : defaultValue; }
+		public static void SetInt(string key, int value) { Values[key] = value.ToString(); Save(); }
+		public static void SetFloat(string key, float value) { Values[key] = value.ToString("R", System.Globalization.CultureInfo.InvariantCulture); Save(); }
+		public static void SetString(string key, string value) { Values[key] = value; Save(); }
+		public static bool HasKey(string key) { return Values.ContainsKey(key); }
+		public static void DeleteKey(string key) { Values.Remove(key); Save(); }
+		public static void DeleteAll() { Values.Clear(); Save(); }
+		public static void Save()
+		{
+			string path = FilePath ?? Path.Combine(Application.persistentDataPath, "prefs.txt");
+			Directory.CreateDirectory(Path.GetDirectoryName(path));
+			File.WriteAllLines(path, Values.Select(p => p.Key + "\t" + Uri.EscapeDataString(p.Value)));
+		}
+	}
+
+	public enum LogType { Error, Assert, Warning, Log, Exception }
+
+	public static class Debug
+	{
+		public static bool isDebugBuild;
+		/// <summary>For the host: where log lines go (the console unless set).</summary>
+		public static Action<LogType, string> Output = (type, text) => Console.WriteLine(type == LogType.Log ? text : type + ": " + text);
+		public static readonly List<string> Errors = new List<string>();
+
+		public static void Log(object message) { Output(LogType.Log, message?.ToString() ?? "Null"); }
+		public static void Log(object message, Object context) { Log(message); }
+		public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
+		public static void LogWarning(object message) { Output(LogType.Warning, message?.ToString()); }
+		public static void LogError(object message) { Errors.Add(message?.ToString()); Output(LogType.Error, message?.ToString()); }
+		public static void LogError(object message, Object context) { LogError(message); }
+		public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
+		public static void LogException(Exception exception) { LogError(exception.ToString()); }
+		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
+		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
+	}
+
+	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
+	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+
+	public static class Application
+	{
+		public static RuntimePlatform platform = RuntimePlatform.LinuxPlayer;
+		public static NetworkReachability internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+		public static string persistentDataPath = Path.Combine(Path.GetTempPath(), "runner-game", "persistent");
+		public static string dataPath = Path.Combine(Path.GetTempPath(), "runner-game", "data");
+		public static int targetFrameRate = -1;
+		public static bool isEditor { get { return platform == RuntimePlatform.OSXEditor || platform == RuntimePlatform.WindowsEditor || platform == RuntimePlatform.LinuxEditor; } }
+		public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
+		public static bool isQuitting { get; private set; }
+		public static string version = "1.0";
+
+		public static void Quit() { isQuitting = true; Debug.Log("[application] quit"); }
+		/// <summary>No renderer here: writes a blank placeholder image at the path.</summary>
+		public static void CaptureScreenshot(string filename, int superSize = 0)
+		{
+			Directory.CreateDirectory(Path.GetDirectoryName(filename));
+			File.WriteAllBytes(filename, new byte[0]);
+			Debug.Log("[screenshot] " + filename);
+		}
+		public static void OpenURL(string url) { Debug.Log("[open url] " + url); }
+	}
+
+	public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
+
+	public static class Screen
+	{
+		public static int width = 1080;
+		public static int height = 1920;
+		public static float dpi = 400f;
+		public static int sleepTimeout = SleepTimeout.SystemSetting;
+	}
+
+	public static class Handheld
+	{
+		public static int vibrations;
+		public static void Vibrate() { vibrations++; }
+	}
+
+	public class TouchScreenKeyboard
+	{
+		public static bool visible;
+	}
+
+	public static class Resources
+	{
+		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { finished = true }; }
+	}
+
+	public static class QualitySettings
+	{
+		public static readonly string[] names = { "Low", "Medium", "High" };
+		static int level = 2;
+		public static int GetQualityLevel() { return level; }
+		public static void SetQualityLevel(int index) { level = Mathf.Clamp(index, 0, names.Length - 1); }
+		public static void SetQualityLevel(int index, bool applyExpensiveChanges) { SetQualityLevel(index); }
+	}
+
+	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public struct Touch
+	{
+		public int fingerId;
+		public Vector2 position;
+		public Vector2 deltaPosition;
+		public TouchPhase phase;
+	}
+
+	public enum KeyCode
+	{
+		None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
+		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+		UpArrow = 273, DownArrow, RightArrow, LeftArrow,
+		Mouse0 = 323, Mouse1, Mouse2
+	}
+
+	/// <summary>Keys, mouse and touches as the host presses them; a press shows as "Down" for one frame.</summary>
+	public static class Input
+	{
+		static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
+		static readonly HashSet<KeyCode> queuedDown = new HashSet<KeyCode>(), queuedUp = new HashSet<KeyCode>();
+		static Touch[] queuedTouches = new Touch[0];
+		public static Vector3 mousePosition;
+		public static Touch[] touches { get; private set; } = new Touch[0];
+		public static int touchCount { get { return touches.Length; } }
+		public static Touch GetTouch(int index) { return touches[index]; }
+
+		/// <summary>For the host: press or release a key (or mouse button as Mouse0..2) before the next frame.</summary>
+		public static void Press(KeyCode key) { queuedDown.Add(key); }
+		public static void Release(KeyCode key) { queuedUp.Add(key); }
+		/// <summary>For the host: the touches the next frame sees.</summary>
+		public static void SetTouches(params Touch[] next) { queuedTouches = next; }
+
+		internal static void BeginFrame()
+		{
+			down.Clear(); up.Clear();
+			foreach (KeyCode k in queuedDown) { if (held.Add(k)) down.Add(k); }
+			foreach (KeyCode k in queuedUp) { if (held.Remove(k)) up.Add(k); }
+			queuedDown.Clear(); queuedUp.Clear();
+			touches = queuedTouches;
+			queuedTouches = new Touch[0];
+		}
+		internal static void ResetState() { held.Clear(); down.Clear(); up.Clear(); queuedDown.Clear(); queuedUp.Clear(); touches = queuedTouches = new Touch[0]; mousePosition = Vector3.zero; }
+
+		public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
+		public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
+		public static bool GetKey(KeyCode key) { return held.Contains(key); }
+		public static bool GetMouseButtonDown(int button) { return down.Contains(KeyCode.Mouse0 + button); }
+		public static bool GetMouseButtonUp(int button) { return up.Contains(KeyCode.Mouse0 + button); }
+		public static bool GetMouseButton(int button) { return held.Contains(KeyCode.Mouse0 + button); }
+	}
+}
