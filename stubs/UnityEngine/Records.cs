@@ -14,21 +14,25 @@ namespace UnityEngine
 	}
 	public class Sprite : Object { public Texture2D texture; }
 	public class Shader : Object { public static Shader Find(string name) { return new Shader { name = name }; } }
-	public class Mesh : Object { }
+	public class Mesh : Object { public Vector3[] vertices = new Vector3[0]; }
 
 	public class Material : Object
 	{
 		readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
 		readonly Dictionary<string, float> floats = new Dictionary<string, float>();
+		readonly Dictionary<string, Vector4> vectors = new Dictionary<string, Vector4>();
 		public Shader shader;
 		public Texture mainTexture;
 		public Material() { }
-		public Material(Material source) { name = source.name; color = source.color; shader = source.shader; mainTexture = source.mainTexture; colors = new Dictionary<string, Color>(source.colors); floats = new Dictionary<string, float>(source.floats); }
+		public Material(Shader shader) { this.shader = shader; }
+		public Material(Material source) { name = source.name; color = source.color; shader = source.shader; mainTexture = source.mainTexture; colors = new Dictionary<string, Color>(source.colors); floats = new Dictionary<string, float>(source.floats); vectors = new Dictionary<string, Vector4>(source.vectors); }
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public void SetColor(string property, Color value) { colors[property] = value; }
 		public Color GetColor(string property) { return colors.TryGetValue(property, out Color c) ? c : Color.white; }
 		public void SetFloat(string property, float value) { floats[property] = value; }
 		public float GetFloat(string property) { return floats.TryGetValue(property, out float f) ? f : 0f; }
+		public void SetVector(string property, Vector4 value) { vectors[property] = value; }
+		public Vector4 GetVector(string property) { return vectors.TryGetValue(property, out Vector4 v) ? v : Vector4.zero; }
 	}
 
 	public class Renderer : Component
@@ -100,6 +104,11 @@ namespace UnityEngine
 	{
 		public Texture2D lightmapColor;
 		public Texture2D lightmapDir;
+	}
+	public static class DynamicGI
+	{
+		public static int environmentUpdates;
+		public static void UpdateEnvironment() { environmentUpdates++; }
 	}
 	public static class LightmapSettings
 	{
