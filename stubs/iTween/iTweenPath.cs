@@ -1,0 +1,55 @@
+// Stand-in for the iTween library's iTweenPath component: a named list of path nodes. An enabled
+// path puts itself in the static `paths` table under its pathName (unless a live path already
+// holds that name), on OnEnable and again on Start, so a host that sets pathName and nodes
+// after AddComponent is registered before the first frame's Update.
+using System.Collections.Generic;
+using UnityEngine;
+
+public class iTweenPath : MonoBehaviour
+{
+	public static Dictionary<string, iTweenPath> paths = new Dictionary<string, iTweenPath>();
+
+	public string pathName = "";
+	public List<Vector3> nodes = new List<Vector3>();
+
+	/// <summary>The node count the editor shows; setting it grows (with copies of the last node,
+	/// or zero) or cuts the node list to that length, as the inspector does.</summary>
+	public int nodeCount
+	{
+		get { return nodes.Count; }
+		set
+		{
+			if (value < nodes.Count)
+				nodes.RemoveRange(value, nodes.Count - value);
+			while (nodes.Count < value)
+				nodes.Add(nodes.Count > 0 ? nodes[nodes.Count - 1] : Vector3.zero);
+		}
+	}
+
+	void OnEnable()
+	{
+		Register();
+	}
+
+	void Start()
+	{
+		Register();
+	}
+
+	void Register()
+	{
+		if (string.IsNullOrEmpty(pathName))
+			return;
+		if (!paths.TryGetValue(pathName, out iTweenPath held) || held == null)
+			paths[pathName] = this;
+	}
+
+	/// <summary>A copy of the named path's nodes; null (with an error logged) when no path has the name.</summary>
+	public static Vector3[] GetPath(string requestedName)
+	{
+		if (requestedName != null && paths.TryGetValue(requestedName, out iTweenPath path) && path != null)
+			return path.nodes.ToArray();
+		Debug.LogError("No path named " + requestedName + " is registered.");
+		return null;
+	}
+}
