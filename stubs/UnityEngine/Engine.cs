@@ -214,8 +214,9 @@ namespace UnityEngine
 
 		static object Invoke(MethodInfo m, object target, object[] args)
 		{
+			// As the engine does: an exception in a script is logged and the frame goes on.
 			try { return m.Invoke(target, args); }
-			catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); return null; }
+			catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return null; }
 		}
 
 		static void RunInvokes()
@@ -327,7 +328,10 @@ namespace UnityEngine
 			while (!done)
 			{
 				IEnumerator top = stack.Peek();
-				if (!top.MoveNext())
+				bool more;
+				try { more = top.MoveNext(); }
+				catch (Exception e) { Debug.LogException(e); Stop(); return; }
+				if (!more)
 				{
 					stack.Pop();
 					if (stack.Count == 0) { Stop(); return; }

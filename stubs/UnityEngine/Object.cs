@@ -241,9 +241,32 @@ namespace UnityEngine
 			}
 			var c = (Component)Activator.CreateInstance(type, true);
 			c.gameObject = this;
+			InitSerializedFields(c, 0);
 			components.Add(c);
 			Engine.Wake(this);
 			return c;
+		}
+
+		// As the engine's serializer does: serialized fields start as empty arrays, lists and strings, and
+		// serializable classes start as instances, never null.
+		static void InitSerializedFields(object target, int depth)
+		{
+			if (depth > 4) return;
+			for (Type t = target.GetType(); t != null && t != typeof(Component) && t != typeof(object); t = t.BaseType)
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (f.IsInitOnly || f.IsNotSerialized || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) || f.GetValue(target) != null) continue;
+					Type ft = f.FieldType;
+					if (ft == typeof(string)) f.SetValue(target, "");
+					else if (ft.IsArray && ft.GetArrayRank() == 1) f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
+					else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(target, Activator.CreateInstance(ft));
+					else if (ft.IsClass && !ft.IsAbstract && ft.IsSerializable && !typeof(Object).IsAssignableFrom(ft) && !typeof(Delegate).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null)
+					{
+						object inner = Activator.CreateInstance(ft);
+						InitSerializedFields(inner, depth + 1);
+						f.SetValue(target, inner);
+					}
+				}
 		}
 
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }

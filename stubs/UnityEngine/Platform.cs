@@ -168,8 +168,11 @@ namespace UnityEngine
 	{
 		public static RuntimePlatform platform = RuntimePlatform.LinuxPlayer;
 		public static NetworkReachability internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-		public static string persistentDataPath = Path.Combine(Path.GetTempPath(), "runner-game", "persistent");
-		public static string dataPath = Path.Combine(Path.GetTempPath(), "runner-game", "data");
+		static string persistentPath = Path.Combine(Path.GetTempPath(), "runner-game", "persistent");
+		static string dataFolder = Path.Combine(Path.GetTempPath(), "runner-game", "data");
+		/// <summary>Set by the host; the folder exists whenever it is read, as on a device.</summary>
+		public static string persistentDataPath { get { Directory.CreateDirectory(persistentPath); return persistentPath; } set { persistentPath = value; } }
+		public static string dataPath { get { Directory.CreateDirectory(dataFolder); return dataFolder; } set { dataFolder = value; } }
 		public static int targetFrameRate = -1;
 		public static bool isEditor { get { return platform == RuntimePlatform.OSXEditor || platform == RuntimePlatform.WindowsEditor || platform == RuntimePlatform.LinuxEditor; } }
 		public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
