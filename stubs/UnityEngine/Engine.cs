@@ -65,17 +65,23 @@ namespace UnityEngine
 		/// <summary>Runs frames for the given real seconds.</summary>
 		public static void Run(float seconds, float dt = 1f / 60f) { for (float t = 0; t < seconds - 1e-4f; t += dt) Frame(dt); }
 
-		static void EndOfFrame()
+		internal static void EndOfFrame()
 		{
 			foreach (var pair in timedDestroys.ToArray())
 				if (Time.time >= pair.Value) { timedDestroys.Remove(pair); DestroyAtEndOfFrame(pair.Key); }
+			FlushDestroys();
+			if (SceneManager.RunPendingLoad()) FlushDestroys();
+		}
+
+		// What a new scene's Awake destroyed is gone before any Start.
+		static void FlushDestroys()
+		{
 			while (endOfFrameDestroys.Count > 0)
 			{
 				Object[] batch = endOfFrameDestroys.ToArray();
 				endOfFrameDestroys.Clear();
 				foreach (Object o in batch) if (!o.destroyed) DestroyNow(o);
 			}
-			SceneManager.RunPendingLoad();
 		}
 
 		internal static IEnumerable<MonoBehaviour> Behaviours()

@@ -74,11 +74,11 @@ namespace UnityEngine.SceneManagement
 		}
 
 		/// <summary>For the host: loads a scene at once, as the engine does with the first scene or the editor's Play.</summary>
-		public static void Boot(string sceneName) { LoadSceneAsync(sceneName); RunPendingLoad(); }
+		public static void Boot(string sceneName) { LoadSceneAsync(sceneName); Engine.EndOfFrame(); }
 
-		internal static void RunPendingLoad()
+		internal static bool RunPendingLoad()
 		{
-			if (pending == null || !pendingOperation.allowSceneActivation) return;
+			if (pending == null || !pendingOperation.allowSceneActivation) return false;
 			string name = pending;
 			AsyncOperation op = pendingOperation;
 			pending = null;
@@ -92,6 +92,7 @@ namespace UnityEngine.SceneManagement
 			finally { Engine.EndBuild(); }
 			op.finished = true;
 			sceneLoaded?.Invoke(active, LoadSceneMode.Single);
+			return true;
 		}
 	}
 }
