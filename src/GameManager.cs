@@ -349,6 +349,10 @@ public class GameManager : MonoBehaviour
 		CheckForVideoAdReset();
 		adManager.firstRequest = false;
 		soundManager.SetAudioMixerChannels();
+		// The loading scene passes on to the scene asked for (GlobalInterface's retry, next level, quit).
+		if(scene.name == "LoadingScene" && !string.IsNullOrEmpty(masterLoader.loadSceneName))
+			StartCoroutine(masterLoader.LoadNewScene());
+		BuildTypeParameters();
 	}
 
 	public bool CheckForVideoAdReset()

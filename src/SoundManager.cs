@@ -14,8 +14,8 @@ public class SoundManager : MonoBehaviour {
             }
         }
         GameObject newSoundEffect = new GameObject(clip.name);
-        // The channel index picks a child of GlobalAudio, so child order must match audioChannels
-        // order.
+        // The channel index picks a child of GlobalAudio (FX, Music, Ambient) and, past Master, its
+        // mixer group in audioChannels, as SetAudioMixerChannels does.
         newSoundEffect.transform.parent = GameObject.Find("GlobalAudio").transform.GetChild(channel);
         newSoundEffect.AddComponent<AudioSource>();
         AudioSource aS = newSoundEffect.GetComponent<AudioSource>();
@@ -26,7 +26,7 @@ public class SoundManager : MonoBehaviour {
         // afterwards.
         newSoundEffect.AddComponent<SoundHelper>();
         SoundHelper sh = newSoundEffect.GetComponent<SoundHelper>();
-        aS.outputAudioMixerGroup = audioChannels[channel];
+        aS.outputAudioMixerGroup = audioChannels[channel + 1];
         sh.loop = loop;
         aS.loop = loop;
         return aS;
