@@ -20,6 +20,8 @@ namespace Example
 			Scenes.Register();
 			SceneManager.Boot(scene);
 			var shown = new Dictionary<object, string>();
+			string save = System.IO.Path.Combine(Application.persistentDataPath, "master.dat");
+			DateTime saved = System.IO.File.GetLastWriteTimeUtc(save);
 			for (float t = 0; t < seconds && !Application.isQuitting; t += 0.5f)
 			{
 				Engine.Run(0.5f);
@@ -30,6 +32,11 @@ namespace Example
 						if (pair.Value.Trim().Length > 0)
 							Console.WriteLine("[screen] " + Device.PathOf(((Component)pair.Key).transform) + ": " + pair.Value.Replace("\n", " | "));
 					}
+				if (System.IO.File.GetLastWriteTimeUtc(save) != saved)
+				{
+					saved = System.IO.File.GetLastWriteTimeUtc(save);
+					Console.WriteLine("[save] " + Device.Saved(GameManager.Master.rawData));
+				}
 			}
 			Console.WriteLine("[example] stopped in scene " + SceneManager.GetActiveScene().name + " after " + Time.realtimeSinceStartup.ToString("F1", CultureInfo.InvariantCulture) + " s");
 			return 0;
@@ -58,6 +65,17 @@ namespace Example
 				if (t.enabled) yield return new KeyValuePair<object, string>(t, t.text ?? "");
 			foreach (var t in UnityEngine.Object.FindObjectsOfType<TMPro.TMP_Text>())
 				if (t.enabled) yield return new KeyValuePair<object, string>(t, t.text ?? "");
+		}
+
+		/// <summary>What master.dat was last written with, in short.</summary>
+		public static string Saved(MasterRawData d)
+		{
+			Func<int[], string> all = a => a == null ? "-" : string.Concat(a);
+			return "berries " + d.berries + ", runes " + all(d.runeInventory) + ", upgrades " + all(d.upgradeStages)
+				+ ", skins " + all(d.unlockedTrymSkins) + "/" + all(d.unlockedFreiaSkins) + " worn " + d.currentCharacter + ":" + d.currentTrymSkin + "/" + d.currentFreiaSkin
+				+ ", worlds " + all(d.worldLockState) + ", w1 " + all(d.w1LevelLockState) + ", w2 " + all(d.w2LevelLockState)
+				+ ", w1 level 1 stars " + all(d.w1LevelData[0].stars) + " score " + d.w1LevelData[0].score
+				+ ", ads " + d.adsWatchedToday + ", account '" + d.username + "'";
 		}
 
 		public static string PathOf(Transform t) { return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name; }
