@@ -16,7 +16,6 @@ namespace Firebase.Auth
 	public enum AuthError
 	{
 		None,
-		WeakPassword,
 		EmailAlreadyInUse,
 		WrongPassword,
 		UserNotFound,
@@ -60,8 +59,6 @@ namespace Firebase.Auth
 				Load();
 				if (accounts.ContainsKey(email))
 					return Fail(AuthError.EmailAlreadyInUse, "The address " + email + " is already used by another account.");
-				if (password == null || password.Length < 6)
-					return Fail(AuthError.WeakPassword, "The password must be 6 characters long or more.");
 				account = new Account { Password = password, UserId = Guid.NewGuid().ToString("N") };
 				accounts[email] = account;
 				File.AppendAllText(AccountsFile(), email + "\t" + password + "\t" + account.UserId + "\n");
