@@ -35,7 +35,7 @@ public class RollCredits : MonoBehaviour
             if (transform.GetChild(2).GetChild(0).GetChild(0).localPosition.y > 5859)
             {
                 rollIt = false;
-                transform.root.GetChild(0).GetComponent<MainMenu>().FadeOut(gameObject.GetComponent<Animator>());
+                transform.root.GetComponent<MainMenu>().FadeOut(gameObject.GetComponent<Animator>());
                 OnDelayExit();
             }
         }
