@@ -37,17 +37,8 @@ public class Settings : MonoBehaviour
 	public void TextParser()
 	{
 		var text = textFile.ToString();
-		string[] separators = {"\n"};
-		// Splitting on "\n" with StringSplitOptions.None keeps empty entries; an empty word would
-		// make every name fail the profanity check, since any string contains the empty string.
-		profanityList = text.Split(separators, System.StringSplitOptions.None);
-		for (int i = 0; i < profanityList.Length; i++)
-		{
-			// Every line loses its last character, which assumes each line ends in a carriage
-			// return before the newline. A final line with no trailing character loses a real
-			// letter, and an empty line throws because Remove gets index -1.
-			profanityList[i] = profanityList[i].Remove(profanityList[i].Length - 1, 1);
-		}
+		string[] separators = {"\r\n", "\n"};
+		profanityList = text.Split(separators, System.StringSplitOptions.RemoveEmptyEntries);
 	}
 
 	public Transform feedbackTextBox;
