@@ -85,13 +85,13 @@ public class LoadingTextChange : MonoBehaviour
         // exclusive, so roll falls in 0 to Length-1, and an empty row throws.
         int roll = UnityEngine.Random.Range(0, flavorText[PlayerPrefs.GetInt("LanguageIndex", 0)].strings.Length);
         loadingText.text = flavorText[PlayerPrefs.GetInt("LanguageIndex", 0)].strings[roll];
+        StopAllCoroutines();
         StartCoroutine(Delay());
     }
 
     /// <summary>
     /// RollRandomText and Delay start each other, so tips keep changing until this object is
-    /// disabled or destroyed. Each extra outside call to RollRandomText adds another parallel
-    /// cycle.
+    /// disabled or destroyed. An extra outside call to RollRandomText restarts the one cycle.
     /// </summary>
     IEnumerator Delay()
     {
