@@ -41,6 +41,8 @@ public class FirebaseManager : MonoBehaviour
 
     private bool ranStart;
     private UnityWebRequest request;
+    // An auth task's result, handed from its continuation (on the thread pool) to Update.
+    private Action authResult;
 
     /// <summary>
     /// Guarded by ranStart because LogInUser also calls it, and a second run would subscribe
@@ -61,9 +63,20 @@ public class FirebaseManager : MonoBehaviour
             // up.
             AuthStateChanged(this, null);
 
-            settings = FindObjectOfType<Settings>();
-
             ranStart = true;
+        }
+    }
+
+    /// <summary>
+    /// Runs an auth result on the frame loop, with the Settings of the scene on screen.
+    /// </summary>
+    void Update()
+    {
+        Action result = System.Threading.Interlocked.Exchange(ref authResult, null);
+        if (result != null)
+        {
+            settings = FindObjectOfType<Settings>();
+            result();
         }
     }
 
@@ -168,7 +181,7 @@ public class FirebaseManager : MonoBehaviour
 
     public void RegisterNewUser(string attemptedUsername, string attemptedPassword)
     {
-        auth.CreateUserWithEmailAndPasswordAsync(attemptedUsername + "@accounts.example", attemptedPassword).ContinueWith(task =>
+        auth.CreateUserWithEmailAndPasswordAsync(attemptedUsername + "@accounts.example", attemptedPassword).ContinueWith(task => authResult = () =>
         {
             LogTaskCompletion(task, "User Creation");
 
@@ -189,14 +202,13 @@ public class FirebaseManager : MonoBehaviour
 
                         AuthError errorCode = (AuthError)firebaseEx.ErrorCode;
 
-                        // An already-used address gets this extra feedback call, and the general
-                        // one below still runs.
+                        // An already-used address gets its own feedback; other errors show their name.
                         if (errorCode == AuthError.EmailAlreadyInUse)
                         {
                             settings.AccountManagementFeedback(2);
                         }
-
-                        settings.AccountManagementFeedback(authErrorCode, 1);
+                        else
+                            settings.AccountManagementFeedback(authErrorCode, 1);
                     }
 
                 }
@@ -220,10 +232,10 @@ public class FirebaseManager : MonoBehaviour
 
     public void LogInUser(string attemptedUsername, string attemptedPassword, bool save)
     {
-        // Ensures auth and settings exist even if this runs before Unity called Start.
+        // Ensures auth exists even if this runs before Unity called Start.
         Start();
 
-        auth.SignInWithEmailAndPasswordAsync(attemptedUsername + "@accounts.example", attemptedPassword).ContinueWith(task =>
+        auth.SignInWithEmailAndPasswordAsync(attemptedUsername + "@accounts.example", attemptedPassword).ContinueWith(task => authResult = () =>
         {
             if (task.IsCanceled)
             {

@@ -75,6 +75,8 @@ public class Settings : MonoBehaviour
 		{
 			mm = FindObjectOfType<MainMenu>();
 			isMainMenu = true;
+			// a player back from a level (GlobalInterface.OnQuit) is asked to sign up
+			if (GameManager.Master.attemptSignUpPrompt) { AttemptToShowSignUpPrompt(); }
 		}
 
 		// Debug builds switch the debug menu on after loading, regardless of the stored debug
@@ -651,9 +653,10 @@ public class Settings : MonoBehaviour
 		mm.FadeOut(transform.Find("CreateAccountMenu/Panel/ButtonSet").GetComponent<Animator>());
 		AccountManagementFeedback(4);
 
-		// A new account always locks the account and saves, unlike a login, where the caller
-		// chooses.
+		// A new account always locks the account and saves (which uploads the device's save to
+		// it), unlike a login, where the caller chooses.
 		OnSignIn(true);
+		GameManager.Master.saveGame = true;
 	}
 
 
@@ -679,11 +682,10 @@ public class Settings : MonoBehaviour
 		// feed user name into prompt
 		transform.Find("SignOutPrompt/NameText").GetComponent<TextMeshProUGUI>().text = csm.username;
 
-		// lock down account
+		// lock down account; a login saves (and uploads) only once the player keeps the local save
 		if (save)
 		{
 			GameManager.Master.isAccountLocked = 1;
-			GameManager.Master.saveGame = true;
 		}
 
 		// first we check if this player has saved data on their device
@@ -705,10 +707,8 @@ public class Settings : MonoBehaviour
 	// sync data to be local
 	public void OnSyncLocal()
 	{
-		// we upload the file to firebase
-		// this step is pretty poinless as the local version
-		// is already set for the sign in procedure
-		csm.UploadMasterFile();
+		// save the locked account, which uploads the file to firebase
+		GameManager.Master.saveGame = true;
 	}
 	// pull save data from firebase
 	public void OnSyncCloud()
@@ -726,13 +726,11 @@ public class Settings : MonoBehaviour
 		// clear
 		transform.Find("LogInMenu/Panel/NameField").GetComponent<TMP_InputField>().text = string.Empty;
 		transform.Find("LogInMenu/Panel/PasswordField").GetComponent<TMP_InputField>().text = string.Empty;
-		// These lookups ask for a TextMeshProUGUI on the FeedbackMessage node itself, while the
-		// feedback methods treat it as a container whose text lives on child 0.
-		transform.Find("LogInMenu/Panel/FeedbackMessage").GetComponent<TextMeshProUGUI>().text = string.Empty;
+		transform.Find("LogInMenu/Panel/FeedbackMessage").GetChild(0).GetComponent<TextMeshProUGUI>().text = string.Empty;
 
 		transform.Find("CreateAccountMenu/Panel/NameField").GetComponent<TMP_InputField>().text = string.Empty;
 		transform.Find("CreateAccountMenu/Panel/PasswordField").GetComponent<TMP_InputField>().text = string.Empty;
-		transform.Find("CreateAccountMenu/Panel/FeedbackMessage").GetComponent<TextMeshProUGUI>().text = string.Empty;
+		transform.Find("CreateAccountMenu/Panel/FeedbackMessage").GetChild(0).GetComponent<TextMeshProUGUI>().text = string.Empty;
 		username = string.Empty;
 		password = string.Empty;
 
