@@ -19,7 +19,7 @@ namespace Tests
 		[Fact]
 		public void FirstStartAsksForTheLanguageAndLoadsInIt()
 		{
-			TestGame.Start();
+			Start();
 			Engine.Frame();
 			Transform prompt = GameObject.Find("Canvas/LanguagePrompt").transform;
 			Assert.Equal(new[] { "In" }, prompt.GetComponent<Animator>().triggers);
@@ -44,7 +44,7 @@ namespace Tests
 		[Fact]
 		public void PacksLoadInOrderWithProgressThenTheMenuAndNextStartGoesThroughTheCache()
 		{
-			string root = TestGame.Start();
+			string root = Start();
 			PickLanguage(0);
 			Transform menu = Menu();
 			Image total = Fill(menu, "Total"), step = Fill(menu, "Step");
@@ -65,13 +65,14 @@ namespace Tests
 			}
 			Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
 			Assert.Equal(Steps, steps);
+			Assert.Empty(Debug.Errors);
 			Assert.Contains("160/180 KB 0.89", kb);
 			Assert.Equal(1f, total.fillAmount);
 			Assert.Equal(12, stickersAt.Count);
 			Assert.All(stickersAt.Select((p, i) => p * 12 - i), d => Assert.InRange(d, 1f - 1e-4f, 2f));
 			Assert.Equal(18, Directory.GetDirectories(Path.Combine(Application.persistentDataPath, "BundleCache")).Length);
 
-			TestGame.Start(root: root);
+			Start(root: root);
 			Engine.Frame();
 			Assert.Empty(GameObject.Find("Canvas/LanguagePrompt").GetComponent<Animator>().triggers);
 			Assert.Equal("initializing", Text(Menu(), "CurrentBundleText"));
@@ -83,7 +84,7 @@ namespace Tests
 		[Fact]
 		public void CarrierDataAsksBeforeDownloading()
 		{
-			TestGame.Start();
+			Start();
 			Application.internetReachability = NetworkReachability.ReachableViaCarrierDataNetwork;
 			PickLanguage(0);
 			Transform menu = Menu();
@@ -108,7 +109,7 @@ namespace Tests
 		[Fact]
 		public void NoNetworkOffersTryAgainOrQuitWhileTipsChange()
 		{
-			TestGame.Start();
+			Start();
 			Application.internetReachability = NetworkReachability.NotReachable;
 			PickLanguage(1);
 			Transform menu = Menu();
@@ -143,21 +144,24 @@ namespace Tests
 		[Fact]
 		public void ClearCachePrefEmptiesTheCacheAtTheNextStartOnce()
 		{
-			string root = TestGame.Start();
+			string root = Start();
 			PickLanguage(0);
 			Engine.Frames(300);
 			PlayerPrefs.SetInt("ClearCache", 1);
 
-			TestGame.Start(root: root);
+			Start(root: root);
 			Engine.Frame();
 			Assert.Equal(0, PlayerPrefs.GetInt("ClearCache"));
 			Assert.Equal(new[] { "Out" }, GameObject.Find("Canvas/LoadingScreen").GetComponent<Animator>().triggers);
 			Engine.Frames(300);
 
-			TestGame.Start(root: root);
+			Start(root: root);
 			Engine.Frame();
 			Assert.Empty(GameObject.Find("Canvas/LoadingScreen").GetComponent<Animator>().triggers);
 		}
+
+		// Engine.Reset leaves the last start's GameManager alive (its components are not marked destroyed).
+		static string Start(string root = null) { GameManager.Master = null; return TestGame.Start(root: root); }
 
 		static void PickLanguage(int language)
 		{
