@@ -12,7 +12,8 @@ namespace GoogleMobileAds.Common
 
         internal static void NextFrame(Action done)
         {
-            if (runner == null)
+            // After a reset of the engine stand-in only the runner's object reads as destroyed, not the runner.
+            if (runner == null || runner.gameObject == null)
             {
                 // Loads asked before the last runner was destroyed belong to a world that is gone.
                 pending.Clear();
