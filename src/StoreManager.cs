@@ -68,11 +68,11 @@ public class StoreManager : MonoBehaviour
 
 		for (int i = 0; i < musicToFadeIn.Length; i++)
 		{
-            musicToFadeIn[i] = GameObject.Find("Music").transform.GetChild(10 + i).GetComponent<AudioSource>();
+            musicToFadeIn[i] = GameObject.Find("Music").transform.GetChild(i).GetComponent<AudioSource>();
 		}
         for (int i = 0; i < musicToFadeOut.Length; i++)
         {
-            musicToFadeOut[i] = GameObject.Find("Music").transform.GetChild(i).GetComponent<AudioSource>();
+            musicToFadeOut[i] = GameObject.Find("Music").transform.GetChild(10 + i).GetComponent<AudioSource>();
         }
 
         SetBerryCount();
@@ -218,7 +218,7 @@ public class StoreManager : MonoBehaviour
 			else
 				runesWorldRoot.GetChild(r).Find("StatChangeText").GetComponent<TextMeshProUGUI>().text = runeUpgradeDescriptions[1].strings[GameManager.Master.upgradeStages[r]];
 
-			if (GameManager.Master.upgradeStages[r] > 3)
+			if (GameManager.Master.upgradeStages[r] > 4)
 			{
 				runesWorldRoot.GetChild(r).Find("PriceText").GetComponent<TextMeshProUGUI>().text = string.Empty;
 				runesWorldRoot.GetChild(r).Find("BerryIcon").gameObject.SetActive(false);
@@ -745,8 +745,8 @@ public class StoreManager : MonoBehaviour
 
         TextMeshProUGUI berryCount = changingRoomOverlayRoot.Find("InfoPanel/BerryCount").GetComponent<TextMeshProUGUI>();
 
-        buyText.SetActive(true);
-        ownedText.SetActive(false);
+        buyText.SetActive(false);
+        ownedText.SetActive(true);
 
         berryCount.text = "0";
 
