@@ -25,6 +25,8 @@ public class AdManager : MonoBehaviour
     private bool vRewarded;
     private bool vClosed;
     private bool vLeftApp;
+    // Kept after Update has shown a failed load, until a show asks for a new video
+    private bool vLoadFailed;
 
     // Ads objects, these are references only
     private BannerView bannerAd;
@@ -82,6 +84,7 @@ public class AdManager : MonoBehaviour
         {
             storeManager.ShowStoreError(5, 0.25f);
             vFailedToLoad = false;
+            vLoadFailed = true;
         }
 
         // Rewarded ad was opened
@@ -200,9 +203,9 @@ public class AdManager : MonoBehaviour
         {
             // After a failed load a new request is made, so the wait below has something to
             // finish.
-            if (vFailedToLoad)
+            if (vLoadFailed)
             {
-                vFailedToLoad = false;
+                vLoadFailed = false;
                 RequestInterstitial();
             }
 
