@@ -25,13 +25,21 @@ namespace UnityEngine
 		/// <summary>Forgets every object, scene, pref change in memory and the clock (for tests).</summary>
 		public static void Reset()
 		{
-			foreach (GameObject go in roots.ToArray()) go.destroyed = true;
+			foreach (GameObject go in roots.ToArray()) Forget(go);
 			roots.Clear(); endOfFrameDestroys.Clear(); timedDestroys.Clear(); running.Clear(); builtDuringLoad.Clear();
 			building = false;
 			SceneManager.ResetState();
 			Time.ResetState();
 			Input.ResetState();
 			Physics.ResetState();
+			Application.isQuitting = false;
+		}
+
+		static void Forget(GameObject go)
+		{
+			go.destroyed = true;
+			foreach (Component c in go.components) c.destroyed = true;
+			foreach (Transform child in go.transform.children) Forget(child.gameObject);
 		}
 
 		/// <summary>Makes an object that lives outside the scene (a prefab or asset): never found, never updated.</summary>

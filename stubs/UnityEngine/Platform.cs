@@ -91,7 +91,12 @@ namespace UnityEngine.SceneManagement
 			try { builders[index].Value(); }
 			finally { Engine.EndBuild(); }
 			op.finished = true;
-			sceneLoaded?.Invoke(active, LoadSceneMode.Single);
+			if (sceneLoaded != null)
+				foreach (Action<Scene, LoadSceneMode> handler in sceneLoaded.GetInvocationList())
+				{
+					try { handler(active, LoadSceneMode.Single); }
+					catch (Exception e) { Debug.LogException(e); }
+				}
 			return true;
 		}
 	}
@@ -177,7 +182,7 @@ namespace UnityEngine
 		public static int targetFrameRate = -1;
 		public static bool isEditor { get { return platform == RuntimePlatform.OSXEditor || platform == RuntimePlatform.WindowsEditor || platform == RuntimePlatform.LinuxEditor; } }
 		public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
-		public static bool isQuitting { get; private set; }
+		public static bool isQuitting { get; internal set; }
 		public static string version = "1.0";
 
 		public static void Quit() { isQuitting = true; Debug.Log("[application] quit"); }
