@@ -2,7 +2,8 @@
 // PointOnPath is a Catmull-Rom curve through every node, the two ends extended by mirroring
 // their neighbours. The component moves its object along a path over `time` seconds of scaled
 // time (so Time.timeScale 0 halts it) while it is enabled and isRunning; at the end it stays
-// on the path's last point with isRunning false. iTweenEvent is what adds and starts one.
+// on the path's last point, sends its "oncomplete" message (to its oncompletetarget, else its own
+// object) and removes itself, as the library does. iTweenEvent is what adds and starts one.
 using UnityEngine;
 
 public class iTween : MonoBehaviour
@@ -19,6 +20,8 @@ public class iTween : MonoBehaviour
 	internal bool orientToPath;
 	internal Transform lookTarget;
 	internal Vector3? lookPoint;
+	internal string onComplete;
+	internal GameObject onCompleteTarget;
 	float elapsed;
 
 	/// <summary>The point at `percent` (0 to 1, clamped) of the smooth curve through the nodes.</summary>
@@ -84,5 +87,10 @@ public class iTween : MonoBehaviour
 			transform.LookAt(lookPoint.Value);
 		else if (orientToPath && percent < 1)
 			transform.LookAt(PointOnPath(path, percent + LookAhead));
+		if (isRunning)
+			return;
+		if (onComplete != null)
+			(onCompleteTarget ? onCompleteTarget : gameObject).SendMessage(onComplete, SendMessageOptions.DontRequireReceiver);
+		Destroy(this);
 	}
 }

@@ -3,7 +3,8 @@
 // Values holds a "path", it adds an iTween to its object and starts it, unless the tween it
 // started before is still there. Values keys read: "path" (an iTweenPath's pathName, or a
 // Vector3[]), "time" (seconds, default 1), "delay" (seconds), "orienttopath" (bool: face along
-// the path), "looktarget" (a Transform or a Vector3 to face instead).
+// the path), "looktarget" (a Transform or a Vector3 to face instead), "oncomplete" (a method name
+// sent when the move ends) and "oncompletetarget" (the GameObject it is sent to).
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -43,6 +44,8 @@ public class iTweenEvent : MonoBehaviour
 			else if (look is Vector3 lookVector)
 				started.lookPoint = lookVector;
 		}
+		started.onComplete = Values.TryGetValue("oncomplete", out object done) ? done as string : null;
+		started.onCompleteTarget = Values.TryGetValue("oncompletetarget", out object doneTarget) ? doneTarget as GameObject : null;
 		started.Begin();
 	}
 }
