@@ -51,7 +51,7 @@ namespace Example
 
 			var level = new GameObject("Level");
 			MainMenuHelper helper = level.AddComponent<MainMenuHelper>();
-			helper.associatedAudio = new[] { Clip("BookFlop"), Clip("CandleOut") };
+			helper.associatedAudio = new[] { Clip("BookFlop"), Clip("CandleSnuff") };
 			// The first child of Level leads four deep to the menu camera (StoreManager, on a child of Level, finds it so).
 			GameObject cam = Child(Child(Child(Child(level.transform, "CameraRig").transform, "Pivot").transform, "Arm").transform, "Main Camera", typeof(Camera), typeof(Animator));
 			cam.tag = "MainCamera";
@@ -204,7 +204,8 @@ namespace Example
 			SoundControl<Button>(menu, "BackButton").onClick.AddListener(s.CheckForChanges);
 			SoundControl<Button>(menu, "ClearCacheButton").onClick.AddListener(s.OnClearCacheButton);
 
-			Transform debug = UiNode(menu, "DebugMenu").transform;
+			// The debug menu, which the pause menu's debug button opens in a debug build.
+			Transform debug = FadePanel(parent, "DebugMenu").transform;
 			foreach (string name in DebugToggles)
 			{
 				Toggle d = SoundControl<Toggle>(debug, name + "Toggle");

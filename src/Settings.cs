@@ -771,9 +771,8 @@ public class Settings : MonoBehaviour
 		PlayerPrefs.SetInt("DidPickLanguage", 1);
 		// instantiate and destroy
 		GameManager.Master.mainMenu = Instantiate(GameObject.Find("Level").GetComponent<MainMenuHelper>().mainMenuPrefabs[currentSelectedLanguage]).GetComponent<MainMenu>();
-		// This destroys the parent, so nothing on this object can run after it. The ad setup below
-		// uses only the global manager.
-		Destroy(transform.parent.gameObject);
+		// The old menu goes at once, so that the ad setup below finds the new menu's Settings.
+		DestroyImmediate(transform.parent.gameObject);
 
 		// now that the language has been selected, initialize ads
 		GameManager.Master.adManager.InitMainMenu();
@@ -961,10 +960,9 @@ public class Settings : MonoBehaviour
 	IEnumerator WaitFrame(int i, float value)
 	{
 		// The mixer write waits until the end of the frame so it lands after the slider has
-		// settled. It writes regardless of the mute flag, so a muted group is set back to its
-		// volume here.
+		// settled. A mute keeps group 0 silent.
 		yield return new WaitForEndOfFrame();
-		mixer.SetFloat(i.ToString(), value);
+		mixer.SetFloat(i.ToString(), i == 0 && activeSettings.isMuted == 1 ? -80 : value);
 	}
 
 	// check for any changes in the audio settings before we apply them

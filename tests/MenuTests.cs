@@ -1,0 +1,212 @@
+// Main menu: the menu for the language, title and intro, zoom to world select, music fades, shopkeepers,
+// book and candle, credits, button bounce and click sounds, swap buttons.
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests
+{
+	public class MenuTests
+	{
+		/// <summary>The game started and taken to the main menu (as the content download does once its packs are in).</summary>
+		public static MainMenu OpenMenu(int language = 0, string root = null)
+		{
+			GameManager.Master = null; // Engine.Reset leaves the last test's GameManager alive
+			TestGame.Start(Example.Scenes.First, root);
+			PlayerPrefs.SetInt("LanguageIndex", language);
+			SceneManager.LoadScene("MainMenu");
+			Engine.Frames(2);
+			return Object.FindObjectOfType<MainMenu>();
+		}
+
+		/// <summary>The zoom to the book ends (the camera clip's event) with the menu's buttons and the world select.</summary>
+		public static void ShowButtons()
+		{
+			GameObject.Find("Level").SendMessage("SwitchZoom", true);
+			GameObject.Find("Level").SendMessage("OnFinishedZoom");
+		}
+
+		public static void Tap(Component c) { c.GetComponent<Button>().OnPointerClick(new PointerEventData(EventSystem.current)); }
+		public static Transform Sounds() { return GameObject.Find("GlobalAudio").transform; }
+		static bool Playing(string clip) { return Sounds().GetComponentsInChildren<AudioSource>().Any(s => s.clip.name == clip); }
+
+		[Fact]
+		public void MenuOpensForTheLanguageAndTheIntroLeadsToTheWorldSelect()
+		{
+			MainMenu mm = OpenMenu(1);
+			Assert.Equal("MainMenu_Íslenska(Clone)", mm.name);
+			Assert.Same(mm, GameManager.Master.mainMenu);
+			Animator title = mm.transform.Find("TitleScreen").GetComponent<Animator>();
+			Engine.Run(2.5f);
+			Assert.Null(GameObject.Find("LogoCam"));
+			Assert.Contains("In", title.triggers);
+			Assert.False(GameManager.Master.didIntro);
+			Engine.Run(1.5f);
+			Assert.Contains("Start", Camera.main.GetComponent<Animator>().triggers);
+			Assert.Contains("Start", GameObject.Find("BookRoot").GetComponent<Animator>().triggers);
+			Assert.Contains("Start", GameObject.Find("candlestick").GetComponent<Animator>().triggers);
+			Assert.True(GameManager.Master.didIntro);
+
+			Tap(title.transform.Find("StartButton"));
+			Assert.Equal("Out", title.triggers.Last());
+			Assert.Equal("Zoom", Camera.main.GetComponent<Animator>().triggers.Last());
+			GameObject.Find("Level").SendMessage("OnFinishedZoom");
+			foreach (string panel in new[] { "UI/Buttons", "UI/WorldSelect" })
+			{
+				Assert.Equal("In", mm.transform.Find(panel).GetComponent<Animator>().triggers.Last());
+				Assert.True(mm.transform.Find(panel).GetComponent<CanvasGroup>().interactable);
+			}
+			Assert.Empty(Debug.Errors);
+		}
+
+		[Fact]
+		public void ZoomingIntoTheBookFadesTheMusicOutAndItFadesBackIn()
+		{
+			MainMenu mm = OpenMenu();
+			Assert.Equal(Enumerable.Range(0, 10).Select(i => "Menu" + i), mm.music.Select(m => m.name));
+			Assert.Same(GameObject.Find("Music").transform, mm.music[0].transform.parent);
+			GameObject.Find("Level").SendMessage("SwitchZoom", false);
+			GameObject.Find("Level").SendMessage("OnFinishedZoom");
+			Engine.Run(1);
+			Assert.All(mm.music, m => Assert.Equal(0.5f, m.volume, 2));
+			Engine.Run(1.1f);
+			Assert.All(mm.music, m => Assert.Equal(0f, m.volume));
+			Assert.False(mm.fadeOutMusic);
+			mm.fadeInMusic = true;
+			Engine.Run(2.1f);
+			Assert.All(mm.music, m => Assert.Equal(1f, m.volume));
+			Assert.False(mm.fadeInMusic);
+			Assert.False(mm.transform.Find("UI/WorldSelect").GetComponent<CanvasGroup>().interactable);
+		}
+
+		[Fact]
+		public void ShopkeepersBlinkIdleAndApprove()
+		{
+			OpenMenu();
+			Animator a = Object.FindObjectOfType<JinJanHelper>().GetComponent<Animator>();
+			Engine.Run(6);
+			Assert.InRange(a.triggers.Count(t => t == "JinBlink"), 3, 4);
+			Assert.InRange(a.triggers.Count(t => t == "JanBlink"), 3, 4);
+			Assert.Single(a.triggers, t => t == "1" || t == "2");
+			Object.FindObjectOfType<JinJanHelper>().Approval();
+			Engine.Run(19.9f);
+			Assert.Equal("3", a.triggers.Where(t => !t.EndsWith("Blink")).Last());
+		}
+
+		[Fact]
+		public void StoreEntryWelcomesOnceAndBookAndCandleSound()
+		{
+			OpenMenu();
+			JinJanHelper jj = Object.FindObjectOfType<JinJanHelper>();
+			GameObject level = GameObject.Find("Level");
+			level.SendMessage("InitStore");
+			Assert.Contains("0", jj.GetComponent<Animator>().triggers);
+			Assert.True(jj.welcomed);
+			level.SendMessage("ResetJinJan");
+			Assert.False(jj.welcomed);
+
+			level.SendMessage("BookFlop");
+			Assert.True(Playing("BookFlop"));
+			ShowButtons();
+			Transform candle = GameObject.Find("candlestick").transform;
+			Tap(Object.FindObjectOfType<MainMenu>().transform.Find("UI/Buttons/CandleButton"));
+			Assert.False(candle.Find("Point light").gameObject.activeSelf);
+			Assert.False(candle.Find("Particle System").gameObject.activeSelf);
+			Assert.True(Playing("CandleSnuff"));
+			Tap(Object.FindObjectOfType<MainMenu>().transform.Find("UI/Buttons/CandleButton"));
+			Assert.True(candle.Find("Point light").gameObject.activeSelf);
+			Assert.True(candle.Find("Particle System").gameObject.activeSelf);
+			Assert.Empty(Debug.Errors);
+		}
+
+		[Fact]
+		public void CreditsRollPauseWhileHeldAndResetAtTheEnd()
+		{
+			MainMenu mm = OpenMenu();
+			ShowButtons();
+			Tap(mm.transform.Find("UI/Buttons/CreditsButton"));
+			RollCredits credits = mm.GetComponentInChildren<RollCredits>();
+			Transform content = credits.transform.Find("Rect/Viewport/Content");
+			Assert.Equal("In", credits.GetComponent<Animator>().triggers.Last());
+			credits.rollIt = true; // as the credits' "In" clip sets it
+			Engine.Run(1);
+			Assert.Equal(-5083.5f + credits.speed, content.localPosition.y, 1);
+			Assert.True(credits.transform.Find("Rect").GetComponent<ScrollRect>().enabled);
+			Input.Press(KeyCode.Mouse0);
+			Engine.Run(1);
+			Assert.Equal(-5083.5f + credits.speed, content.localPosition.y, 1);
+			Input.Release(KeyCode.Mouse0);
+			content.localPosition = new Vector3(0, 5850, 0);
+			Engine.Run(0.1f);
+			Assert.False(credits.rollIt);
+			Assert.Equal("Out", credits.GetComponent<Animator>().triggers.Last());
+			Assert.False(credits.GetComponent<CanvasGroup>().interactable);
+			Engine.Run(1);
+			Assert.Equal(-5083.5f, content.localPosition.y);
+			Assert.False(credits.transform.Find("Rect").GetComponent<ScrollRect>().enabled);
+			Assert.Empty(Debug.Errors);
+		}
+
+		[Fact]
+		public void PressedButtonBouncesInItsCloneAndGoesBackToItsPlace()
+		{
+			MainMenu mm = OpenMenu();
+			ShowButtons();
+			Engine.Frame();
+			Transform button = mm.transform.Find("UI/Buttons/CreditsButton");
+			Transform buttons = button.parent;
+			int index = button.GetSiblingIndex();
+			var data = new PointerEventData(EventSystem.current);
+			button.GetComponent<EventTrigger>().OnPointerDown(data);
+			Transform clone = button.parent;
+			Assert.Equal("ButtonBounce(Clone)", clone.name);
+			Assert.Same(buttons, clone.parent);
+			Assert.Equal(index, clone.GetSiblingIndex());
+			button.GetComponent<EventTrigger>().OnPointerUp(data);
+			Assert.Equal("Up", clone.GetComponent<Animator>().triggers.Last());
+			clone.gameObject.SendMessage("FinishClick"); // the clone's animation ends
+			Engine.Frame();
+			Assert.Same(buttons, button.parent);
+			Assert.Equal(index, button.GetSiblingIndex());
+			Assert.Null(GameObject.Find("ButtonBounce(Clone)"));
+
+			// Not interactable: no clone.
+			button.GetComponent<Button>().interactable = false;
+			button.GetComponent<EventTrigger>().OnPointerDown(data);
+			Assert.Same(buttons, button.parent);
+			Assert.Empty(Debug.Errors);
+		}
+
+		[Fact]
+		public void ClickSoundPlaysAfterTheFirstSecondWithinItsRanges()
+		{
+			MainMenu mm = OpenMenu();
+			ShowButtons();
+			SoundObject so = mm.transform.Find("UI/Buttons/CandleButton").GetComponent<SoundObject>();
+			Tap(so);
+			Assert.False(Playing("Click"));
+			Engine.Run(1);
+			Tap(so);
+			AudioSource click = Sounds().GetComponentsInChildren<AudioSource>().Single(s => s.clip.name == "Click");
+			Assert.InRange(click.pitch, so.minPitch, so.maxPitch);
+			Assert.InRange(click.volume, so.minVol, so.maxVol);
+		}
+
+		[Fact]
+		public void WorldTabsSwapForwardAndBack()
+		{
+			MainMenu mm = OpenMenu();
+			Transform select = mm.transform.Find("UI/WorldSelect");
+			Assert.Equal(new[] { "forward" }, select.Find("World1").GetComponent<Animator>().triggers);
+			Assert.Empty(select.Find("World2").GetComponent<Animator>().triggers);
+			ShowButtons();
+			Toggle world2 = select.Find("World2").GetComponent<Toggle>();
+			world2.OnPointerClick(new PointerEventData(EventSystem.current));
+			world2.OnPointerClick(new PointerEventData(EventSystem.current));
+			Assert.Equal(new[] { "forward", "backward" }, world2.GetComponent<Animator>().triggers);
+		}
+	}
+}
