@@ -12,8 +12,7 @@ namespace GoogleMobileAds.Common
 
         internal static void NextFrame(Action done)
         {
-            // After a reset of the engine stand-in only the runner's object reads as destroyed, not the runner.
-            if (runner == null || runner.gameObject == null)
+            if (runner == null)
             {
                 // Loads asked before the last runner was destroyed belong to a world that is gone.
                 pending.Clear();
