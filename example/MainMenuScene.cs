@@ -38,6 +38,8 @@ namespace Example
 
 		static partial void MainMenuScene()
 		{
+			// Each scene holds the GameManager object: it keeps the first one and removes itself when one is kept.
+			GameManagerObject();
 			// Made before GlobalAudio, whose child is also "Music": GameObject.Find("Music") finds this one.
 			var music = new GameObject("Music");
 			for (int i = 0; i < MenuTracks + StoreTracks; i++)
@@ -67,7 +69,7 @@ namespace Example
 			ClipEvents logo = new GameObject("GlobalFade", typeof(Animator), typeof(GlobalFadeHelper)).AddComponent<ClipEvents>();
 			logo.times = new[] { 2.5f, 4f };
 			logo.events = new[] { nameof(GlobalFadeHelper.OnTransition), nameof(GlobalFadeHelper.DropTheBass) };
-			new GameObject("EventSystem", typeof(EventSystem));
+			new GameObject("EventSystem", typeof(EventSystem), typeof(AnimatorWatch));
 
 			helper.mainMenuPrefabs = Enumerable.Range(0, Languages).Select(l => MenuPrefab(l, helper, cam.GetComponent<Animator>())).ToArray();
 			GlobalAudio();
@@ -304,6 +306,24 @@ namespace Example
 		{
 			while (next < times.Length && Time.timeSinceLevelLoad >= times[next])
 				gameObject.SendMessage(events[next++]);
+		}
+	}
+
+	/// <summary>Prints what the player sees move: each trigger an animator gets (but the shopkeepers' blinks).</summary>
+	public class AnimatorWatch : MonoBehaviour
+	{
+		readonly System.Collections.Generic.Dictionary<Animator, int> seen = new System.Collections.Generic.Dictionary<Animator, int>();
+
+		void LateUpdate()
+		{
+			foreach (Animator a in FindObjectsOfType<Animator>())
+			{
+				seen.TryGetValue(a, out int n);
+				for (; n < a.triggers.Count; n++)
+					if (!a.triggers[n].EndsWith("Blink"))
+						System.Console.WriteLine("[screen] " + Device.PathOf(a.transform) + ": " + a.triggers[n]);
+				seen[a] = n;
+			}
 		}
 	}
 }
