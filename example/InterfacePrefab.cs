@@ -4,6 +4,7 @@
 // and the tutorial's guide, with the names and components the scripts look up and the buttons wired
 // as the editor wires them.
 using System;
+using System.Linq;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
@@ -25,6 +26,56 @@ namespace Example
 			SettingsObject(root.transform, language);
 			InterfaceParts.Build(root.transform, gi);
 			prefab = root;
+		}
+
+		/// <summary>The tutorial's prompts by stage (English, Icelandic); stage 7 follows a flinch, 8 a clean run.</summary>
+		static readonly string[][] GuideTexts =
+		{
+			new[] { "Welcome to the forest!", "Velkomin í skóginn!" }, new[] { "Something is following you...", "Eitthvað eltir þig..." },
+			new[] { "Run along the three lanes.", "Hlauptu eftir brautunum þremur." }, new[] { "Swipe up to jump.", "Strjúktu upp til að hoppa." },
+			new[] { "Swipe left or right to change lanes.", "Strjúktu til hliðar til að skipta um braut." }, new[] { "Swipe down to slide.", "Strjúktu niður til að renna þér." },
+			new[] { "Well done!", "Vel gert!" }, new[] { "Ouch! Every hit lets the Grimmer catch up.", "Æ! Hvert högg hleypir Grimmernum nær." },
+			new[] { "Not a scratch, keep it up!", "Engin skráma, haltu áfram!" }, new[] { "This is your score.", "Þetta eru stigin þín." },
+			new[] { "These are your berries.", "Þetta eru berin þín." }, new[] { "This shows how far you have come.", "Þetta sýnir hve langt þú ert kominn." },
+			new[] { "Keep running!", "Haltu áfram að hlaupa!" }, new[] { "The flower multiplies your score.", "Blómið margfaldar stigin þín." },
+			new[] { "A hit resets the flower.", "Högg núllstillir blómið." }, new[] { "Here comes the Grimmer!", "Hér kemur Grimmerinn!" },
+			new[] { "Run to the finish line!", "Hlauptu í mark!" }, new[] { "Welcome back!", "Velkomin aftur!" },
+			new[] { "Runes help you on your way.", "Rúnir hjálpa þér á leiðinni." }, new[] { "These are your runes.", "Þetta eru rúnirnar þínar." },
+			new[] { "Each rune works for a while.", "Hver rún virkar í smá stund." }, new[] { "The magnet pulls in berries.", "Segullinn dregur að sér ber." },
+			new[] { "The score rune doubles your flower.", "Stigarúnin tvöfaldar blómið." }, new[] { "The protection rune shields you.", "Verndarrúnin hlífir þér." },
+			new[] { "The special rune clears the way.", "Sérrúnin ryður brautina." }, new[] { "One rune at a time.", "Ein rún í einu." },
+			new[] { "Try the magnet!", "Prófaðu segulinn!" }, new[] { "Try the score rune!", "Prófaðu stigarúnina!" },
+			new[] { "Try the protection rune!", "Prófaðu verndarrúnina!" }, new[] { "Try the special rune!", "Prófaðu sérrúnina!" },
+		};
+		/// <summary>Guide volumes along the first two paths: (z, action) with 0 advance, 1 hide, 2 show, 3 start the Grimmer.</summary>
+		static readonly (float z, int action)[][] GuideVolumes =
+		{
+			new[] { (6f, 0), (12f, 0), (18f, 0), (30f, 0), (45f, 0), (60f, 0), (66f, 1), (72f, 2), (80f, 0), (86f, 0), (92f, 0), (98f, 0), (104f, 0),
+				(110f, 0), (116f, 3), (122f, 0), (128f, 0), (134f, 1) },
+			new[] { (10f, 0), (20f, 0), (30f, 0), (40f, 0), (50f, 0), (60f, 0), (70f, 0), (80f, 0), (90f, 0), (100f, 0), (110f, 0), (120f, 0), (130f, 1) },
+		};
+
+		/// <summary>
+		/// The tutorial in the level scene (the game's first levels): GuideMaster on the level's root with its
+		/// prompts per language, no objectives, guide volumes across the lanes of the first two paths, and the
+		/// player's hazard trigger on layer 8, the layer the volumes react to.
+		/// </summary>
+		public static void TutorialParts(Transform level)
+		{
+			GuideMaster guide = level.gameObject.AddComponent<GuideMaster>();
+			guide.guideTextStrings = Enumerable.Range(0, Languages).Select(l => new GuideStrings { guideStrings = GuideTexts.Select(t => t[l]).ToArray() }).ToArray();
+			level.GetComponent<LevelMaster>().useObjectives = false;
+			for (int p = 0; p < GuideVolumes.Length; p++)
+				foreach ((float z, int action) in GuideVolumes[p])
+				{
+					GameObject volume = Child(level.Find("Level/GuideObjects/Path " + (p + 1)), "Guide " + z, typeof(BoxCollider), typeof(GuideObject));
+					volume.transform.position = new Vector3(0, 0, z);
+					volume.GetComponent<BoxCollider>().size = new Vector3(10, 5, 1);
+					volume.GetComponent<BoxCollider>().center = new Vector3(0, 2.5f, 0);
+					volume.GetComponent<BoxCollider>().isTrigger = true;
+					volume.GetComponent<GuideObject>().actionIndex = action;
+				}
+			level.GetComponentInChildren<PlayerController>().transform.GetChild(0).Find("HazardCollider").gameObject.layer = 8;
 		}
 	}
 
@@ -178,7 +229,14 @@ namespace Example
 			resume.onClick.AddListener(gi.OnResume);
 			Tap(pause, "RetryButton", gi.OnRetryLevel);
 			Tap(pause, "QuitButton", gi.OnQuit);
-			Tap(pause, "DebugButton").gameObject.SetActive(false);
+			Button debug = Tap(pause, "DebugButton");
+			debug.gameObject.SetActive(false);
+			Transform debugMenu = root.Find("DebugMenu");
+			if (debugMenu != null)
+			{
+				debug.onClick.AddListener(FixedArg(debug, gi, nameof(GlobalInterface.FadeOut), anim).Run);
+				debug.onClick.AddListener(FixedArg(debug, gi, nameof(GlobalInterface.FadeIn), debugMenu.GetComponent<Animator>()).Run);
+			}
 			Button pauseButton = root.Find("InGame/PauseButton").GetComponent<Button>();
 			pauseButton.onClick.AddListener(FixedArg(pauseButton, gi, nameof(GlobalInterface.FadeIn), anim).Run);
 			Transform settings = root.Find("SettingsMenu");

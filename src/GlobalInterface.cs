@@ -867,7 +867,8 @@ public class GlobalInterface : MonoBehaviour
             {
                 // The copy is found by name from the multiplier. Unboosted, a multiplier of 1, 2
                 // or 3 picks "x2", "x3" or "x4", and a capped multiplier of 4 picks "x4".
-                flower = Instantiate(flowerMult.Find("x" + (levelMaster.currentScoreMult + 1).ToString()), flowerMult).GetComponent<Animator>();
+                // Boosted, the multiplier plus the index picks the shown "x3" (2 at 1) or "x6" (4 at 2).
+                flower = Instantiate(flowerMult.Find("x" + (levelMaster.currentScoreMult + currentFlowerIndex).ToString()), flowerMult).GetComponent<Animator>();
             }
             else
             {
@@ -1280,7 +1281,7 @@ public class GlobalInterface : MonoBehaviour
         {
             // Close prompt
             FadeOut(combineRunesPrompt.GetComponent<Animator>());
-            if (GameManager.Master.currentLevel < GameManager.Master.w1LevelLockState.Length - 1)
+            if (GameManager.Master.currentLevel < (GameManager.Master.currentWorld == 0 ? GameManager.Master.totalW1Levels : GameManager.Master.totalW2Levels) - 1)
             {
                 FadeIn(levelFinishedPrompt.GetChild(0).Find("ContinueSection").GetComponent<Animator>());
             }
