@@ -310,12 +310,14 @@ namespace Tests
 			Engine.Run(0.2f);
 			Assert.True(bird.GetChild(0).GetChild(0).GetComponent<Animator>().enabled);
 			Assert.True(bird.GetChild(0).GetComponent<iTween>().isRunning);
-			Place("Obstacles", "Tail");
-			Engine.Run(0.2f);
-			Assert.True(missed);
 			Transform snake = Place("Obstacles", "Snake");
 			Engine.Run(0.2f);
 			Assert.Contains("strike", snake.GetChild(0).GetChild(0).GetComponent<Animator>().triggers);
+			// The snake's flinch leaves a second in which every hazard, the tail's trigger too, is ignored.
+			Engine.Run(1f);
+			Place("Obstacles", "Tail");
+			Engine.Run(0.2f);
+			Assert.True(missed);
 			Assert.Equal(10, bird.Find("Hitbox").GetComponent<HazardObject>().id);
 			Assert.Equal(11, snake.Find("Hitbox").GetComponent<HazardObject>().id);
 		}
