@@ -14,7 +14,6 @@ namespace Tests
 		/// <summary>The game started and taken to the main menu (as the content download does once its packs are in).</summary>
 		public static MainMenu OpenMenu(int language = 0, string root = null)
 		{
-			GameManager.Master = null; // Engine.Reset leaves the last test's GameManager alive
 			TestGame.Start(Example.Scenes.First, root);
 			PlayerPrefs.SetInt("LanguageIndex", language);
 			SceneManager.LoadScene("MainMenu");

@@ -23,7 +23,6 @@ namespace Tests
 		/// <summary>The level as the editor's Play starts it, and its interface's Settings.</summary>
 		static Settings InGame()
 		{
-			GameManager.Master = null; // Engine.Reset leaves the last test's GameManager alive
 			TestGame.Start(Example.Scenes.Level);
 			Engine.Frame();
 			return Object.FindObjectOfType<GlobalInterface>().GetComponent<Settings>();
