@@ -40,15 +40,18 @@ public class GuideMaster : MonoBehaviour {
         // hidden; later paths skip the tutorial, reset the creature and remove this component.
         if (GameManager.Master.currentPath == 1) {
             stage = 16;
-            Grimmer getm = FindObjectOfType<Grimmer>();
+            Grimmer getm = transform.Find("Grimmer").GetComponent<Grimmer>();
             getm.gameObject.SetActive(false);
         } else if (GameManager.Master.currentPath > 1) {
+            EnableRuneButtons();
             OnActivateGrimmer(1);
             Destroy(this);
         }
     }
 
     public void EnableRuneButtons() {
+        // LevelMaster may call this before Start has found the hotbar.
+        hotbar = FindObjectOfType<GlobalInterface>().transform.Find("InGame/HotBar");
         for (int i = 0; i < 4; i++) {
             hotbar.GetChild(i).GetComponent<Button>().interactable = true;
         }
@@ -110,7 +113,7 @@ public class GuideMaster : MonoBehaviour {
     /// value only resets gap to 10 and turns chasing on.
     /// </summary>
     public void OnActivateGrimmer(int i) {
-        Grimmer getm = FindObjectOfType<Grimmer>();
+        Grimmer getm = transform.Find("Grimmer").GetComponent<Grimmer>();
         if (i == 1) {
             getm.gameObject.SetActive(false);
             getm.transform.position = pc.firstNode;

@@ -453,5 +453,112 @@ namespace Tests
 			Assert.Equal(0.5f, Time.timeScale);
 			Assert.Empty(Debug.Errors);
 		}
+
+		// The tutorial's level: the example's tutorial parts on the level scene.
+		void Tutorial(int level, bool run = false)
+		{
+			Play(level, before: gm =>
+			{
+				gm.runeInventory = new[] { 2, 2, 2, 2 };
+				Scenes.TutorialParts(Object.FindObjectOfType<LevelMaster>().transform);
+			}, run: run);
+			Engine.Frame();
+		}
+		GuideMaster Guide { get { return lm.GetComponent<GuideMaster>(); } }
+		// The player meets the next guide volumes of the path, one a frame (each removes itself).
+		void Volumes(int count)
+		{
+			for (int i = 0; i < count; i++)
+			{
+				Engine.Frame();
+				Transform v = lm.transform.Find("Level/GuideObjects/Path " + (lm.currentPath + 1)).GetChild(0);
+				v.SendMessage("OnTriggerEnter", pc.transform.GetChild(0).Find("HazardCollider").GetComponent<Collider>());
+			}
+		}
+
+		[Fact]
+		public void TheTutorialOpensAsTheLoadingScreenGoesAndItsVolumesLeadThroughTheStages()
+		{
+			Tutorial(0, run: true);
+			Assert.Equal(0, Guide.stage);
+			Assert.Equal("Welcome to the forest!", Text("InGame/Guide/PromptBox/Plank/GuideText"));
+			Assert.Equal("Enter", LastTrigger("InGame/Guide/PromptBox"));
+			Assert.All(Scenes.RuneSlots, r => Assert.False(UI<Button>("InGame/HotBar/" + r).interactable));
+			// The run carries the player into the first volume.
+			Until(() => Guide.stage == 1, 1f / 30f);
+			Assert.Equal("Flip", LastTrigger("InGame/Guide/PromptBox"));
+			UI("InGame/Guide/PromptBox").SendMessage("OnChangeText");
+			Assert.Equal("Something is following you...", Text("InGame/Guide/PromptBox/Plank/GuideText"));
+
+			Volumes(2);
+			Assert.Equal(3, Guide.stage);
+			Assert.True(UI("InGame/Guide/SwipeGuide").gameObject.activeSelf);
+			Assert.Equal("Up", LastTrigger("InGame/Guide/SwipeGuide"));
+			Engine.Frame();
+			Assert.Equal(UI("InGame/Guide/SwipeGuide/Hand/ParticleRoot").position, UI("InGame/Guide/SwipeGuide/Particles").position);
+			Volumes(3);
+			Assert.False(UI("InGame/Guide/SwipeGuide").gameObject.activeSelf);
+
+			Tap("InGame/PauseButton");
+			Assert.Equal("Exit", LastTrigger("InGame/Guide/PromptBox"));
+			Tap("PauseMenu/ResumeButton");
+			Assert.Equal("Enter", LastTrigger("InGame/Guide/PromptBox"));
+			Volumes(1);
+			Assert.False(Guide.guideActive);
+			Touch("Obstacles", "Spikes");
+			Volumes(1);
+			Assert.Equal(7, Guide.stage);
+			Volumes(1);
+			Assert.Equal(9, Guide.stage);
+			Assert.Equal(UI("InGame/Guide/ArrowPresets/ (0)").localPosition, UI("InGame/Guide/Arrow").localPosition);
+			Assert.Equal("FadeIn", LastTrigger("InGame/Guide/Arrow"));
+			Volumes(6);
+			Assert.Equal(14, Guide.stage);
+			Assert.Equal(10, lm.transform.Find("Grimmer").GetComponent<Grimmer>().gap);
+			Engine.Frame();
+			Assert.Equal(3, lm.transform.Find("Level/GuideObjects/Path 1").childCount);
+			Assert.Empty(Debug.Errors);
+		}
+
+		[Fact]
+		public void WithoutAFlinchTheTutorialSkipsStageSeven()
+		{
+			Tutorial(0);
+			Volumes(8);
+			Assert.Equal(8, Guide.stage);
+			Assert.Equal("Not a scratch, keep it up!", Text("InGame/Guide/PromptBox/Plank/GuideText"));
+		}
+
+		[Fact]
+		public void TheSecondPathResumesAtTheRunesAndUnlocksThemAtStage26WithoutTakingFromTheInventory()
+		{
+			Tutorial(1);
+			Assert.Equal(17, Guide.stage);
+			Assert.False(lm.transform.Find("Grimmer").gameObject.activeSelf);
+			Volumes(2);
+			Assert.Equal("PulseOnce", LastTrigger("InGame/HotBar/Rune_Special"));
+			Volumes(6);
+			Assert.Equal(25, Guide.stage);
+			Assert.False(UI<Button>("InGame/HotBar/Rune_Magnet").interactable);
+			Volumes(1);
+			Assert.All(Scenes.RuneSlots, r => Assert.True(UI<Button>("InGame/HotBar/" + r).interactable));
+			Assert.Equal("PulseSlow", LastTrigger("InGame/HotBar/Rune_Magnet"));
+			int[] inventory = (int[])GameManager.Master.runeInventory.Clone();
+			Tap("InGame/HotBar/Rune_Magnet");
+			Assert.Equal(0, pc.usableRunes[1]);
+			Assert.Equal(inventory, GameManager.Master.runeInventory);
+			Assert.Empty(Debug.Errors);
+		}
+
+		[Fact]
+		public void LaterPathsSkipTheTutorial()
+		{
+			Tutorial(2);
+			Assert.True(Guide == null);
+			Assert.True(lm.useObjectives);
+			Assert.All(Scenes.RuneSlots, r => Assert.True(UI<Button>("InGame/HotBar/" + r).interactable));
+			Assert.True(lm.transform.Find("Grimmer").GetComponent<Grimmer>().chase);
+			Assert.Empty(Debug.Errors);
+		}
 	}
 }
