@@ -86,11 +86,13 @@ namespace Example
 				GameObject path = Child(splines, "New Path " + (p + 1), typeof(iTweenPath));
 				path.GetComponent<iTweenPath>().pathName = path.name;
 				path.GetComponent<iTweenPath>().nodes = nodes.ToList();
+				path.GetComponent<iTweenPath>().nodeCount = nodes.Length;
 				for (int i = 0; i < 4; i++)
 					Child(path.transform, "Lane " + (i + 1), typeof(LineRenderer)).GetComponent<LineRenderer>().positionCount = 2;
 				GameObject editor = Child(editors, "Editor Path " + (p + 1), typeof(iTweenPath), typeof(iTweenTweaks));
 				editor.GetComponent<iTweenPath>().pathName = editor.name;
 				editor.GetComponent<iTweenPath>().nodes = nodes.ToList();
+				editor.GetComponent<iTweenPath>().nodeCount = nodes.Length;
 				editor.GetComponent<iTweenTweaks>().groundMask = 1 << GroundLayer;
 
 				// Only the current path's obstacles and pickups are switched on by the LevelMaster.
@@ -328,6 +330,7 @@ namespace Example
 			GameObject path = Child(parent, name, typeof(iTweenPath));
 			path.GetComponent<iTweenPath>().pathName = name;
 			path.GetComponent<iTweenPath>().nodes = nodes.ToList();
+			path.GetComponent<iTweenPath>().nodeCount = nodes.Length;
 			return path;
 		}
 

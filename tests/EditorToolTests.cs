@@ -190,7 +190,7 @@ namespace Tests
 			Assert.Empty(Debug.Errors);
 		}
 
-		[Fact(Skip = "iTweenPath stand-in: nodeCount follows nodes.Count, so the command's nodeCount++ after its Insert adds a second node")]
+		[Fact]
 		public void InsertNodesRepeatsTheNodeAtTheIndex()
 		{
 			Open(0);

@@ -12,13 +12,15 @@ public class iTweenPath : MonoBehaviour
 	public string pathName = "";
 	public List<Vector3> nodes = new List<Vector3>();
 
-	/// <summary>The node count the editor shows; setting it grows (with copies of the last node,
-	/// or zero) or cuts the node list to that length, as the inspector does.</summary>
+	int count;
+	/// <summary>The node count the scene stores beside the nodes; setting it grows (with copies of
+	/// the last node, or zero) or cuts the node list to that length, as the inspector does.</summary>
 	public int nodeCount
 	{
-		get { return nodes.Count; }
+		get { return count; }
 		set
 		{
+			count = value;
 			if (value < nodes.Count)
 				nodes.RemoveRange(value, nodes.Count - value);
 			while (nodes.Count < value)
