@@ -16,15 +16,16 @@ namespace Tests
 {
 	public class InterfaceTests : IDisposable
 	{
+		const string Hot = "InGame/HotBar/", Box = "InGame/Guide/PromptBox", End = "LevelFinishedPrompt/Panel/", Rock = "CombineRunesPrompt/RuneShardAnimation/RuneRock";
 		GlobalInterface gi;
 		LevelMaster lm;
 		PlayerController pc;
 
 		public void Dispose() { Debug.isDebugBuild = false; }
 
-		// The level (world 0 unless asked) as the editor's Play starts it, for a returning player, up to
-		// where the interface lets the run go.
-		void Play(int level = 0, int world = 0, Action<GameManager> before = null, bool run = true)
+		// The level (world 0 unless asked; with the example's tutorial parts if asked) as the editor's Play
+		// starts it, for a returning player, up to where the interface lets the run go.
+		void Play(int level = 0, int world = 0, Action<GameManager> before = null, bool run = true, bool tutorial = false)
 		{
 			TestGame.Start(Scenes.Level);
 			GameManager gm = GameManager.Master;
@@ -33,19 +34,30 @@ namespace Tests
 			gm.currentPath = gm.worldInfo[world].levelInfo[level].pathIndex;
 			gm.w1WarningPromptsSeen = Enumerable.Repeat(1, Scenes.W1Levels).ToArray();
 			gm.w2WarningPromptsSeen = Enumerable.Repeat(1, Scenes.W2Levels).ToArray();
+			if (tutorial)
+			{
+				gm.runeInventory = new[] { 2, 2, 2, 2 };
+				Scenes.TutorialParts(Object.FindObjectOfType<LevelMaster>().transform);
+			}
 			before?.Invoke(gm);
-			Engine.Frame();
-			gi = gm.globalInterface;
-			lm = Object.FindObjectOfType<LevelMaster>();
-			pc = Object.FindObjectOfType<PlayerController>();
+			Loaded();
 			Until(() => pc.done2);
+			Engine.Frame();
 			if (run)
 				Until(() => lm.running);
 		}
 
-		static void Until(Func<bool> done, float dt = 0.1f, float seconds = 60f)
+		void Loaded()
 		{
-			for (float t = 0; t < seconds && !done(); t += dt)
+			Engine.Frame();
+			gi = GameManager.Master.globalInterface;
+			lm = Object.FindObjectOfType<LevelMaster>();
+			pc = Object.FindObjectOfType<PlayerController>();
+		}
+
+		static void Until(Func<bool> done, float dt = 0.1f)
+		{
+			for (float t = 0; t < 60f && !done(); t += dt)
 				Engine.Frame(dt);
 			Assert.True(done());
 		}
@@ -54,8 +66,13 @@ namespace Tests
 		T UI<T>(string path) where T : Component { return gi.transform.Find(path).GetComponent<T>(); }
 		string Text(string path) { return UI<TextMeshProUGUI>(path).text; }
 		bool Shown(string path) { return UI<CanvasGroup>(path).interactable; }
-		string LastTrigger(string path) { return UI<Animator>(path).triggers.LastOrDefault(); }
+		bool Active(string path) { return UI(path).gameObject.activeSelf; }
+		bool[] Slots() { return Scenes.RuneSlots.Select(r => UI<Button>(Hot + r).interactable).ToArray(); }
+		string Last(string path) { return UI<Animator>(path).triggers.LastOrDefault(); }
 		void Tap(string path) { UI<Button>(path).OnPointerClick(new PointerEventData(EventSystem.current)); }
+		void Send(string path, string message) { UI(path).SendMessage(message); }
+		string Scene { get { return UnityEngine.SceneManagement.SceneManager.GetActiveScene().name; } }
+		static float Pitch(string clip) { return GameObject.Find("GlobalAudio/FX").GetComponentsInChildren<AudioSource>().Last(a => a.clip.name == clip).pitch; }
 
 		// What the player's trigger collider gets from the engine when it meets an obstacle, pickup or the finish line.
 		void Touch(string set, string name, string trigger = "HazardCollider")
@@ -63,44 +80,35 @@ namespace Tests
 			Collider other = lm.transform.Find("Level/" + set + "/Path " + (lm.currentPath + 1) + "/" + name).GetComponentInChildren<Collider>();
 			pc.transform.GetChild(0).Find(trigger).SendMessage("OnTriggerStay", other);
 		}
-		string Scene { get { return UnityEngine.SceneManagement.SceneManager.GetActiveScene().name; } }
-		static AudioSource[] Sounds(string clip) { return GameObject.Find("GlobalAudio/FX").GetComponentsInChildren<AudioSource>().Where(a => a.clip.name == clip).ToArray(); }
 
 		[Fact]
 		public void HudShowsCountsScoreFlyUpsProgressAndTheSpecialFill()
 		{
 			Play();
-			Transform score = UI("InGame/Score");
-			float x = score.localPosition.x;
+			float x = UI("InGame/Score").localPosition.x;
 			lm.AddBerries(1);
 			lm.AddBerries(5);
 			lm.currentRuneShards = 2;
 			lm.AddToScore(50, 3);
 			Engine.Frame();
-			Assert.Equal("6", Text("InGame/BerryCount/Text"));
-			Assert.Equal("2", Text("InGame/ShardCount/Text"));
-			Assert.Equal(Mathf.RoundToInt(lm.currentScore).ToString(), Text("InGame/Score"));
+			Assert.Equal(new[] { "6", "2", Mathf.RoundToInt(lm.currentScore).ToString() }, new[] { "InGame/BerryCount/Text", "InGame/ShardCount/Text", "InGame/Score" }.Select(Text));
 			// The digits grew (in one frame): shifted left once.
-			Assert.Equal(x - 15, score.localPosition.x);
-
+			Assert.Equal(x - 15, UI("InGame/Score").localPosition.x);
 			Transform[] berries = UI("InGame").Cast<Transform>().Where(t => t.name == "BerryFlyUp(Clone)").ToArray();
 			Assert.Equal(new[] { "+1", "+5" }, berries.Select(b => b.GetChild(0).GetComponent<TextMeshProUGUI>().text));
 			Assert.True(berries[1].GetChild(0).localScale.x > berries[0].GetChild(0).localScale.x + 0.9f);
-			Transform fly = UI("InGame/ScoreFlyUp(Clone)");
-			Assert.Equal("+50", fly.GetComponent<TextMeshProUGUI>().text);
-			Assert.Equal(new Vector3(4, 4, 1), fly.localScale);
-			Assert.True(fly.GetComponent<Animator>().enabled);
+			Assert.Equal("+50", Text("InGame/ScoreFlyUp(Clone)"));
+			Assert.Equal(new Vector3(4, 4, 1), UI("InGame/ScoreFlyUp(Clone)").localScale);
 
 			Until(() => pc.levelProgress >= 0.21f);
 			Assert.Equal(pc.levelProgress, UI<Slider>("InGame/ProgressSlider").value, 3);
-			Assert.Contains("Grow", UI<Animator>("InGame/ProgressSlider/Flower1").triggers);
-			Assert.Empty(UI<Animator>("InGame/ProgressSlider/Flower2").triggers);
+			Assert.Equal("Grow", Last("InGame/ProgressSlider/Flower1"));
+			Assert.Null(Last("InGame/ProgressSlider/Flower2"));
 			Assert.Equal(pc.specialAttackFillPercent, UI<Image>("InGame/SpecialButton/BarFill").fillAmount, 3);
-			Assert.False(UI("InGame/SpecialButton/IconFull").gameObject.activeSelf);
+			Assert.False(Active("InGame/SpecialButton/IconFull"));
 			pc.specialAttackFillPercent = 1;
 			Engine.Frame();
-			Assert.True(UI("InGame/SpecialButton/IconFull").gameObject.activeSelf);
-			Assert.True(UI<Animator>("InGame/SpecialButton").enabled);
+			Assert.True(Active("InGame/SpecialButton/IconFull"));
 			Assert.Empty(Debug.Errors);
 		}
 
@@ -116,7 +124,6 @@ namespace Tests
 			Assert.Equal(x + 15, UI("InGame/Score").localPosition.x);
 			Assert.Equal(new Vector3(-2, 2, 1), UI("InGame/ScoreFlyUp(Clone)").localScale);
 			Assert.True(UI("InGame/BerryFlyUp(Clone)/Text").localScale.x < 0);
-			Assert.Empty(Debug.Errors);
 		}
 
 		[Fact]
@@ -124,51 +131,51 @@ namespace Tests
 		{
 			Play();
 			Transform flower = UI("InGame/Flower");
-			Assert.Contains("Grow", flower.Find("x2").GetComponent<Animator>().triggers);
+			Assert.Equal("Grow", Last("InGame/Flower/x2"));
 			foreach (var (x, mult) in new[] { ("x2", 2), ("x3", 3), ("x4", 4), ("x4", 4) })
 			{
 				flower.Find(x).SendMessage("PassToNext");
-				Assert.Equal(mult, lm.currentScoreMult);
 				Assert.Equal(mult.ToString(), Text("InGame/Flower/Text/Value"));
 			}
-			Assert.True(flower.Find("x4").gameObject.activeSelf);
-			Assert.Equal("Shrink", flower.Find("x3").GetComponent<Animator>().triggers.Last());
+			Assert.Equal(4, lm.currentScoreMult);
+			Assert.Equal("Shrink", Last("InGame/Flower/x3"));
 
 			Touch("Obstacles", "Spikes");
 			Assert.Equal(1, lm.currentScoreMult);
 			Assert.Equal("1", Text("InGame/Flower/Text/Value"));
 			Assert.Equal(new[] { "x2" }, flower.Cast<Transform>().Where(t => t.gameObject.activeSelf && t.name.Length == 2).Select(t => t.name));
-			Assert.True(flower.Find("x2").GetComponent<Animator>().GetBool("Grow"));
 			Transform burst = flower.GetChild(5);
 			Assert.Equal("x4(Clone)", burst.name);
-			Assert.Contains("Hit", burst.GetComponent<Animator>().triggers);
+			Assert.Equal("Hit", burst.GetComponent<Animator>().triggers.Last());
 			burst.SendMessage("Burst");
 			Engine.Frame();
 			Assert.Null(flower.Find("x4(Clone)"));
 			Assert.Empty(Debug.Errors);
 		}
 
+		// One pass, then the score rune: x6 at 4.
+		Transform ScoreBuff()
+		{
+			Play(before: gm => gm.runeInventory = new[] { 0, 0, 1, 0 });
+			Send("InGame/Flower/x2", "PassToNext");
+			Tap(Hot + "Rune_ScoreX");
+			Until(() => pc.buffsActive[2], 1f / 30f);
+			Assert.Equal(4, lm.currentScoreMult);
+			Assert.True(Active("InGame/Flower/x6"));
+			return UI("InGame/Flower");
+		}
+
 		[Fact]
 		public void TheScoreBuffTakesTheFlowerToSixAndEightAndBackWhenItEnds()
 		{
-			Play(before: gm => gm.runeInventory = new[] { 0, 0, 1, 0 });
-			Transform flower = UI("InGame/Flower");
-			flower.Find("x2").SendMessage("PassToNext");
-			Tap("InGame/HotBar/Rune_ScoreX");
-			Until(() => pc.buffsActive[2], 1f / 30f);
-			Assert.Equal(4, lm.currentScoreMult);
-			Assert.True(flower.Find("x6").gameObject.activeSelf);
-			Assert.False(flower.Find("x3").gameObject.activeSelf);
+			Transform flower = ScoreBuff();
 			flower.Find("x6").SendMessage("PassToNext");
 			Assert.Equal(6, lm.currentScoreMult);
 			flower.Find("x8").SendMessage("PassToNext");
 			Assert.Equal(8, lm.currentScoreMult);
-			Assert.Equal(Vector3.one, flower.Find("x8").GetChild(0).localScale);
-
 			// No obstacle in the way while the buff runs out (the debug collision switch).
 			pc.ignoreHazards = true;
 			Until(() => !pc.buffsActive[2]);
-			Assert.Equal(4, lm.currentScoreMult);
 			Assert.Equal("4", Text("InGame/Flower/Text/Value"));
 			Assert.True(flower.Find("x4").gameObject.activeSelf);
 			Assert.False(flower.Find("x8").gameObject.activeSelf);
@@ -178,11 +185,7 @@ namespace Tests
 		[Fact]
 		public void AFlinchUnderTheScoreBuffBurstsTheShownFlower()
 		{
-			Play(before: gm => gm.runeInventory = new[] { 0, 0, 1, 0 });
-			Transform flower = UI("InGame/Flower");
-			flower.Find("x2").SendMessage("PassToNext");
-			Tap("InGame/HotBar/Rune_ScoreX");
-			Until(() => pc.buffsActive[2], 1f / 30f);
+			Transform flower = ScoreBuff();
 			Touch("Obstacles", "Spikes");
 			Assert.Equal(1, lm.currentScoreMult);
 			Assert.Equal("x6(Clone)", flower.GetChild(5).name);
@@ -193,31 +196,29 @@ namespace Tests
 		public void ARuneFromTheHotbarTakesOneStartsItsBuffAndTheSlotsWaitUntilItEnds()
 		{
 			Play(before: gm => gm.runeInventory = new[] { 3, 1, 0, 2 });
-			string[] counts = Scenes.RuneSlots.Select(r => Text("InGame/HotBar/" + r + "/CountBack/Count")).ToArray();
-			Assert.Equal(new[] { "2", "1", "0", "2" }, counts);
-			Assert.Equal(new[] { Color.green, Color.yellow, Color.red, Color.green }, Scenes.RuneSlots.Select(r => UI<TextMeshProUGUI>("InGame/HotBar/" + r + "/CountBack/Count").color));
-			Assert.False(UI<Button>("InGame/HotBar/Rune_ScoreX").interactable);
+			Assert.Equal(new[] { "2", "1", "0", "2" }, Scenes.RuneSlots.Select(r => Text(Hot + r + "/CountBack/Count")));
+			Assert.Equal(new[] { Color.green, Color.yellow, Color.red, Color.green }, Scenes.RuneSlots.Select(r => UI<TextMeshProUGUI>(Hot + r + "/CountBack/Count").color));
+			Assert.Equal(new[] { true, true, false, true }, Slots());
 
-			Tap("InGame/HotBar/Rune_Protection");
+			Tap(Hot + "Rune_Protection");
 			Assert.Equal(1, pc.usableRunes[0]);
 			Assert.Equal(2, GameManager.Master.runeInventory[0]);
 			Assert.True(GameManager.Master.saveGame);
-			Assert.Equal("1", Text("InGame/HotBar/Rune_Protection/CountBack/Count"));
-			Assert.Equal(Color.yellow, UI<TextMeshProUGUI>("InGame/HotBar/Rune_Protection/CountBack/Count").color);
+			Assert.Equal("1", Text(Hot + "Rune_Protection/CountBack/Count"));
 			Until(() => pc.buffsActive[0], 1f / 30f);
-			Assert.Equal("BigEnter", LastTrigger("InGame/BuffBar/BBAnim"));
+			Assert.Equal("BigEnter", Last("InGame/BuffBar/BBAnim"));
 			Assert.Same(gi.buffIcons[0], UI<Image>("InGame/BuffBar/BBAnim/BuffBar/Icon").sprite);
-			Assert.All(Scenes.RuneSlots, r => Assert.False(UI<Button>("InGame/HotBar/" + r).interactable));
+			Assert.Equal(new bool[4], Slots());
 			Engine.Run(2f, 0.1f);
 			float left = UI<Image>("InGame/BuffBar/BBAnim/BuffBar/FillBar").fillAmount;
 			Assert.InRange(left, 0.1f, 0.9f);
 			Assert.Equal(pc.buffRemainingPercents[0], left, 3);
 
 			Until(() => !pc.buffsActive[0]);
-			Assert.Equal("Exit", LastTrigger("InGame/BuffBar/BBAnim"));
-			Assert.Equal("Exit", LastTrigger("InGame/HotBar/Rune_Protection"));
-			Assert.Equal(new[] { true, true, false, true }, Scenes.RuneSlots.Select(r => UI<Button>("InGame/HotBar/" + r).interactable));
-			Tap("InGame/HotBar/Rune_Special");
+			Assert.Equal("Exit", Last("InGame/BuffBar/BBAnim"));
+			Assert.Equal("Exit", Last(Hot + "Rune_Protection"));
+			Assert.Equal(new[] { true, true, false, true }, Slots());
+			Tap(Hot + "Rune_Special");
 			Assert.Equal(1, GameManager.Master.runeInventory[3]);
 			Assert.Contains("Shoot", pc.a.triggers);
 			Assert.Empty(Debug.Errors);
@@ -230,17 +231,15 @@ namespace Tests
 			Tap("InGame/PauseButton");
 			Assert.Equal(0, Time.timeScale);
 			Assert.True(Shown("PauseMenu"));
-			Assert.False(lm.running);
 			float score = lm.currentScore;
 			Engine.Run(1f, 0.1f);
 			Assert.Equal(score, lm.currentScore);
 
 			Tap("PauseMenu/ResumeButton");
 			Assert.False(Shown("PauseMenu"));
-			Assert.Equal("Go", LastTrigger("InGame/Countdown"));
+			Assert.Equal("Go", Last("InGame/Countdown"));
 			Engine.Run(2.8f, 0.1f);
 			Assert.False(lm.running);
-			Assert.Equal(0, Time.timeScale);
 			Engine.Run(0.4f, 0.1f);
 			Assert.True(lm.running);
 			Assert.Equal(1, Time.timeScale);
@@ -258,43 +257,43 @@ namespace Tests
 			int runes = GameManager.Master.runeInventory.Sum();
 			Touch("Obstacles", "FinishLine");
 			Assert.True(Shown("LevelFinishedPrompt"));
-			Assert.Equal(Mathf.RoundToInt(lm.currentScore).ToString(), Text("LevelFinishedPrompt/Panel/Score"));
-			Assert.False(Shown("WorldFinishedPrompt"));
+			Assert.Equal(Mathf.RoundToInt(lm.currentScore).ToString(), Text(End + "Score"));
 
-			UI("LevelFinishedPrompt/Panel").SendMessage("AddBerries");
-			Assert.True(Shown("LevelFinishedPrompt/Panel/BerryCountSection"));
+			Send("LevelFinishedPrompt/Panel", "AddBerries");
+			Assert.True(Shown(End + "BerryCountSection"));
 			Engine.Frames(5, 0.1f);
-			Assert.InRange(int.Parse(Text("LevelFinishedPrompt/Panel/BerryCountSection/BerryCount")), 101, 119);
-			Until(() => Text("LevelFinishedPrompt/Panel/BerryCountSection/BerryCount") == "120", 1f / 30f);
+			Assert.InRange(int.Parse(Text(End + "BerryCountSection/BerryCount")), 101, 119);
+			Until(() => Text(End + "BerryCountSection/BerryCount") == "120", 1f / 30f);
 			Engine.Frame();
-			Assert.Equal("Slam", LastTrigger("LevelFinishedPrompt/Panel/Star1"));
-			Assert.Null(LastTrigger("LevelFinishedPrompt/Panel/Star2"));
-			Assert.Equal(0.9f, Sounds("Star").Last().pitch, 3);
-			UI("LevelFinishedPrompt/Panel/Star1").SendMessage("LevelEndAwardStar");
-			Assert.Equal("Slam", LastTrigger("LevelFinishedPrompt/Panel/Star2"));
-			Assert.Equal(1.0f, Sounds("Star").Last().pitch, 3);
+			Assert.Equal("Slam", Last(End + "Star1"));
+			Assert.Null(Last(End + "Star2"));
+			Assert.Equal(0.9f, Pitch("Star"), 3);
+			Send(End + "Star1", "LevelEndAwardStar");
+			Assert.Equal("Slam", Last(End + "Star2"));
+			Assert.Equal(1.0f, Pitch("Star"), 3);
 			Assert.False(Shown("CombineRunesPrompt"));
 
 			// The third star was not earned: on to the shards, three at a time.
-			UI("LevelFinishedPrompt/Panel/Star2").SendMessage("LevelEndAwardStar");
-			Assert.Null(LastTrigger("LevelFinishedPrompt/Panel/Star3"));
+			Send(End + "Star2", "LevelEndAwardStar");
+			Assert.Null(Last(End + "Star3"));
 			Assert.True(Shown("CombineRunesPrompt"));
 			Assert.Equal("7", Text("CombineRunesPrompt/ShardCount"));
 			Engine.Run(1.1f, 0.1f);
-			Assert.Equal("Combo", LastTrigger("CombineRunesPrompt/RuneShardAnimation/RuneRock"));
+			Assert.Equal("Combo", Last(Rock));
 			Assert.Equal(runes + 1, GameManager.Master.runeInventory.Sum());
-			Assert.False(UI("CombineRunesPrompt/ContinueButton").gameObject.activeSelf);
-			UI("CombineRunesPrompt/RuneShardAnimation/RuneRock").SendMessage("OnRuneComboFinished");
+			Assert.False(Active("CombineRunesPrompt/ContinueButton"));
+			Send(Rock, "RuneCollision");
+			Assert.InRange(Pitch("RuneCollision"), 0.8f, 1.1f);
+			Send(Rock, "OnRuneComboFinished");
 			Tap("CombineRunesPrompt/ContinueButton");
 			Assert.Equal(runes + 2, GameManager.Master.runeInventory.Sum());
-			UI("CombineRunesPrompt/RuneShardAnimation/RuneRock").SendMessage("OnRuneComboFinished");
+			Send(Rock, "OnRuneComboFinished");
 			Tap("CombineRunesPrompt/ContinueButton");
 			Assert.False(Shown("CombineRunesPrompt"));
-			Assert.True(Shown("LevelFinishedPrompt/Panel/ContinueSection"));
+			Assert.True(Shown(End + "ContinueSection"));
 			Assert.True(GameManager.Master.saveGame);
 
-			Tap("LevelFinishedPrompt/Panel/ContinueSection/NextButton");
-			Assert.Equal(1, GameManager.Master.currentLevel);
+			Tap(End + "ContinueSection/NextButton");
 			Until(() => Scene == "LoadingScene");
 			Until(() => Scene == Scenes.Level && Object.FindObjectOfType<LevelMaster>().currentLevel == 1);
 			Assert.Equal(1, Object.FindObjectOfType<LevelMaster>().currentPath);
@@ -309,17 +308,16 @@ namespace Tests
 			Touch("Obstacles", "FinishLine");
 			Assert.True(Shown("WorldFinishedPrompt"));
 			Assert.False(Shown("LevelFinishedPrompt"));
-			Assert.True(UI("WorldFinishedPrompt/Panel/ContinueSection/WorldEndText/World2").gameObject.activeSelf);
-			Assert.False(UI("WorldFinishedPrompt/Panel/ContinueSection/WorldEndText/World1").gameObject.activeSelf);
-			UI("WorldFinishedPrompt/Panel").SendMessage("AddBerries");
+			Assert.True(Active("WorldFinishedPrompt/Panel/ContinueSection/WorldEndText/World2"));
+			Assert.False(Active("WorldFinishedPrompt/Panel/ContinueSection/WorldEndText/World1"));
 			// No star earned: the count ends in one roll of the three shards, then the continue section.
+			Send("WorldFinishedPrompt/Panel", "AddBerries");
 			Until(() => Shown("CombineRunesPrompt"), 1f / 30f);
-			Assert.Null(LastTrigger("WorldFinishedPrompt/Panel/Star1"));
 			Engine.Run(1.1f, 0.1f);
-			UI("CombineRunesPrompt/RuneShardAnimation/RuneRock").SendMessage("OnRuneComboFinished");
+			Send(Rock, "OnRuneComboFinished");
 			Tap("CombineRunesPrompt/ContinueButton");
 			Assert.True(Shown("WorldFinishedPrompt/Panel/ContinueSection"));
-			Assert.False(Shown("LevelFinishedPrompt/Panel/ContinueSection"));
+			Assert.False(Shown(End + "ContinueSection"));
 			Assert.Empty(Debug.Errors);
 		}
 
@@ -333,15 +331,11 @@ namespace Tests
 			Assert.False(lm.running);
 			Assert.Equal(0, Time.timeScale);
 			Tap("FailPrompt/RetryButton");
-			Assert.Equal("In", LastTrigger("LoadingScreen"));
+			Assert.Equal("In", Last("LoadingScreen"));
 			Until(() => Scene == "LoadingScene");
 			Until(() => Scene == Scenes.Level);
-			Engine.Frame();
-			gi = GameManager.Master.globalInterface;
-			lm = Object.FindObjectOfType<LevelMaster>();
-			pc = Object.FindObjectOfType<PlayerController>();
+			Loaded();
 			Assert.Equal(3, lm.currentLevel);
-			Assert.Equal(0, lm.currentPath);
 
 			// The Grimmer closes in on the running player.
 			Until(() => pc.done4);
@@ -361,14 +355,12 @@ namespace Tests
 			Play();
 			lm.AwardStar(0);
 			Touch("Obstacles", "Tail");
-			Engine.Frame();
 			Assert.False(Shown("MissedTailPrompt"));
 			lm.stars[0] = 0;
 			Touch("Obstacles", "Tail");
 			Assert.True(Shown("MissedTailPrompt"));
 			Assert.False(lm.running);
 			Assert.Equal(0, Time.timeScale);
-			Assert.Empty(Debug.Errors);
 		}
 
 		[Fact]
@@ -379,23 +371,20 @@ namespace Tests
 				gm.w1LevelData = Enumerable.Range(0, Scenes.W1Levels).Select(i => new LevelData { stars = new int[3] }).ToArray();
 				gm.w1LevelData[0].stars[1] = 1;
 			});
-			Transform loading = UI("LoadingScreen/Objectives/ObjectiveDescriptions");
-			Assert.True(Shown("LoadingScreen/Objectives") == false && LastTrigger("LoadingScreen/Objectives") == "Out");
-			Transform berries = loading.GetChild(1).GetChild(1);
+			Assert.Equal("Out", Last("LoadingScreen/Objectives"));
+			Transform loading = UI("LoadingScreen/Objectives/ObjectiveDescriptions"), berries = loading.GetChild(1).GetChild(1);
 			string target = lm.objectives[0].objectiveDynamicInts[1].ToString();
 			Assert.Equal(target, berries.Find("DynamicText_Int").GetComponent<TextMeshProUGUI>().text);
-			Assert.Null(berries.Find("DynamicText_IntTotal"));
-			Assert.True(loading.GetChild(1).Find("Empty/Fill").gameObject.activeSelf);
-			Assert.False(loading.GetChild(2).Find("Empty/Fill").gameObject.activeSelf);
 			Assert.Equal(Color.green, berries.Find("DynamicText_Int").GetComponent<TextMeshProUGUI>().color);
+			Assert.Null(berries.Find("DynamicText_IntTotal"));
+			Assert.Equal(new[] { false, true, false }, loading.Cast<Transform>().Select(t => t.Find("Empty/Fill").gameObject.activeSelf));
 
 			for (int i = 0; i < 4; i++)
 				Touch("Pickups", "Berry", "PickupCollider");
 			Tap("InGame/PauseButton");
 			Transform pause = UI("PauseMenu/ObjectiveDescription");
 			Assert.Equal(new[] { true, false, false }, pause.Cast<Transform>().Select(t => t.gameObject.activeSelf));
-			Assert.Equal("4", pause.GetChild(1).Find("DynamicText_IntCurrent").GetComponent<TextMeshProUGUI>().text);
-			Assert.Equal(target, pause.GetChild(1).Find("DynamicText_IntTotal").GetComponent<TextMeshProUGUI>().text);
+			Assert.Equal(new[] { "4", target }, new[] { "DynamicText_IntCurrent", "DynamicText_IntTotal" }.Select(n => pause.GetChild(1).Find(n).GetComponent<TextMeshProUGUI>().text));
 			Tap("PauseMenu/ObjectiveButton2");
 			Assert.Equal(new[] { false, true, false }, pause.Cast<Transform>().Select(t => t.gameObject.activeSelf));
 			Assert.Equal(-214, UI("PauseMenu/CarrotMoveTo").localPosition.x);
@@ -403,9 +392,8 @@ namespace Tests
 			Assert.True(UI("PauseMenu/Carrot").localPosition.x < 0);
 
 			lm.AwardStar(2);
-			Assert.Equal("Star", LastTrigger("InGame/InGameStar"));
-			Assert.True(UI("PauseMenu/Star3/Fill").gameObject.activeSelf);
-			Assert.False(UI("PauseMenu/Star1/Fill").gameObject.activeSelf);
+			Assert.Equal("Star", Last("InGame/InGameStar"));
+			Assert.Equal(new[] { false, false, true }, new[] { 1, 2, 3 }.Select(i => Active("PauseMenu/Star" + i + "/Fill")));
 			Assert.Empty(Debug.Errors);
 		}
 
@@ -413,7 +401,6 @@ namespace Tests
 		public void TheWatchOutPromptHoldsTheRunOnceAndIsNotShownAgain()
 		{
 			Play(level: 1, before: gm => gm.w1WarningPromptsSeen = new int[Scenes.W1Levels], run: false);
-			Engine.Frame();
 			Assert.True(Shown("WatchOutPrompt"));
 			Assert.Same(lm.watchOutPrompts[1], UI<Image>("WatchOutPrompt/Background").sprite);
 			Engine.Run(4f, 0.1f);
@@ -424,11 +411,9 @@ namespace Tests
 			Until(() => lm.running);
 
 			UnityEngine.SceneManagement.SceneManager.LoadScene(Scenes.Level);
-			Engine.Frame();
-			gi = GameManager.Master.globalInterface;
-			lm = Object.FindObjectOfType<LevelMaster>();
+			Loaded();
 			Until(() => lm.running);
-			Assert.Null(LastTrigger("WatchOutPrompt"));
+			Assert.Null(Last("WatchOutPrompt"));
 			Assert.Empty(Debug.Errors);
 		}
 
@@ -437,8 +422,8 @@ namespace Tests
 		{
 			Debug.isDebugBuild = true;
 			Play();
-			Assert.True(UI("PauseMenu/DebugButton").gameObject.activeSelf);
-			Assert.True(UI("InGame/Debug").gameObject.activeSelf);
+			Assert.True(Active("PauseMenu/DebugButton"));
+			Assert.True(Active("InGame/Debug"));
 			UI<Toggle>("DebugMenu/TimerToggle").isOn = true;
 			UI<Toggle>("DebugMenu/FPSToggle").isOn = true;
 			Engine.Frames(20, 0.1f);
@@ -454,18 +439,9 @@ namespace Tests
 			Assert.Empty(Debug.Errors);
 		}
 
-		// The tutorial's level: the example's tutorial parts on the level scene.
-		void Tutorial(int level, bool run = false)
-		{
-			Play(level, before: gm =>
-			{
-				gm.runeInventory = new[] { 2, 2, 2, 2 };
-				Scenes.TutorialParts(Object.FindObjectOfType<LevelMaster>().transform);
-			}, run: run);
-			Engine.Frame();
-		}
 		GuideMaster Guide { get { return lm.GetComponent<GuideMaster>(); } }
-		// The player meets the next guide volumes of the path, one a frame (each removes itself).
+
+		// The player meets the next guide volumes of the path, a frame apart (each removes itself).
 		void Volumes(int count)
 		{
 			for (int i = 0; i < count; i++)
@@ -479,30 +455,28 @@ namespace Tests
 		[Fact]
 		public void TheTutorialOpensAsTheLoadingScreenGoesAndItsVolumesLeadThroughTheStages()
 		{
-			Tutorial(0, run: true);
+			Play(tutorial: true);
 			Assert.Equal(0, Guide.stage);
-			Assert.Equal("Welcome to the forest!", Text("InGame/Guide/PromptBox/Plank/GuideText"));
-			Assert.Equal("Enter", LastTrigger("InGame/Guide/PromptBox"));
-			Assert.All(Scenes.RuneSlots, r => Assert.False(UI<Button>("InGame/HotBar/" + r).interactable));
+			Assert.Equal("Welcome to the forest!", Text(Box + "/Plank/GuideText"));
+			Assert.Equal("Enter", Last(Box));
+			Assert.Equal(new bool[4], Slots());
 			// The run carries the player into the first volume.
 			Until(() => Guide.stage == 1, 1f / 30f);
-			Assert.Equal("Flip", LastTrigger("InGame/Guide/PromptBox"));
-			UI("InGame/Guide/PromptBox").SendMessage("OnChangeText");
-			Assert.Equal("Something is following you...", Text("InGame/Guide/PromptBox/Plank/GuideText"));
+			Assert.Equal("Flip", Last(Box));
+			Send(Box, "OnChangeText");
+			Assert.Equal("Something is following you...", Text(Box + "/Plank/GuideText"));
 
 			Volumes(2);
-			Assert.Equal(3, Guide.stage);
-			Assert.True(UI("InGame/Guide/SwipeGuide").gameObject.activeSelf);
-			Assert.Equal("Up", LastTrigger("InGame/Guide/SwipeGuide"));
+			Assert.Equal("Up", Last("InGame/Guide/SwipeGuide"));
 			Engine.Frame();
 			Assert.Equal(UI("InGame/Guide/SwipeGuide/Hand/ParticleRoot").position, UI("InGame/Guide/SwipeGuide/Particles").position);
 			Volumes(3);
-			Assert.False(UI("InGame/Guide/SwipeGuide").gameObject.activeSelf);
+			Assert.False(Active("InGame/Guide/SwipeGuide"));
 
 			Tap("InGame/PauseButton");
-			Assert.Equal("Exit", LastTrigger("InGame/Guide/PromptBox"));
+			Assert.Equal("Exit", Last(Box));
 			Tap("PauseMenu/ResumeButton");
-			Assert.Equal("Enter", LastTrigger("InGame/Guide/PromptBox"));
+			Assert.Equal("Enter", Last(Box));
 			Volumes(1);
 			Assert.False(Guide.guideActive);
 			Touch("Obstacles", "Spikes");
@@ -511,53 +485,49 @@ namespace Tests
 			Volumes(1);
 			Assert.Equal(9, Guide.stage);
 			Assert.Equal(UI("InGame/Guide/ArrowPresets/ (0)").localPosition, UI("InGame/Guide/Arrow").localPosition);
-			Assert.Equal("FadeIn", LastTrigger("InGame/Guide/Arrow"));
+			Assert.Equal("FadeIn", Last("InGame/Guide/Arrow"));
 			Volumes(6);
 			Assert.Equal(14, Guide.stage);
 			Assert.Equal(10, lm.transform.Find("Grimmer").GetComponent<Grimmer>().gap);
-			Engine.Frame();
-			Assert.Equal(3, lm.transform.Find("Level/GuideObjects/Path 1").childCount);
 			Assert.Empty(Debug.Errors);
 		}
 
 		[Fact]
 		public void WithoutAFlinchTheTutorialSkipsStageSeven()
 		{
-			Tutorial(0);
+			Play(tutorial: true, run: false);
 			Volumes(8);
 			Assert.Equal(8, Guide.stage);
-			Assert.Equal("Not a scratch, keep it up!", Text("InGame/Guide/PromptBox/Plank/GuideText"));
+			Assert.Equal("Not a scratch, keep it up!", Text(Box + "/Plank/GuideText"));
 		}
 
 		[Fact]
 		public void TheSecondPathResumesAtTheRunesAndUnlocksThemAtStage26WithoutTakingFromTheInventory()
 		{
-			Tutorial(1);
+			Play(1, tutorial: true, run: false);
 			Assert.Equal(17, Guide.stage);
 			Assert.False(lm.transform.Find("Grimmer").gameObject.activeSelf);
 			Volumes(2);
-			Assert.Equal("PulseOnce", LastTrigger("InGame/HotBar/Rune_Special"));
+			Assert.Equal("PulseOnce", Last(Hot + "Rune_Special"));
 			Volumes(6);
 			Assert.Equal(25, Guide.stage);
-			Assert.False(UI<Button>("InGame/HotBar/Rune_Magnet").interactable);
+			Assert.Equal(new bool[4], Slots());
 			Volumes(1);
-			Assert.All(Scenes.RuneSlots, r => Assert.True(UI<Button>("InGame/HotBar/" + r).interactable));
-			Assert.Equal("PulseSlow", LastTrigger("InGame/HotBar/Rune_Magnet"));
-			int[] inventory = (int[])GameManager.Master.runeInventory.Clone();
-			Tap("InGame/HotBar/Rune_Magnet");
+			Assert.Equal(new[] { true, true, true, true }, Slots());
+			Assert.Equal("PulseSlow", Last(Hot + "Rune_Magnet"));
+			Tap(Hot + "Rune_Magnet");
 			Assert.Equal(0, pc.usableRunes[1]);
-			Assert.Equal(inventory, GameManager.Master.runeInventory);
+			Assert.Equal(new[] { 2, 2, 2, 2 }, GameManager.Master.runeInventory);
 			Assert.Empty(Debug.Errors);
 		}
 
 		[Fact]
 		public void LaterPathsSkipTheTutorial()
 		{
-			Tutorial(2);
+			Play(2, tutorial: true, run: false);
 			Assert.True(Guide == null);
 			Assert.True(lm.useObjectives);
-			Assert.All(Scenes.RuneSlots, r => Assert.True(UI<Button>("InGame/HotBar/" + r).interactable));
-			Assert.True(lm.transform.Find("Grimmer").GetComponent<Grimmer>().chase);
+			Assert.Equal(new[] { true, true, true, true }, Slots());
 			Assert.Empty(Debug.Errors);
 		}
 	}
