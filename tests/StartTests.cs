@@ -11,13 +11,10 @@ namespace Tests
 {
 	public class StartTests
 	{
-		// Engine.Reset leaves the last test's components alive, so the old Master would stay.
-		static string Start(string scene = Scenes.First, string root = null) { GameManager.Master = null; return TestGame.Start(scene, root); }
-
 		[Fact]
 		public void BootKeepsOneGameManagerAndOpensTheFirstLevels()
 		{
-			Start();
+			TestGame.Start();
 			GameManager first = GameManager.Master;
 			Engine.Frame();
 			SceneManager.LoadScene("LoadingScene");
@@ -35,7 +32,7 @@ namespace Tests
 		public void DebugBuildUnlocksAllLevels()
 		{
 			Debug.isDebugBuild = true;
-			try { Start(); Engine.Frame(); }
+			try { TestGame.Start(); Engine.Frame(); }
 			finally { Debug.isDebugBuild = false; }
 			Assert.All(GameManager.Master.w1LevelLockState, s => Assert.Equal(1, s));
 			Assert.All(GameManager.Master.w2LevelLockState, s => Assert.Equal(1, s));
@@ -45,7 +42,7 @@ namespace Tests
 		[Fact]
 		public void SaveComesBackAtTheNextStartAndIsUploaded()
 		{
-			string root = Start();
+			string root = TestGame.Start();
 			Engine.Frame();
 			GameManager gm = GameManager.Master;
 			gm.berries = 120;
@@ -63,7 +60,7 @@ namespace Tests
 			Engine.Frame();
 			Assert.True(File.Exists(Firebase.Storage.FirebaseStorage.LocalPathOf("gs://YOUR_FIREBASE_STORAGE_BUCKET/ann/master.dat")));
 
-			Start(root: root);
+			TestGame.Start(root: root);
 			gm = GameManager.Master;
 			Assert.Equal(120, gm.berries);
 			Assert.Equal(3, gm.runeInventory[2]);
@@ -80,7 +77,7 @@ namespace Tests
 		[Fact]
 		public void WithoutASaveFileTheValuesStay()
 		{
-			string root = Start();
+			TestGame.Start();
 			Engine.Frame();
 			File.Delete(Path.Combine(Application.persistentDataPath, "master.dat"));
 			GameManager.Master.berries = 7;
@@ -93,7 +90,7 @@ namespace Tests
 		[InlineData("MainMenu")]
 		public void LoadingSceneSendsOnToTheSceneAskedWithItsBuildText(string scene)
 		{
-			Start();
+			TestGame.Start();
 			Engine.Frame();
 			MasterLoader loader = GameManager.Master.masterLoader;
 			// As GlobalInterface's retry, next level and quit do.
@@ -111,7 +108,7 @@ namespace Tests
 		[Fact]
 		public void LevelCompleteOpensTheNextLevelAndTheDarkOneAfterThreeStars()
 		{
-			Start(Scenes.Level);
+			TestGame.Start(Scenes.Level);
 			Engine.Frame();
 			GameManager gm = GameManager.Master;
 			gm.currentLevel = 2;
@@ -128,7 +125,7 @@ namespace Tests
 		[Fact]
 		public void LastLevelOfWorldOneOpensWorldTwo()
 		{
-			Start(Scenes.Level);
+			TestGame.Start(Scenes.Level);
 			Engine.Frame();
 			GameManager gm = GameManager.Master;
 			gm.currentLevel = Scenes.W1Levels - 1;
@@ -142,7 +139,7 @@ namespace Tests
 		[Fact]
 		public void AdsResetOncePastTheResetTimeAndSignUpPromptWaits()
 		{
-			Start();
+			TestGame.Start();
 			Engine.Frame();
 			GameManager gm = GameManager.Master;
 			gm.adsWatchedToday = 3;
@@ -162,7 +159,7 @@ namespace Tests
 		[Fact]
 		public void SoundsGoToTheirChannelAndOneShotsAreRemoved()
 		{
-			Start();
+			TestGame.Start();
 			Engine.Frame();
 			SoundManager sm = GameManager.Master.soundManager;
 			AudioSource hit = sm.NewSound(Scenes.Clip("hit", 1f));
@@ -192,7 +189,7 @@ namespace Tests
 		[Fact]
 		public void KeyZWritesNumberedScreenshots()
 		{
-			Start();
+			TestGame.Start();
 			for (int i = 0; i < 2; i++) { Input.Press(KeyCode.Z); Engine.Frame(); Input.Release(KeyCode.Z); Engine.Frame(); }
 			string[] shots = Directory.GetFiles(Path.Combine(Application.dataPath, "Screenshots")).Select(Path.GetFileName).OrderBy(n => n).ToArray();
 			Assert.Equal(2, shots.Length);
