@@ -21,7 +21,7 @@ namespace Example
 			SceneManager.Boot(scene);
 			var shown = new Dictionary<object, string>();
 			string save = System.IO.Path.Combine(Application.persistentDataPath, "master.dat");
-			DateTime saved = System.IO.File.GetLastWriteTimeUtc(save);
+			DateTime saved = default(DateTime);
 			for (float t = 0; t < seconds && !Application.isQuitting; t += 0.5f)
 			{
 				Engine.Run(0.5f);
@@ -32,7 +32,7 @@ namespace Example
 						if (pair.Value.Trim().Length > 0)
 							Console.WriteLine("[screen] " + Device.PathOf(((Component)pair.Key).transform) + ": " + pair.Value.Replace("\n", " | "));
 					}
-				if (System.IO.File.GetLastWriteTimeUtc(save) != saved)
+				if (System.IO.File.Exists(save) && System.IO.File.GetLastWriteTimeUtc(save) != saved)
 				{
 					saved = System.IO.File.GetLastWriteTimeUtc(save);
 					Console.WriteLine("[save] " + Device.Saved(GameManager.Master.rawData));
@@ -67,7 +67,7 @@ namespace Example
 				if (t.enabled) yield return new KeyValuePair<object, string>(t, t.text ?? "");
 		}
 
-		/// <summary>What master.dat was last written with, in short.</summary>
+		/// <summary>What master.dat was last written with (or read back from at the start), in short.</summary>
 		public static string Saved(MasterRawData d)
 		{
 			Func<int[], string> all = a => a == null ? "-" : string.Concat(a);
