@@ -55,17 +55,19 @@ namespace UnityEngine
 		{
 			Time.Advance(dt);
 			Input.BeginFrame();
-			foreach (MonoBehaviour b in Behaviours())
+			// What is made during the frame starts and updates from the next one.
+			List<MonoBehaviour> behaviours = Behaviours();
+			foreach (MonoBehaviour b in behaviours)
 				if (b.live && !b.started && !b.destroyed) { b.started = true; Call(b, "Start"); }
 			if (Time.timeScale > 0f)
 			{
-				foreach (MonoBehaviour b in Behaviours()) if (b.live) Call(b, "FixedUpdate");
+				foreach (MonoBehaviour b in behaviours) if (b.live && b.started) Call(b, "FixedUpdate");
 				Physics.Step();
 			}
-			foreach (MonoBehaviour b in Behaviours()) if (b.live) Call(b, "Update");
+			foreach (MonoBehaviour b in behaviours) if (b.live && b.started) Call(b, "Update");
 			ResumeCoroutines(false);
-			RunInvokes();
-			foreach (MonoBehaviour b in Behaviours()) if (b.live) Call(b, "LateUpdate");
+			RunInvokes(behaviours);
+			foreach (MonoBehaviour b in behaviours) if (b.live && b.started) Call(b, "LateUpdate");
 			ResumeCoroutines(true);
 			EndOfFrame();
 		}
@@ -92,7 +94,7 @@ namespace UnityEngine
 			}
 		}
 
-		internal static IEnumerable<MonoBehaviour> Behaviours()
+		internal static List<MonoBehaviour> Behaviours()
 		{
 			var list = new List<MonoBehaviour>();
 			foreach (GameObject go in LiveObjects()) list.AddRange(go.components.OfType<MonoBehaviour>());
@@ -233,9 +235,9 @@ namespace UnityEngine
 			catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return null; }
 		}
 
-		static void RunInvokes()
+		static void RunInvokes(List<MonoBehaviour> behaviours)
 		{
-			foreach (MonoBehaviour b in Behaviours())
+			foreach (MonoBehaviour b in behaviours)
 				foreach (Invocation inv in b.invokes.ToArray())
 				{
 					if (Time.time < inv.at || !b.isActiveAndEnabled) continue;
