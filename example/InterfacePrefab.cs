@@ -24,7 +24,7 @@ namespace Example
 			root.AddComponent<Canvas>();
 			GlobalInterface gi = root.AddComponent<GlobalInterface>();
 			SettingsObject(root.transform, language);
-			InterfaceParts.Build(root.transform, gi);
+			InterfaceParts.Build(root.transform, gi, language);
 			prefab = root;
 		}
 
@@ -95,7 +95,7 @@ namespace Example
 			return b;
 		}
 
-		public static void Build(Transform root, GlobalInterface gi)
+		public static void Build(Transform root, GlobalInterface gi, int language)
 		{
 			gi.berryColor = new Color(0.8f, 0.1f, 0.3f);
 			gi.melonColor = new Color(0.3f, 0.8f, 0.2f);
@@ -115,10 +115,12 @@ namespace Example
 			EndPrompt(root, gi, "LevelFinishedPrompt", true);
 			EndPrompt(root, gi, "WorldFinishedPrompt", false);
 			CombineRunesPrompt(root, gi);
-			foreach (string name in new[] { "FailPrompt", "CaughtPrompt", "MissedTailPrompt" })
+			string[][] stops = { new[] { "FailPrompt", "You fell!", "Þú dast!" }, new[] { "CaughtPrompt", "The Grimmer caught you!", "Grimmerinn náði þér!" },
+				new[] { "MissedTailPrompt", "You missed the tail!", "Þú misstir af halanum!" } };
+			foreach (string[] stop in stops)
 			{
-				Transform p = Panel(root, name);
-				Label(p, "Title", name);
+				Transform p = Panel(root, stop[0]);
+				Label(p, "Title", stop[1 + language]);
 				Tap(p, "RetryButton", gi.OnRetryLevel);
 				Tap(p, "QuitButton", gi.OnQuit);
 			}
