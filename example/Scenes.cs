@@ -15,6 +15,8 @@ namespace Example
 			SceneManager.Register("LoadingScene", LoadingScene);
 			SceneManager.Register("MainMenu", () => MainMenuScene());
 			SceneManager.Register(Level, () => GameScene());
+			// The first level is the level scene with the tutorial's guide.
+			SceneManager.Register(Tutorial, () => { GameScene(); TutorialParts(Object.FindObjectOfType<LevelMaster>().transform); });
 		}
 
 		// The main menu scene, and the parts of it that the store and the accounts add.
