@@ -15,8 +15,8 @@ namespace Example
 {
 	public static partial class Scenes
 	{
-		/// <summary>The menu's tracks are the first children of "Music"; the store's follow them.</summary>
-		public const int MenuTracks = 10, StoreTracks = 2;
+		/// <summary>The store's tracks are the first children of "Music"; the menu's start at the eleventh.</summary>
+		public const int StoreTracks = 10, MenuTracks = 2;
 		public static readonly string[] LanguageNames = { "English", "Íslenska" };
 		/// <summary>The audio sliders, named as their volumes are kept in the prefs.</summary>
 		public static readonly string[] VolumeNames = { "Volume_Master", "Volume_FX", "Volume_Music", "Volume_Ambient" };
@@ -42,21 +42,18 @@ namespace Example
 			GameManagerObject();
 			// Made before GlobalAudio, whose child is also "Music": GameObject.Find("Music") finds this one.
 			var music = new GameObject("Music");
-			for (int i = 0; i < MenuTracks + StoreTracks; i++)
+			for (int i = 0; i < StoreTracks + MenuTracks; i++)
 			{
-				AudioSource track = Child(music.transform, i < MenuTracks ? "Menu" + i : "Store" + (i - MenuTracks), typeof(AudioSource)).GetComponent<AudioSource>();
+				AudioSource track = Child(music.transform, i < StoreTracks ? "Store" + i : "Menu" + (i - StoreTracks), typeof(AudioSource)).GetComponent<AudioSource>();
 				track.clip = Clip(track.name, 120f);
 				track.loop = true;
-				track.volume = i < MenuTracks ? 1f : 0f;
+				track.volume = i < StoreTracks ? 0f : 1f;
 				track.Play();
 			}
 
 			var level = new GameObject("Level");
 			MainMenuHelper helper = level.AddComponent<MainMenuHelper>();
 			helper.associatedAudio = new[] { Clip("BookFlop"), Clip("CandleSnuff") };
-			// The first child of Level leads four deep to the menu camera (StoreManager, on a child of Level, finds it so).
-			GameObject cam = Child(Child(Child(Child(level.transform, "CameraRig").transform, "Pivot").transform, "Arm").transform, "Main Camera", typeof(Camera), typeof(Animator));
-			cam.tag = "MainCamera";
 			Child(level.transform, "BookRoot", typeof(Animator));
 			Transform candle = Child(level.transform, "candlestick", typeof(Animator)).transform;
 			Child(candle, "Point light", typeof(Light));
@@ -71,17 +68,23 @@ namespace Example
 			logo.events = new[] { nameof(GlobalFadeHelper.OnTransition), nameof(GlobalFadeHelper.DropTheBass) };
 			new GameObject("EventSystem", typeof(EventSystem), typeof(AnimatorWatch));
 
-			helper.mainMenuPrefabs = Enumerable.Range(0, Languages).Select(l => MenuPrefab(l, helper, cam.GetComponent<Animator>())).ToArray();
+			helper.mainMenuPrefabs = Enumerable.Range(0, Languages).Select(l => MenuPrefab(l, helper)).ToArray();
 			GlobalAudio();
 		}
 
-		/// <summary>The menu for a language: MainMenu on its root, the title, the buttons and world select, the credits, Settings.</summary>
-		static GameObject MenuPrefab(int language, MainMenuHelper helper, Animator cam)
+		/// <summary>
+		/// The menu for a language: MainMenu on its root, the menu camera, the title, the buttons and world select, the
+		/// credits, Settings. The first child leads four deep to the camera (StoreManager, on a child of the root, finds it so).
+		/// </summary>
+		static GameObject MenuPrefab(int language, MainMenuHelper helper)
 		{
 			GameObject root = Engine.Prefab("MainMenu_" + LanguageNames[language]);
 			MainMenu mm = root.AddComponent<MainMenu>();
 			mm.music = new AudioSource[MenuTracks];
 			Transform t = root.transform;
+			GameObject camera = Child(Child(Child(Child(t, "CameraRig").transform, "Pivot").transform, "Arm").transform, "Main Camera", typeof(Camera), typeof(Animator));
+			camera.tag = "MainCamera";
+			Animator cam = camera.GetComponent<Animator>();
 
 			Animator title = FadePanel(t, "TitleScreen");
 			TextLabel(title.transform, "Title", language == 0 ? "Tap to start" : "Ýttu til að byrja");
@@ -287,8 +290,9 @@ namespace Example
 
 		public void Run()
 		{
-			MethodInfo m = target.GetType().GetMethods().First(x => x.Name == method && x.GetParameters().Length == 1 && x.GetParameters()[0].ParameterType.IsInstanceOfType(argument));
-			try { m.Invoke(target, new[] { argument }); }
+			// A null argument calls the method without one.
+			MethodInfo m = target.GetType().GetMethods().First(x => x.Name == method && x.GetParameters().Length == (argument == null ? 0 : 1) && (argument == null || x.GetParameters()[0].ParameterType.IsInstanceOfType(argument)));
+			try { m.Invoke(target, argument == null ? null : new[] { argument }); }
 			catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
 		}
 		public void Run(bool value) { Run(); }

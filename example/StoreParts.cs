@@ -1,7 +1,8 @@
 // The store's parts of the "MainMenu" scene: the overlay StoreScreen under Settings and the world-space
-// StoreScreen of the menu prefab with everything StoreManager finds there, the menu's store button, and
-// Level/StoreArea (StoreManager, the changing room with both characters' skins). The store's catalog of
-// berry packs is set here, as the purchasing service gives it once the store's buttons exist.
+// StoreScreen of the menu prefab (with StoreManager, so that a language's new menu has its own) with everything
+// StoreManager finds there, the menu's store button, and Level/StoreArea (the changing room with both
+// characters' skins). The store's catalog of berry packs is set here, as the purchasing service gives it once
+// the store's buttons exist.
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -28,7 +29,21 @@ namespace Example
 			IAPButton.IAPButtonStoreManager.SetCatalog("USD", ("berrypack01", "0.99"), ("berrypack02", "1.99"), ("berrypack03", "3.99"), ("berrypack04", "6.99"));
 
 			GameObject area = Child(level, "StoreArea");
-			StoreManager sm = area.AddComponent<StoreManager>();
+			// Skin i of each character, in PlayerController.Characters order.
+			GameObject room = Child(area.transform, "ChangingRoom", typeof(Animator));
+			foreach (string character in new[] { "Trym", "Freia" })
+			{
+				Transform skins = Child(room.transform, character).transform;
+				for (int i = 0; i < Skins; i++)
+					Child(skins, character + "_Skin" + i, typeof(Animator)).SetActive(false);
+			}
+		}
+
+		static partial void StoreParts(Transform menuPrefab, Transform settings)
+		{
+			MainMenu mm = menuPrefab.GetComponent<MainMenu>();
+			Animator world = menuPrefab.Find("StoreScreen").GetComponent<Animator>();
+			StoreManager sm = world.gameObject.AddComponent<StoreManager>();
 			sm.associatedAudio = new[] { Clip("TrymSkinBought"), Clip("FreiaSkinBought"), Clip("BerriesBought"), Clip("Coins"), Clip("StoreError") };
 			sm.playerSounds = new PlayerSounds[2];
 			for (int c = 0; c < 2; c++)
@@ -52,25 +67,9 @@ namespace Example
 			};
 			sm.musicToFadeIn = new AudioSource[MenuTracks];
 			sm.musicToFadeOut = new AudioSource[StoreTracks];
-
-			// Skin i of each character, in PlayerController.Characters order.
-			GameObject room = Child(area.transform, "ChangingRoom", typeof(Animator));
-			foreach (string character in new[] { "Trym", "Freia" })
-			{
-				Transform skins = Child(room.transform, character).transform;
-				for (int i = 0; i < Skins; i++)
-					Child(skins, character + "_Skin" + i, typeof(Animator)).SetActive(false);
-			}
-		}
-
-		static partial void StoreParts(Transform menuPrefab, Transform settings)
-		{
-			StoreManager sm = Object.FindObjectOfType<StoreManager>();
-			MainMenu mm = menuPrefab.GetComponent<MainMenu>();
-			Animator world = menuPrefab.Find("StoreScreen").GetComponent<Animator>();
 			Animator buttons = menuPrefab.Find("UI/Buttons").GetComponent<Animator>();
 			Animator worldSelect = menuPrefab.Find("UI/WorldSelect").GetComponent<Animator>();
-			Animator cam = GameObject.Find("Level").transform.GetChild(0).GetChild(0).GetChild(0).GetChild(0).GetComponent<Animator>();
+			Animator cam = menuPrefab.GetChild(0).GetChild(0).GetChild(0).GetChild(0).GetComponent<Animator>();
 
 			// The menu's store button; the store's exit brings the menu back.
 			Button enter = SoundControl<Button>(buttons.transform, "StoreButton");
@@ -142,7 +141,11 @@ namespace Example
 			UiNode(panel, "RuneIcon", typeof(Image));
 			TextLabel(panel, "BerryPrice", "");
 			TMP_InputField amount = UiNode(panel, "AmountField", typeof(TMP_InputField)).GetComponent<TMP_InputField>();
-			amount.onEndEdit.AddListener(text => sm.OnInputRuneAmount());
+			TextCall typed = amount.gameObject.AddComponent<TextCall>();
+			typed.target = sm;
+			typed.method = nameof(StoreManager.OnInputRuneAmount);
+			typed.argument = null; // no argument (AddComponent starts the field as an object)
+			amount.onEndEdit.AddListener(typed.Run);
 			foreach (var (name, step) in new[] { ("LessButton", -1), ("MoreButton", 1) })
 			{
 				Button b = SoundControl<Button>(amount.transform, name);

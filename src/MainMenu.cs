@@ -12,10 +12,10 @@ public class MainMenu : MonoBehaviour
 
 	void Start()
 	{
-		// The menu's tracks are the first children of the scene's "Music"; the store's come after.
+		// The store's tracks are the first children of the scene's "Music"; the menu's start at the eleventh, as StoreManager finds them.
 		for(int i = 0; i < music.Length; i++)
 		{
-			music[i] = GameObject.Find("Music").transform.GetChild(i).GetComponent<AudioSource>();
+			music[i] = GameObject.Find("Music").transform.GetChild(10 + i).GetComponent<AudioSource>();
 		}
 	}
 

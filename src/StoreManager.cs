@@ -68,11 +68,11 @@ public class StoreManager : MonoBehaviour
 
 		for (int i = 0; i < musicToFadeIn.Length; i++)
 		{
-            musicToFadeIn[i] = GameObject.Find("Music").transform.GetChild(i).GetComponent<AudioSource>();
+            musicToFadeIn[i] = GameObject.Find("Music").transform.GetChild(10 + i).GetComponent<AudioSource>();
 		}
         for (int i = 0; i < musicToFadeOut.Length; i++)
         {
-            musicToFadeOut[i] = GameObject.Find("Music").transform.GetChild(10 + i).GetComponent<AudioSource>();
+            musicToFadeOut[i] = GameObject.Find("Music").transform.GetChild(i).GetComponent<AudioSource>();
         }
 
         SetBerryCount();

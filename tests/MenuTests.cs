@@ -65,7 +65,7 @@ namespace Tests
 		public void ZoomingIntoTheBookFadesTheMusicOutAndItFadesBackIn()
 		{
 			MainMenu mm = OpenMenu();
-			Assert.Equal(Enumerable.Range(0, 10).Select(i => "Menu" + i), mm.music.Select(m => m.name));
+			Assert.Equal(Enumerable.Range(0, Example.Scenes.MenuTracks).Select(i => "Menu" + i), mm.music.Select(m => m.name));
 			Assert.Same(GameObject.Find("Music").transform, mm.music[0].transform.parent);
 			GameObject.Find("Level").SendMessage("SwitchZoom", false);
 			GameObject.Find("Level").SendMessage("OnFinishedZoom");

@@ -293,5 +293,22 @@ namespace Tests
 			Engine.Frames(2);
 			Assert.False(BannerView.Last.IsShowing || ads.removeBanner);
 		}
+
+		[Fact]
+		public void StoreWorksInTheMenuMadeByALanguageChange()
+		{
+			Transform settings = OpenMenu().transform.Find("Settings");
+			Tap(settings, "LanguagePrompt/PickÍslenska");
+			Tap(settings, "LanguagePrompt/ContinueButton");
+			Engine.Frame();
+			ShowButtons();
+			MainMenu mm = UnityEngine.Object.FindObjectOfType<MainMenu>();
+			Tap(mm.transform, "UI/Buttons/StoreButton");
+			Tap(mm.transform, "StoreScreen/Buttons/BerryShopButton");
+			Engine.Run(2.1f);
+			Assert.Equal("BerryShopIn", Camera.main.GetComponent<Animator>().triggers.Last());
+			Assert.Equal(1f, GameObject.Find("Music").transform.Find("Store0").GetComponent<AudioSource>().volume, 1);
+			Assert.Empty(Debug.Errors);
+		}
 	}
 }
