@@ -33,8 +33,6 @@ namespace TMPro
             }
         }
 
-        public bool isFocused { get { return m_Focused; } }
-
         public void ActivateInputField()
         {
             if (IsActive() && IsInteractable())

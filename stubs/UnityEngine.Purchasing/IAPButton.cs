@@ -16,7 +16,6 @@ namespace UnityEngine.Purchasing
             private readonly List<System.Action<Product, PurchaseFailureReason>> calls = new List<System.Action<Product, PurchaseFailureReason>>();
 
             public void AddListener(System.Action<Product, PurchaseFailureReason> call) { calls.Add(call); }
-            public void RemoveListener(System.Action<Product, PurchaseFailureReason> call) { calls.Remove(call); }
 
             public void Invoke(Product product, PurchaseFailureReason reason)
             {

@@ -1,6 +1,6 @@
 // Stand-in for the game engine's player loop: the one static entry (Engine.Frame) that a host (the
 // example, the tests) calls to run frames. It keeps the scene's objects, calls Awake, OnEnable, Start,
-// FixedUpdate, Update and LateUpdate, runs coroutines and Invoke timers, sends trigger messages,
+// FixedUpdate, Update and LateUpdate, runs coroutines, sends trigger messages,
 // destroys objects at the end of the frame and loads scenes through the builders the host registered.
 using System;
 using System.Collections;
@@ -13,8 +13,6 @@ namespace UnityEngine
 {
 	public static class Engine
 	{
-		internal class Invocation { public string method; public float at; public float repeat; }
-
 		static readonly List<GameObject> roots = new List<GameObject>();
 		static readonly List<Object> endOfFrameDestroys = new List<Object>();
 		static readonly List<KeyValuePair<Object, float>> timedDestroys = new List<KeyValuePair<Object, float>>();
@@ -66,7 +64,6 @@ namespace UnityEngine
 			}
 			foreach (MonoBehaviour b in behaviours) if (b.live && b.started) Call(b, "Update");
 			ResumeCoroutines(false);
-			RunInvokes(behaviours);
 			foreach (MonoBehaviour b in behaviours) if (b.live && b.started) Call(b, "LateUpdate");
 			ResumeCoroutines(true);
 			EndOfFrame();
@@ -235,17 +232,6 @@ namespace UnityEngine
 			catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return null; }
 		}
 
-		static void RunInvokes(List<MonoBehaviour> behaviours)
-		{
-			foreach (MonoBehaviour b in behaviours)
-				foreach (Invocation inv in b.invokes.ToArray())
-				{
-					if (Time.time < inv.at || !b.isActiveAndEnabled) continue;
-					if (inv.repeat >= 0) inv.at += Math.Max(inv.repeat, 1e-4f); else b.invokes.Remove(inv);
-					CallByName(b, inv.method, null);
-				}
-		}
-
 		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
 		{
 			if (!owner.gameObject.activeInHierarchy)
@@ -280,7 +266,6 @@ namespace UnityEngine
 
 	public sealed class WaitForSeconds : YieldInstruction { internal float seconds; public WaitForSeconds(float seconds) { this.seconds = seconds; } }
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
 	public class WaitForSecondsRealtime : CustomYieldInstruction
 	{
 		float until;
@@ -293,21 +278,12 @@ namespace UnityEngine
 		public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
 		public override bool keepWaiting { get { return !predicate(); } }
 	}
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		readonly Func<bool> predicate;
-		public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-		public override bool keepWaiting { get { return predicate(); } }
-	}
 
 	public class AsyncOperation : YieldInstruction
 	{
 		internal bool finished;
-		internal float progressValue;
 		public virtual bool isDone { get { return finished; } }
-		public virtual float progress { get { return finished ? 1f : progressValue; } }
 		public bool allowSceneActivation = true;
-		public int priority;
 	}
 
 	public sealed class Coroutine : YieldInstruction
@@ -315,7 +291,6 @@ namespace UnityEngine
 		internal readonly MonoBehaviour owner;
 		readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		internal bool done;
-		internal string methodName;
 		object waitingOn;
 		float resumeAt;
 		int yieldFrame;

@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
+	public enum ForceMode { Force = 0, Impulse = 1, Acceleration = 5 }
 
 	public struct LayerMask
 	{
@@ -16,18 +16,12 @@ namespace UnityEngine
 		/// <summary>Layer names; the host may name more.</summary>
 		public static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "Guide", "Ground" };
 		public static int NameToLayer(string name) { return System.Array.IndexOf(names, name); }
-		public static string LayerToName(int layer) { return layer >= 0 && layer < names.Length ? names[layer] : ""; }
-		public static int GetMask(params string[] layerNames) { int m = 0; foreach (string n in layerNames) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; } return m; }
 	}
 
 	public struct RaycastHit
 	{
 		public Vector3 point;
 		public Vector3 normal;
-		public float distance;
-		public Collider collider;
-		public Transform transform { get { return collider == null ? null : collider.transform; } }
-		public Rigidbody rigidbody { get { return collider == null ? null : collider.attachedRigidbody; } }
 	}
 
 	public class Collider : Component
@@ -37,7 +31,6 @@ namespace UnityEngine
 		public bool isTrigger;
 		public Vector3 center;
 		public Vector3 size = Vector3.one;
-		public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
 		/// <summary>The world-space box: center and size scaled by the object's scale, rotation ignored.</summary>
 		public Bounds bounds
 		{
@@ -48,39 +41,26 @@ namespace UnityEngine
 			}
 		}
 		public Vector3 ClosestPointOnBounds(Vector3 position) { return bounds.ClosestPoint(position); }
-		public Vector3 ClosestPoint(Vector3 position) { return bounds.ClosestPoint(position); }
 		internal bool Live { get { return enabledValue && !destroyed && gameObject.activeInHierarchy; } }
 	}
 	public class BoxCollider : Collider { }
-	public class SphereCollider : Collider
-	{
-		public float radius { get { return size.x / 2f; } set { size = Vector3.one * value * 2f; } }
-	}
-	public class CapsuleCollider : Collider { }
-	public class MeshCollider : Collider { }
+	public class SphereCollider : Collider { }
 
 	public class Rigidbody : Component
 	{
 		public Vector3 velocity;
-		public Vector3 angularVelocity;
 		public bool useGravity = true;
-		public bool isKinematic;
 		public float mass = 1f;
-		public float drag;
-		public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
 		public void AddForce(Vector3 force, ForceMode mode)
 		{
 			float dt = mode == ForceMode.Force || mode == ForceMode.Acceleration ? Time.fixedDeltaTime : 1f;
 			float m = mode == ForceMode.Force || mode == ForceMode.Impulse ? mass : 1f;
 			velocity += force * (dt / m);
 		}
-		public void AddForce(float x, float y, float z) { AddForce(new Vector3(x, y, z)); }
-		public void MovePosition(Vector3 position) { transform.position = position; }
 	}
 
 	public static class Physics
 	{
-		public static Vector3 gravity = new Vector3(0, -9.81f, 0);
 		public const int DefaultRaycastLayers = ~(1 << 2);
 		static readonly HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
 
@@ -91,10 +71,7 @@ namespace UnityEngine
 			return Engine.LiveObjects().SelectMany(go => go.GetComponents<Collider>()).Where(c => c.Live).ToList();
 		}
 
-		public static bool Raycast(Vector3 origin, Vector3 direction) { return Raycast(origin, direction, out RaycastHit _, float.PositiveInfinity, DefaultRaycastLayers); }
-		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance) { return Raycast(origin, direction, out RaycastHit _, maxDistance, DefaultRaycastLayers); }
 		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask) { return Raycast(origin, direction, out RaycastHit _, maxDistance, layerMask); }
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo) { return Raycast(origin, direction, out hitInfo, float.PositiveInfinity, DefaultRaycastLayers); }
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance) { return Raycast(origin, direction, out hitInfo, maxDistance, DefaultRaycastLayers); }
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
 		{
@@ -108,7 +85,7 @@ namespace UnityEngine
 				if (Intersect(c.bounds, origin, dir, out float dist, out Vector3 normal) && dist <= best)
 				{
 					best = dist; found = true;
-					hitInfo = new RaycastHit { point = origin + dir * dist, normal = normal, distance = dist, collider = c };
+					hitInfo = new RaycastHit { point = origin + dir * dist, normal = normal };
 				}
 			}
 			return found;

@@ -36,13 +36,11 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-	public enum LoadSceneMode { Single, Additive }
+	public enum LoadSceneMode { Single }
 
 	public struct Scene
 	{
 		public string name { get; internal set; }
-		public int buildIndex { get; internal set; }
-		public bool isLoaded { get { return name != null; } }
 	}
 	public static class SceneManager
 	{
@@ -56,11 +54,8 @@ namespace UnityEngine.SceneManagement
 		public static void Register(string name, Action build) { builders.RemoveAll(b => b.Key == name); builders.Add(new KeyValuePair<string, Action>(name, build)); }
 		internal static void ResetState() { active = default(Scene); pending = null; pendingOperation = null; sceneLoaded = null; }
 
-		public static int sceneCountInBuildSettings { get { return builders.Count; } }
 		public static Scene GetActiveScene() { return active; }
 		public static void LoadScene(string sceneName) { LoadSceneAsync(sceneName); }
-		public static void LoadScene(int sceneBuildIndex) { LoadSceneAsync(builders[sceneBuildIndex].Key); }
-		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) { return LoadSceneAsync(builders[sceneBuildIndex].Key); }
 		public static AsyncOperation LoadSceneAsync(string sceneName)
 		{
 			if (!builders.Any(b => b.Key == sceneName))
@@ -69,7 +64,7 @@ namespace UnityEngine.SceneManagement
 				return null;
 			}
 			pending = sceneName;
-			pendingOperation = new AsyncOperation { progressValue = 0.9f };
+			pendingOperation = new AsyncOperation();
 			return pendingOperation;
 		}
 
@@ -84,7 +79,7 @@ namespace UnityEngine.SceneManagement
 			pending = null;
 			Engine.UnloadScene();
 			int index = builders.FindIndex(b => b.Key == name);
-			active = new Scene { name = name, buildIndex = index };
+			active = new Scene { name = name };
 			Time.timeSinceLevelLoad = 0f;
 			Debug.Log("[scene] " + name + " loaded");
 			Engine.BeginBuild();
@@ -131,13 +126,8 @@ namespace UnityEngine
 
 		public static int GetInt(string key, int defaultValue = 0) { return Values.TryGetValue(key, out string v) && int.TryParse(v, out int i) ? i : defaultValue; }
 		public static float GetFloat(string key, float defaultValue = 0f) { return Values.TryGetValue(key, out string v) && float.TryParse(v, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float f) ? f : defaultValue; }
-		public static string GetString(string key, string defaultValue = "") { return Values.TryGetValue(key, out string v) ? v : defaultValue; }
 		public static void SetInt(string key, int value) { Values[key] = value.ToString(); Save(); }
 		public static void SetFloat(string key, float value) { Values[key] = value.ToString("R", System.Globalization.CultureInfo.InvariantCulture); Save(); }
-		public static void SetString(string key, string value) { Values[key] = value; Save(); }
-		public static bool HasKey(string key) { return Values.ContainsKey(key); }
-		public static void DeleteKey(string key) { Values.Remove(key); Save(); }
-		public static void DeleteAll() { Values.Clear(); Save(); }
 		public static void Save()
 		{
 			string path = FilePath ?? Path.Combine(Application.persistentDataPath, "prefs.txt");
@@ -146,7 +136,7 @@ namespace UnityEngine
 		}
 	}
 
-	public enum LogType { Error, Assert, Warning, Log, Exception }
+	public enum LogType { Error, Log }
 
 	public static class Debug
 	{
@@ -156,18 +146,12 @@ namespace UnityEngine
 		public static readonly List<string> Errors = new List<string>();
 
 		public static void Log(object message) { Output(LogType.Log, message?.ToString() ?? "Null"); }
-		public static void Log(object message, Object context) { Log(message); }
 		public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
-		public static void LogWarning(object message) { Output(LogType.Warning, message?.ToString()); }
 		public static void LogError(object message) { Errors.Add(message?.ToString()); Output(LogType.Error, message?.ToString()); }
-		public static void LogError(object message, Object context) { LogError(message); }
-		public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
 		public static void LogException(Exception exception) { LogError(exception.ToString()); }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
 	}
 
-	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
+	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
 	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 
 	public static class Application
@@ -180,10 +164,7 @@ namespace UnityEngine
 		public static string persistentDataPath { get { Directory.CreateDirectory(persistentPath); return persistentPath; } set { persistentPath = value; } }
 		public static string dataPath { get { Directory.CreateDirectory(dataFolder); return dataFolder; } set { dataFolder = value; } }
 		public static int targetFrameRate = -1;
-		public static bool isEditor { get { return platform == RuntimePlatform.OSXEditor || platform == RuntimePlatform.WindowsEditor || platform == RuntimePlatform.LinuxEditor; } }
-		public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
 		public static bool isQuitting { get; internal set; }
-		public static string version = "1.0";
 
 		public static void Quit() { isQuitting = true; Debug.Log("[application] quit"); }
 		/// <summary>No renderer here: writes a blank placeholder image at the path.</summary>
@@ -193,7 +174,6 @@ namespace UnityEngine
 			File.WriteAllBytes(filename, new byte[0]);
 			Debug.Log("[screenshot] " + filename);
 		}
-		public static void OpenURL(string url) { Debug.Log("[open url] " + url); }
 	}
 
 	public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
@@ -202,7 +182,6 @@ namespace UnityEngine
 	{
 		public static int width = 1080;
 		public static int height = 1920;
-		public static float dpi = 400f;
 		public static int sleepTimeout = SleepTimeout.SystemSetting;
 	}
 
@@ -222,21 +201,11 @@ namespace UnityEngine
 		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { finished = true }; }
 	}
 
-	public static class QualitySettings
-	{
-		public static readonly string[] names = { "Low", "Medium", "High" };
-		static int level = 2;
-		public static int GetQualityLevel() { return level; }
-		public static void SetQualityLevel(int index) { level = Mathf.Clamp(index, 0, names.Length - 1); }
-		public static void SetQualityLevel(int index, bool applyExpensiveChanges) { SetQualityLevel(index); }
-	}
-
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public enum TouchPhase { Began, Moved, Ended, Canceled }
 	public struct Touch
 	{
 		public int fingerId;
 		public Vector2 position;
-		public Vector2 deltaPosition;
 		public TouchPhase phase;
 	}
 
@@ -278,8 +247,6 @@ namespace UnityEngine
 		internal static void ResetState() { held.Clear(); down.Clear(); up.Clear(); queuedDown.Clear(); queuedUp.Clear(); touches = queuedTouches = new Touch[0]; mousePosition = Vector3.zero; }
 
 		public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
-		public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
-		public static bool GetKey(KeyCode key) { return held.Contains(key); }
 		public static bool GetMouseButtonDown(int button) { return down.Contains(KeyCode.Mouse0 + button); }
 		public static bool GetMouseButtonUp(int button) { return up.Contains(KeyCode.Mouse0 + button); }
 		public static bool GetMouseButton(int button) { return held.Contains(KeyCode.Mouse0 + button); }

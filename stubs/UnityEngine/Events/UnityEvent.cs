@@ -11,8 +11,6 @@ namespace UnityEngine.Events
     {
         protected readonly List<System.Delegate> calls = new List<System.Delegate>();
 
-        public void RemoveAllListeners() { calls.Clear(); }
-
         // A listener added or removed during Invoke takes effect from the next Invoke.
         protected System.Delegate[] Snapshot() { return calls.ToArray(); }
     }
@@ -20,7 +18,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) { calls.Add(call); }
-        public void RemoveListener(UnityAction call) { calls.RemoveAll(c => c.Equals(call)); }
 
         public void Invoke()
         {
@@ -32,7 +29,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) { calls.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { calls.RemoveAll(c => c.Equals(call)); }
 
         public void Invoke(T0 arg0)
         {

@@ -1,6 +1,5 @@
 // Stand-in for the engine's download handlers (UnityEngine.Networking.DownloadHandler and
 // DownloadHandlerAssetBundle): what a finished UnityWebRequest received.
-using System.Text;
 
 namespace UnityEngine.Networking
 {
@@ -14,8 +13,6 @@ namespace UnityEngine.Networking
 
 		/// <summary>The body received; null until the request ends, and after a network error.</summary>
 		public byte[] data { get { return bytes; } }
-
-		public string text { get { return bytes == null ? null : Encoding.UTF8.GetString(bytes); } }
 
 		internal virtual void Complete(string url, byte[] body, bool succeeded)
 		{

@@ -94,22 +94,10 @@ namespace UnityEngine.Networking
 
 		public bool isDone { get { Advance(); return done; } }
 		public bool isNetworkError { get { Advance(); return done && networkFailure; } }
-		public bool isHttpError { get { Advance(); return done && failure != null && !networkFailure; } }
 		/// <summary>The older name of isNetworkError.</summary>
 		public bool isError { get { return isNetworkError; } }
 		public string error { get { Advance(); return done ? failure : null; } }
 		public ulong downloadedBytes { get { Advance(); return (ulong)received; } }
-
-		public float downloadProgress
-		{
-			get
-			{
-				Advance();
-				if (done)
-					return 1f;
-				return body == null || body.Length == 0 ? 0f : (float)received / body.Length;
-			}
-		}
 
 		void Fail(string message, bool network)
 		{
@@ -164,6 +152,5 @@ namespace UnityEngine.Networking
 		}
 
 		public override bool isDone { get { return request.isDone; } }
-		public override float progress { get { return request.downloadProgress; } }
 	}
 }
