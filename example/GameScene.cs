@@ -205,6 +205,9 @@ namespace Example
 			GameObject player = Child(playerRoot.transform, "Player", typeof(Animator));
 			PlayerController pc = player.AddComponent<PlayerController>();
 			Transform body = Child(player.transform, "Shifter", typeof(Rigidbody)).transform;
+			// The body's solid box, which lands on the ground (kept out of raycasts).
+			Box(body.gameObject, new Vector3(0.8f, 2f, 0.8f), new Vector3(0, 1f, 0), false);
+			body.gameObject.layer = LayerMask.NameToLayer("Ignore Raycast");
 			// On the "Guide" layer, which the tutorial's guide volumes wait for.
 			PlayerTrigger(body, "HazardCollider", new Vector3(0.8f, 2f, 0.8f), true, false).layer = LayerMask.NameToLayer("Guide");
 			PlayerTrigger(body, "PickupCollider", new Vector3(1.4f, 2f, 1.4f), false, true);
@@ -215,7 +218,7 @@ namespace Example
 
 			pc.speed = 5f;
 			pc.shiftSpeed = 8f;
-			pc.jumpForce = 600f;
+			pc.jumpForce = 400f;
 			pc.groundMask = 1 << GroundLayer;
 			pc.buffCooldowns = new[] { 6f, 8f, 8f, 5f };
 			pc.specialAttackDuration = 3f;

@@ -157,6 +157,9 @@ namespace Tests
 			Assert.True(lm.didJump);
 			Assert.True(body.GetComponent<Rigidbody>().velocity.y > 0f);
 			Assert.Contains(Sounds, s => s == "Tryggvi Voice 5" || s == "Tryggvi Voice 6");
+			// The body comes back down onto the ground, where the landing clip calls OnLand.
+			Engine.Run(2f);
+			Assert.Equal(0f, body.position.y, 2);
 			pc.SendMessage("OnLand");
 			Key(KeyCode.S);
 			Assert.Equal(-1, pc.a.GetInteger("vDir"));
@@ -273,9 +276,8 @@ namespace Tests
 			lm.e_OnStarAwarded += i => stars += i == 2 ? 1 : 0;
 			pc.e_OnFlinch += () => flinches++;
 			Key(KeyCode.W);
-			// The jump's force lifts the body (the stand-in's rigidbody keeps its velocity but does not fly).
-			body.localPosition += Vector3.up * 1.5f;
-			Engine.Frame();
+			Engine.Run(0.2f);
+			Assert.True(body.position.y > 1f);
 			lm.didJump = false;
 			Key(KeyCode.W);
 			Assert.False(lm.didJump);

@@ -1,6 +1,6 @@
 // Stand-in for the game engine's physics: colliders as boxes in world space, Raycast against them with
 // layer masks, trigger messages (OnTriggerEnter/Stay/Exit) for overlapping boxes sent by name, and a
-// plain Rigidbody that keeps its velocity and forces.
+// Rigidbody that moves by its velocity and gravity and lands on solid boxes.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -61,6 +61,7 @@ namespace UnityEngine
 
 	public static class Physics
 	{
+		public static Vector3 gravity = new Vector3(0, -9.81f, 0);
 		public const int DefaultRaycastLayers = ~(1 << 2);
 		static readonly HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
 
@@ -116,6 +117,7 @@ namespace UnityEngine
 		internal static void Step()
 		{
 			List<Collider> all = Colliders().ToList();
+			foreach (Rigidbody body in all.Select(c => c.GetComponent<Rigidbody>()).Where(b => b != null).Distinct()) Move(body, all);
 			var now = new HashSet<(Collider, Collider)>();
 			for (int i = 0; i < all.Count; i++)
 				for (int j = i + 1; j < all.Count; j++)
@@ -133,6 +135,24 @@ namespace UnityEngine
 				if (!now.Contains(pair) && pair.Item1 && pair.Item2) Send(pair.Item1, pair.Item2, "OnTriggerExit");
 			touching.Clear();
 			touching.UnionWith(now);
+		}
+
+		// A body falls by its velocity and gravity; its solid box lands on the solid boxes it falls onto.
+		static void Move(Rigidbody body, List<Collider> all)
+		{
+			if (body.useGravity) body.velocity += gravity * Time.deltaTime;
+			Vector3 step = body.velocity * Time.deltaTime;
+			body.transform.position += step;
+			Collider own = body.GetComponents<Collider>().FirstOrDefault(c => !c.isTrigger);
+			if (own == null || body.velocity.y > 0f) return;
+			foreach (Collider other in all)
+			{
+				if (other.isTrigger || other.transform.IsChildOf(body.transform) || !own.bounds.Intersects(other.bounds)) continue;
+				float lift = other.bounds.max.y - own.bounds.min.y;
+				if (lift > -step.y + 0.01f) continue;
+				body.transform.position += Vector3.up * Mathf.Max(lift, 0f);
+				body.velocity = new Vector3(body.velocity.x, 0f, body.velocity.z);
+			}
 		}
 
 		static void Send(Collider a, Collider b, string message)
