@@ -80,7 +80,8 @@ namespace UnityEngine
 			if (SceneManager.RunPendingLoad()) FlushDestroys();
 		}
 
-		// What a new scene's Awake destroyed is gone before any Start.
+		// Destroys what was asked for this frame (and what that destroyed in turn); run again after a scene
+		// load, so what a new scene's Awake destroyed is gone before any Start.
 		static void FlushDestroys()
 		{
 			while (endOfFrameDestroys.Count > 0)
