@@ -1,5 +1,5 @@
 // The start: does the engine's part and no more. It registers the game's scenes, loads the first one
-// (or the one named, as the editor's Play does), runs frames and prints what a player would see change.
+// (or the one named, as the editor's Play does), runs frames and prints each enabled text as it changes.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
