@@ -138,9 +138,7 @@ namespace Example
 			lm.globalInterfacePrefabs = new GameObject[Languages];
 			for (int l = 0; l < Languages; l++)
 			{
-				GameObject prefab = null;
-				InterfacePrefab(l, ref prefab);
-				lm.globalInterfacePrefabs[l] = prefab != null ? prefab : InterfaceStandIn();
+				InterfacePrefab(l, ref lm.globalInterfacePrefabs[l]);
 			}
 		}
 
@@ -477,19 +475,6 @@ namespace Example
 			roll.Values["oncomplete"] = "onTrigger";
 			roll.Values["oncompletetarget"] = mine;
 			roll.enabled = true;
-		}
-
-		// Until the interface's own prefab is there: what GameManager and the level scripts touch on it.
-		static GameObject InterfaceStandIn()
-		{
-			GameObject root = Engine.Prefab("GlobalInterface");
-			root.AddComponent<Canvas>();
-			root.AddComponent<GlobalInterface>().enabled = false;
-			Child(Child(root.transform, "PauseMenu").transform, "BuildType", typeof(Text));
-			Transform panel = Child(Child(root.transform, "LevelFinishedPrompt").transform, "Panel").transform;
-			for (int i = 1; i <= 3; i++)
-				Child(panel, "Star" + i, typeof(Animator));
-			return root;
 		}
 	}
 }

@@ -57,8 +57,7 @@ namespace Example
 
 		/// <summary>
 		/// The tutorial in the level scene (the game's first levels): GuideMaster on the level's root with its
-		/// prompts per language, no objectives, guide volumes across the lanes of the first two paths, and the
-		/// player's hazard trigger on layer 8, the layer the volumes react to.
+		/// prompts per language, no objectives, and guide volumes across the lanes of the first two paths.
 		/// </summary>
 		public static void TutorialParts(Transform level)
 		{
@@ -75,7 +74,6 @@ namespace Example
 					volume.GetComponent<BoxCollider>().isTrigger = true;
 					volume.GetComponent<GuideObject>().actionIndex = action;
 				}
-			level.GetComponentInChildren<PlayerController>().transform.GetChild(0).Find("HazardCollider").gameObject.layer = 8;
 		}
 	}
 

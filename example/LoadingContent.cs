@@ -85,7 +85,6 @@ namespace Example
 		/// <summary>The content server's folder beside the device's data folder, with the placeholder packs of the device's platform.</summary>
 		static void ContentServer(string platform, string version)
 		{
-			UnityWebRequest.LocalServerRoot = Path.Combine(Path.GetDirectoryName(Application.persistentDataPath), "server");
 			if (platform == null)
 				return;
 			string folder = Path.Combine(UnityWebRequest.LocalServerRoot, "game", platform, version);
