@@ -3,7 +3,7 @@ using System.Collections;
 using UnityEngine;
 
 /// <summary>
-/// Turns a touch, or a mouse drag when no finger is down, into swipes: one stroke gives at most
+/// Turns a touch into swipes: one stroke gives at most
 /// one swipe, as soon as it has moved minSwipeDistance within maxSwipeTime of its start. The
 /// longer axis of the move picks the direction.
 /// </summary>
@@ -61,17 +61,6 @@ public class TouchGesture
 							open = false;
 					}
 				}
-			}
-			else if(Input.GetMouseButtonDown(0))
-			{
-				Begin(Input.mousePosition);
-				fingerId = -1;
-			}
-			else if(fingerId == -1 && open && (Input.GetMouseButton(0) || Input.GetMouseButtonUp(0)))
-			{
-				Check(Input.mousePosition, onLeft, onRight, onUp, onDown);
-				if(Input.GetMouseButtonUp(0))
-					open = false;
 			}
 			yield return null;
 		}

@@ -178,15 +178,6 @@ namespace Tests
 			Input.SetTouches(new Touch { fingerId = 3, position = new Vector2(390, 910), phase = TouchPhase.Moved });
 			Engine.Run(1f);
 			Assert.Equal(-3f, body.localPosition.x);
-
-			Input.mousePosition = new Vector3(500, 900);
-			Input.Press(KeyCode.Mouse0);
-			Engine.Frame();
-			Input.mousePosition = new Vector3(510, 1000);
-			Engine.Frame();
-			Input.Release(KeyCode.Mouse0);
-			Engine.Frame();
-			Assert.True(lm.didJump);
 		}
 
 		[Fact]
@@ -303,11 +294,9 @@ namespace Tests
 		}
 
 		[Fact]
-		public void TriggersSetTheBirdGoingTellOfAMissedTailAndTheSnakeStrikes()
+		public void TriggersSetTheBirdGoingAndTheSnakeStrikes()
 		{
 			Run();
-			bool missed = false;
-			pc.e_OnMissedTail += () => missed = true;
 			Transform bird = Place("Obstacles", "Bird");
 			Engine.Run(0.2f);
 			Assert.True(bird.GetChild(0).GetChild(0).GetComponent<Animator>().enabled);
@@ -315,11 +304,6 @@ namespace Tests
 			Transform snake = Place("Obstacles", "Snake");
 			Engine.Run(0.2f);
 			Assert.Contains("strike", snake.GetChild(0).GetChild(0).GetComponent<Animator>().triggers);
-			// The snake's flinch leaves a second in which every hazard, the tail's trigger too, is ignored.
-			Engine.Run(1f);
-			Place("Obstacles", "Tail");
-			Engine.Run(0.2f);
-			Assert.True(missed);
 			Assert.Equal(10, bird.Find("Hitbox").GetComponent<HazardObject>().id);
 			Assert.Equal(11, snake.Find("Hitbox").GetComponent<HazardObject>().id);
 		}

@@ -218,13 +218,12 @@ namespace UnityEngine
 		Mouse0 = 323, Mouse1, Mouse2
 	}
 
-	/// <summary>Keys, mouse and touches as the host presses them; a press shows as "Down" for one frame.</summary>
+	/// <summary>Keys, mouse buttons and touches as the host presses them; a press shows as "Down" for one frame.</summary>
 	public static class Input
 	{
-		static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
+		static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>();
 		static readonly HashSet<KeyCode> queuedDown = new HashSet<KeyCode>(), queuedUp = new HashSet<KeyCode>();
 		static Touch[] queuedTouches = new Touch[0];
-		public static Vector3 mousePosition;
 		public static Touch[] touches { get; private set; } = new Touch[0];
 		public static int touchCount { get { return touches.Length; } }
 		public static Touch GetTouch(int index) { return touches[index]; }
@@ -237,18 +236,16 @@ namespace UnityEngine
 
 		internal static void BeginFrame()
 		{
-			down.Clear(); up.Clear();
+			down.Clear();
 			foreach (KeyCode k in queuedDown) { if (held.Add(k)) down.Add(k); }
-			foreach (KeyCode k in queuedUp) { if (held.Remove(k)) up.Add(k); }
+			foreach (KeyCode k in queuedUp) held.Remove(k);
 			queuedDown.Clear(); queuedUp.Clear();
 			touches = queuedTouches;
 			queuedTouches = new Touch[0];
 		}
-		internal static void ResetState() { held.Clear(); down.Clear(); up.Clear(); queuedDown.Clear(); queuedUp.Clear(); touches = queuedTouches = new Touch[0]; mousePosition = Vector3.zero; }
+		internal static void ResetState() { held.Clear(); down.Clear(); queuedDown.Clear(); queuedUp.Clear(); touches = queuedTouches = new Touch[0]; }
 
 		public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
-		public static bool GetMouseButtonDown(int button) { return down.Contains(KeyCode.Mouse0 + button); }
-		public static bool GetMouseButtonUp(int button) { return up.Contains(KeyCode.Mouse0 + button); }
 		public static bool GetMouseButton(int button) { return held.Contains(KeyCode.Mouse0 + button); }
 	}
 }
