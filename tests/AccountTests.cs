@@ -237,7 +237,6 @@ namespace Tests
 		[Fact]
 		public void SignUpPromptShowsBackFromALevelThenWaitsADay()
 		{
-			GameManager.Master = null; // as OpenMenu does: Engine.Reset leaves the last test's GameManager alive
 			TestGame.Start();
 			FirebaseAuth.DefaultInstance.SignOut();
 			GameManager.Master.attemptSignUpPrompt = true;

@@ -2,6 +2,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using GoogleMobileAds.Api;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -19,7 +20,7 @@ namespace Tests
 		[Fact]
 		public void FirstStartAsksForTheLanguageAndLoadsInIt()
 		{
-			Start();
+			TestGame.Start();
 			Engine.Frame();
 			Transform prompt = GameObject.Find("Canvas/LanguagePrompt").transform;
 			Assert.Equal(new[] { "In" }, prompt.GetComponent<Animator>().triggers);
@@ -44,7 +45,7 @@ namespace Tests
 		[Fact]
 		public void PacksLoadInOrderWithProgressThenTheMenuAndNextStartGoesThroughTheCache()
 		{
-			string root = Start();
+			string root = TestGame.Start();
 			PickLanguage(0);
 			Transform menu = Menu();
 			Image total = Fill(menu, "Total"), step = Fill(menu, "Step");
@@ -54,9 +55,11 @@ namespace Tests
 			var kb = new HashSet<string>();
 			var stickersAt = new List<float>();
 			float last = 0f;
+			bool banner = false;
 			for (int f = 0; f < 600 && SceneManager.GetActiveScene().name == "LoadingScene"; f++)
 			{
 				Engine.Frame();
+				banner |= BannerView.Last?.IsShowing == true;
 				if (steps.Last() != stepText.text) steps.Add(stepText.text);
 				kb.Add(bytes.text + " " + step.fillAmount.ToString("F2"));
 				Assert.True(total.fillAmount >= last);
@@ -66,13 +69,15 @@ namespace Tests
 			Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
 			Assert.Equal(Steps, steps);
 			Assert.Empty(Debug.Errors);
+			Engine.Frame();
+			Assert.True(banner && !BannerView.Last.IsShowing);
 			Assert.Contains("160/180 KB 0.89", kb);
 			Assert.Equal(1f, total.fillAmount);
 			Assert.Equal(12, stickersAt.Count);
 			Assert.All(stickersAt.Select((p, i) => p * 12 - i), d => Assert.InRange(d, 1f - 1e-4f, 2f));
 			Assert.Equal(18, Directory.GetDirectories(Path.Combine(Application.persistentDataPath, "BundleCache")).Length);
 
-			Start(root: root);
+			TestGame.Start(root: root);
 			Engine.Frame();
 			Assert.Empty(GameObject.Find("Canvas/LanguagePrompt").GetComponent<Animator>().triggers);
 			Assert.Equal("initializing", Text(Menu(), "CurrentBundleText"));
@@ -84,7 +89,7 @@ namespace Tests
 		[Fact]
 		public void CarrierDataAsksBeforeDownloading()
 		{
-			Start();
+			TestGame.Start();
 			Application.internetReachability = NetworkReachability.ReachableViaCarrierDataNetwork;
 			PickLanguage(0);
 			Transform menu = Menu();
@@ -109,7 +114,7 @@ namespace Tests
 		[Fact]
 		public void NoNetworkOffersTryAgainOrQuitWhileTipsChange()
 		{
-			Start();
+			TestGame.Start();
 			Application.internetReachability = NetworkReachability.NotReachable;
 			PickLanguage(1);
 			Transform menu = Menu();
@@ -144,24 +149,21 @@ namespace Tests
 		[Fact]
 		public void ClearCachePrefEmptiesTheCacheAtTheNextStartOnce()
 		{
-			string root = Start();
+			string root = TestGame.Start();
 			PickLanguage(0);
 			Engine.Frames(300);
 			PlayerPrefs.SetInt("ClearCache", 1);
 
-			Start(root: root);
+			TestGame.Start(root: root);
 			Engine.Frame();
 			Assert.Equal(0, PlayerPrefs.GetInt("ClearCache"));
 			Assert.Equal(new[] { "Out" }, GameObject.Find("Canvas/LoadingScreen").GetComponent<Animator>().triggers);
 			Engine.Frames(300);
 
-			Start(root: root);
+			TestGame.Start(root: root);
 			Engine.Frame();
 			Assert.Empty(GameObject.Find("Canvas/LoadingScreen").GetComponent<Animator>().triggers);
 		}
-
-		// Engine.Reset leaves the last start's GameManager alive (its components are not marked destroyed).
-		static string Start(string root = null) { GameManager.Master = null; return TestGame.Start(root: root); }
 
 		static void PickLanguage(int language)
 		{

@@ -336,6 +336,7 @@ namespace Tests
 			Until(() => Scene == Scenes.Level);
 			Loaded();
 			Assert.Equal(3, lm.currentLevel);
+			Assert.Equal("Beta 0.9.3", UI<Text>("PauseMenu/BuildType").text);
 
 			// The Grimmer closes in on the running player.
 			Until(() => pc.done4);
@@ -346,6 +347,7 @@ namespace Tests
 			Assert.True(GameManager.Master.attemptSignUpPrompt);
 			Until(() => Scene == "MainMenu");
 			Assert.Equal(1, Time.timeScale);
+			Assert.Equal("Beta 0.9.3", Object.FindObjectOfType<Settings>().transform.Find("BuildType").GetComponent<Text>().text);
 			Assert.Empty(Debug.Errors);
 		}
 

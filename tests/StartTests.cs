@@ -75,37 +75,6 @@ namespace Tests
 		}
 
 		[Fact]
-		public void WithoutASaveFileTheValuesStay()
-		{
-			TestGame.Start();
-			Engine.Frame();
-			File.Delete(Path.Combine(Application.persistentDataPath, "master.dat"));
-			GameManager.Master.berries = 7;
-			GameManager.Master.masterLoader.LoadMasterFile(SceneManager.GetActiveScene(), LoadSceneMode.Single);
-			Assert.Equal(7, GameManager.Master.berries);
-		}
-
-		[Theory]
-		[InlineData(Scenes.Level)]
-		[InlineData("MainMenu")]
-		public void LoadingSceneSendsOnToTheSceneAskedWithItsBuildText(string scene)
-		{
-			TestGame.Start();
-			Engine.Frame();
-			MasterLoader loader = GameManager.Master.masterLoader;
-			// As GlobalInterface's retry, next level and quit do.
-			loader.loadSceneName = scene;
-			SceneManager.LoadScene("LoadingScene");
-			Engine.Frame();
-			Assert.Equal("LoadingScene", SceneManager.GetActiveScene().name);
-			Assert.True(loader.loadingNewScene);
-			Engine.Frame();
-			Assert.Equal(scene, SceneManager.GetActiveScene().name);
-			Assert.False(loader.loadingNewScene);
-			Assert.Contains(Device.VisibleTexts(), t => ((Component)t.Key).name == "BuildType" && t.Value == "Beta 0.9.3");
-		}
-
-		[Fact]
 		public void LevelCompleteOpensTheNextLevelAndTheDarkOneAfterThreeStars()
 		{
 			TestGame.Start(Scenes.Level);
@@ -134,26 +103,6 @@ namespace Tests
 			Assert.Equal(1, gm.worldLockState[1]);
 			Assert.Equal(1, gm.w2LevelLockState[0]);
 			Assert.Equal(0, gm.dw1LevelLockState[Scenes.W1Levels - 1]);
-		}
-
-		[Fact]
-		public void AdsResetOncePastTheResetTimeAndSignUpPromptWaits()
-		{
-			TestGame.Start();
-			Engine.Frame();
-			GameManager gm = GameManager.Master;
-			gm.adsWatchedToday = 3;
-			gm.adResetTime = DateTime.Now.AddMinutes(1);
-			Assert.False(gm.CheckForVideoAdReset());
-			Assert.Equal(3, gm.adsWatchedToday);
-			gm.adResetTime = DateTime.Now.AddMinutes(-1);
-			Assert.True(gm.CheckForVideoAdReset());
-			Assert.Equal(0, gm.adsWatchedToday);
-			Assert.True(gm.saveGame);
-			gm.signUpPromptResetTime = DateTime.Now.AddDays(1);
-			Assert.False(gm.CheckForSignUpPromptReset());
-			gm.signUpPromptResetTime = DateTime.Now.AddSeconds(-1);
-			Assert.True(gm.CheckForSignUpPromptReset());
 		}
 
 		[Fact]

@@ -267,21 +267,6 @@ namespace Tests
 		}
 
 		[Fact]
-		public void BannerShowsWhenRequestedAndGoesWhenRemoved()
-		{
-			TestGame.Start();
-			Engine.Frame();
-			AdManager ads = GameManager.Master.adManager;
-			ads.RequestBanner();
-			Engine.Frame();
-			BannerView banner = BannerView.Last;
-			Assert.True(banner.IsShowing);
-			ads.removeBanner = true;
-			Engine.Frame();
-			Assert.False(banner.IsShowing || ads.removeBanner);
-		}
-
-		[Fact]
 		public void RemovingTheBannerWaitsForOne()
 		{
 			OpenMenu();
