@@ -103,6 +103,14 @@ namespace Example
 				SwapButton swap = tab.gameObject.AddComponent<SwapButton>();
 				swap.forceTap = w == 0;
 				tab.onValueChanged.AddListener(FixedArg(tab, swap, nameof(SwapButton.OnTap), tab).Run);
+				tab.onValueChanged.AddListener(FixedArg(tab, mm, nameof(MainMenu.OnSelectWorld), w).Run);
+				// A level button starts its level in its tab's world, whichever world was tapped last.
+				for (int l = 0; l < (w == 0 ? W1Levels : W2Levels); l++)
+				{
+					Button level = SoundControl<Button>(tab.transform, "Level" + (l + 1));
+					level.onClick.AddListener(FixedArg(level, mm, nameof(MainMenu.OnSelectWorld), w).Run);
+					level.onClick.AddListener(FixedArg(level, mm, nameof(MainMenu.OnSelectLevel), l).Run);
+				}
 			}
 			Button settingsButton = SoundControl<Button>(buttons.transform, "SettingsButton");
 			Button creditsButton = SoundControl<Button>(buttons.transform, "CreditsButton");

@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 /// <summary>
 /// Sits on the root of the menu prefab that GameManager makes for the chosen language. Its
@@ -67,5 +68,30 @@ public class MainMenu : MonoBehaviour
 	public void OnCloseSettingsMenu()
 	{
 		FadeIn(transform.Find("UI/Buttons").GetComponent<Animator>());
+	}
+
+	/// <summary>
+	/// A world tab of the world select: the world whose levels are started.
+	/// </summary>
+	public void OnSelectWorld(int world)
+	{
+		GameManager.Master.currentWorld = world;
+	}
+
+	/// <summary>
+	/// A level button of the world select: an unlocked level of the current world loads through the
+	/// loading scene, as GlobalInterface's next level does; a locked one does nothing.
+	/// </summary>
+	public void OnSelectLevel(int level)
+	{
+		GameManager gm = GameManager.Master;
+		if((gm.currentWorld == 0 ? gm.w1LevelLockState : gm.w2LevelLockState)[level] != 1)
+			return;
+
+		Screen.sleepTimeout = SleepTimeout.NeverSleep;
+		gm.currentLevel = level;
+		gm.currentPath = gm.worldInfo[gm.currentWorld].levelInfo[level].pathIndex;
+		gm.masterLoader.loadSceneName = gm.worldInfo[gm.currentWorld].levelInfo[level].levelName;
+		SceneManager.LoadScene("LoadingScene");
 	}
 }

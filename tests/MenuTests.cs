@@ -1,5 +1,5 @@
 // Main menu: the menu for the language, title and intro, zoom to world select, music fades, shopkeepers,
-// book and candle, credits, button bounce and click sounds, swap buttons.
+// book and candle, credits, button bounce and click sounds, swap buttons, a level started from the world select.
 using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -28,7 +28,24 @@ namespace Tests
 			GameObject.Find("Level").SendMessage("OnFinishedZoom");
 		}
 
+		/// <summary>The intro plays, Start is tapped and the camera's zoom to the world select ends (its clip's event).</summary>
+		public static MainMenu StartMenu()
+		{
+			Engine.Run(4);
+			MainMenu mm = Object.FindObjectOfType<MainMenu>();
+			Tap(mm.transform.Find("TitleScreen/StartButton"));
+			GameObject.Find("Level").SendMessage("OnFinishedZoom");
+			return mm;
+		}
+
 		public static void Tap(Component c) { c.GetComponent<Button>().OnPointerClick(new PointerEventData(EventSystem.current)); }
+		static string Scene { get { return SceneManager.GetActiveScene().name; } }
+		static void Until(System.Func<bool> done)
+		{
+			for (int f = 0; f < 3000 && !done(); f++)
+				Engine.Frame(0.05f);
+			Assert.True(done());
+		}
 		public static Transform Sounds() { return GameObject.Find("GlobalAudio").transform; }
 		static bool Playing(string clip) { return Sounds().GetComponentsInChildren<AudioSource>().Any(s => s.clip.name == clip); }
 
@@ -192,6 +209,53 @@ namespace Tests
 			AudioSource click = Sounds().GetComponentsInChildren<AudioSource>().Single(s => s.clip.name == "Click");
 			Assert.InRange(click.pitch, so.minPitch, so.maxPitch);
 			Assert.InRange(click.volume, so.minVol, so.maxVol);
+		}
+
+		[Fact]
+		public void TheWorldSelectStartsAnUnlockedLevelAndALockedOneStaysInTheMenu()
+		{
+			TestGame.Start();
+			Engine.Frame();
+			Tap(GameObject.Find("Canvas/LanguagePrompt/Languages/English").transform);
+			Tap(GameObject.Find("Canvas/LanguagePrompt/ContinueButton/English").transform);
+			Until(() => Scene == "MainMenu");
+			Transform select = StartMenu().transform.Find("UI/WorldSelect");
+			select.Find("World2").GetComponent<Toggle>().OnPointerClick(new PointerEventData(EventSystem.current));
+			Assert.Equal(1, GameManager.Master.currentWorld);
+			Tap(select.Find("World2/Level1"));
+			Tap(select.Find("World1/Level2"));
+			Engine.Frames(2);
+			Assert.Equal("MainMenu", Scene);
+
+			Tap(select.Find("World1/Level1"));
+			Until(() => Object.FindObjectOfType<GuideMaster>() is GuideMaster g && g.guideActive);
+			LevelMaster lm = Object.FindObjectOfType<LevelMaster>();
+			Assert.Equal(GameManager.Master.worldInfo[0].levelInfo[0].levelName, Scene);
+			Assert.Equal(0, lm.currentWorld);
+			Assert.Equal(0, lm.currentLevel);
+			Assert.Equal(0, lm.currentPath);
+
+			// The run reaches the finish line (the trigger message the engine sends), the level's end counts up, and the player quits.
+			Until(() => lm.running);
+			Collider finish = lm.transform.Find("Level/Obstacles/Path 1/FinishLine").GetComponentInChildren<Collider>();
+			Object.FindObjectOfType<PlayerController>().transform.GetChild(0).Find("HazardCollider").SendMessage("OnTriggerStay", finish);
+			Transform end = GameManager.Master.globalInterface.transform.Find("LevelFinishedPrompt/Panel");
+			end.SendMessage("AddBerries");
+			// The tutorial has no objectives: its three stars slam in turn, each clip calling for the next.
+			foreach (Animator star in new[] { 1, 2, 3 }.Select(i => end.Find("Star" + i).GetComponent<Animator>()))
+			{
+				Until(() => star.triggers.Contains("Slam"));
+				star.SendMessage("LevelEndAwardStar");
+			}
+			Until(() => end.Find("ContinueSection").GetComponent<CanvasGroup>().interactable);
+			Tap(end.Find("ContinueSection/QuitButton"));
+			Until(() => Scene == "MainMenu");
+			select = StartMenu().transform.Find("UI/WorldSelect");
+			Tap(select.Find("World1/Level2"));
+			Until(() => Object.FindObjectOfType<LevelMaster>() is LevelMaster next && next.currentLevel == 1);
+			Assert.Equal(GameManager.Master.worldInfo[0].levelInfo[1].levelName, Scene);
+			Assert.Equal(1, Object.FindObjectOfType<LevelMaster>().currentPath);
+			Assert.Empty(Debug.Errors);
 		}
 
 		[Fact]
