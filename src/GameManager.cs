@@ -390,6 +390,8 @@ public class GameManager : MonoBehaviour
 		}
 		else if(SceneManager.GetActiveScene().name == "MainMenu")
 		{
+			// The scene's own menu comes before its intro.
+			didIntro = false;
 			mainMenu = Instantiate(GameObject.Find("Level").GetComponent<MainMenuHelper>().mainMenuPrefabs[PlayerPrefs.GetInt("LanguageIndex", 0)]).GetComponent<MainMenu>();
 			adManager.InitMainMenu();
 		}

@@ -18,6 +18,12 @@ public class MainMenu : MonoBehaviour
 		{
 			music[i] = GameObject.Find("Music").transform.GetChild(10 + i).GetComponent<AudioSource>();
 		}
+		// A menu made after the intro (for a new language) comes up as the zoom's end brings up the first.
+		if(GameManager.Master.didIntro)
+		{
+			FadeIn(transform.Find("UI/Buttons").GetComponent<Animator>());
+			FadeIn(transform.Find("UI/WorldSelect").GetComponent<Animator>());
+		}
 	}
 
 	void Update()

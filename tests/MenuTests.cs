@@ -250,6 +250,8 @@ namespace Tests
 			Until(() => end.Find("ContinueSection").GetComponent<CanvasGroup>().interactable);
 			Tap(end.Find("ContinueSection/QuitButton"));
 			Until(() => Scene == "MainMenu");
+			Engine.Frame();
+			Assert.False(GameManager.Master.mainMenu.transform.Find("UI/WorldSelect").GetComponent<CanvasGroup>().interactable);
 			select = StartMenu().transform.Find("UI/WorldSelect");
 			Tap(select.Find("World1/Level2"));
 			Until(() => Object.FindObjectOfType<LevelMaster>() is LevelMaster next && next.currentLevel == 1);

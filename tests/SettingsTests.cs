@@ -138,10 +138,12 @@ namespace Tests
 		}
 
 		[Fact]
-		public void LanguagePromptRemakesTheMenuInTheChosenLanguage()
+		public void LanguagePromptRemakesTheMenuInTheChosenLanguageAndItComesUpUsable()
 		{
-			Settings s = OpenSettings();
-			MainMenu old = Object.FindObjectOfType<MainMenu>();
+			MainMenu old = OpenMenu();
+			StartMenu();
+			Tap(old.transform.Find("UI/Buttons/SettingsButton"));
+			Settings s = old.GetComponentInChildren<Settings>();
 			Tap(s.transform.Find("SettingsMenu/LanguageButton"));
 			Assert.Equal("In", Find<Animator>(s, "LanguagePrompt").triggers.Last());
 			Tap(s.transform.Find("LanguagePrompt/PickÍslenska"));
@@ -155,6 +157,19 @@ namespace Tests
 			Assert.True(old == null);
 			Assert.Equal("MainMenu_Íslenska(Clone)", Object.FindObjectOfType<MainMenu>().name);
 			Assert.Same(Object.FindObjectOfType<MainMenu>(), GameManager.Master.mainMenu);
+
+			// The new menu's settings, store and world select answer taps.
+			Transform mm = GameManager.Master.mainMenu.transform;
+			Tap(mm.Find("UI/Buttons/SettingsButton"));
+			Assert.True(mm.Find("Settings/SettingsMenu").GetComponent<CanvasGroup>().interactable);
+			Assert.Equal("Vinstri", mm.Find("Settings/SettingsMenu/FlipInterfaceToggle/Left").GetComponent<TMPro.TextMeshProUGUI>().text);
+			Tap(mm.Find("Settings/SettingsMenu/BackButton"));
+			Tap(mm.Find("UI/Buttons/StoreButton"));
+			Assert.True(mm.Find("StoreScreen").GetComponent<CanvasGroup>().interactable);
+			Tap(mm.Find("StoreScreen/Buttons/ExitButton"));
+			Tap(mm.Find("UI/WorldSelect/World1/Level1"));
+			Engine.Frame();
+			Assert.Equal("LoadingScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
 			Assert.Empty(Debug.Errors);
 		}
 
