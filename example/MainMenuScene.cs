@@ -150,6 +150,7 @@ namespace Example
 
 			// The credits: the content under Rect/Viewport scrolls up from its start.
 			Animator credits = FadePanel(t, "Credits");
+			credits.gameObject.AddComponent<CreditsInClip>();
 			RollCredits roll = credits.gameObject.AddComponent<RollCredits>();
 			roll.speed = 400f;
 			UiNode(credits.transform, "Background", typeof(Image));
@@ -161,6 +162,7 @@ namespace Example
 			TextLabel(content, "Text", "Credits");
 			exit.onClick.AddListener(FixedArg(exit, mm, nameof(MainMenu.FadeOut), credits).Run);
 			exit.onClick.AddListener(roll.OnDelayExit);
+			exit.onClick.AddListener(FixedArg(exit, mm, nameof(MainMenu.FadeIn), buttons).Run);
 			creditsButton.onClick.AddListener(FixedArg(creditsButton, mm, nameof(MainMenu.FadeOut), buttons).Run);
 			creditsButton.onClick.AddListener(FixedArg(creditsButton, mm, nameof(MainMenu.FadeIn), credits).Run);
 
@@ -318,6 +320,20 @@ namespace Example
 		{
 			while (next < times.Length && Time.timeSinceLevelLoad >= times[next])
 				gameObject.SendMessage(events[next++]);
+		}
+	}
+
+	/// <summary>The credits' "In" clip: it sets the roll going (RollCredits.rollIt), as its curve does in the engine.</summary>
+	public class CreditsInClip : MonoBehaviour
+	{
+		int seen;
+
+		void Update()
+		{
+			Animator a = GetComponent<Animator>();
+			for (; seen < a.triggers.Count; seen++)
+				if (a.triggers[seen] == "In")
+					GetComponent<RollCredits>().rollIt = true;
 		}
 	}
 

@@ -30,12 +30,13 @@ public class RollCredits : MonoBehaviour
             if (!Input.GetMouseButton(0))
                 transform.GetChild(2).GetChild(0).GetChild(0).Translate(Vector3.up * speed * Time.deltaTime);
 
-            // Past this height the credits have fully scrolled, so rolling stops, the menu fades
-            // out and a reset follows.
+            // Past this height the credits have fully scrolled, so rolling stops, the credits fade
+            // out, the menu's buttons come back and a reset follows.
             if (transform.GetChild(2).GetChild(0).GetChild(0).localPosition.y > 5859)
             {
                 rollIt = false;
                 transform.root.GetComponent<MainMenu>().FadeOut(gameObject.GetComponent<Animator>());
+                transform.root.GetComponent<MainMenu>().FadeIn(transform.root.Find("UI/Buttons").GetComponent<Animator>());
                 OnDelayExit();
             }
         }

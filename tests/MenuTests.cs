@@ -139,30 +139,46 @@ namespace Tests
 		}
 
 		[Fact]
-		public void CreditsRollPauseWhileHeldAndResetAtTheEnd()
+		public void CreditsRollPauseWhileHeldAndGiveTheMenuBackAtTheEndOrOnExit()
 		{
 			MainMenu mm = OpenMenu();
 			ShowButtons();
-			Tap(mm.transform.Find("UI/Buttons/CreditsButton"));
+			Transform buttons = mm.transform.Find("UI/Buttons"), settings = mm.transform.Find("Settings/SettingsMenu");
+			Tap(buttons.Find("CreditsButton"));
 			RollCredits credits = mm.GetComponentInChildren<RollCredits>();
 			Transform content = credits.transform.Find("Rect/Viewport/Content");
 			Assert.Equal("In", credits.GetComponent<Animator>().triggers.Last());
-			credits.rollIt = true; // as the credits' "In" clip sets it
+			Engine.Frame(); // the "In" clip sets the roll going
+			float y = content.localPosition.y;
 			Engine.Run(1);
-			Assert.Equal(-5083.5f + credits.speed, content.localPosition.y, 1);
+			Assert.Equal(y + credits.speed, content.localPosition.y, 1);
 			Assert.True(credits.transform.Find("Rect").GetComponent<ScrollRect>().enabled);
 			Input.Press(KeyCode.Mouse0);
 			Engine.Run(1);
-			Assert.Equal(-5083.5f + credits.speed, content.localPosition.y, 1);
+			Assert.Equal(y + credits.speed, content.localPosition.y, 1);
 			Input.Release(KeyCode.Mouse0);
-			content.localPosition = new Vector3(0, 5850, 0);
-			Engine.Run(0.1f);
-			Assert.False(credits.rollIt);
+
+			// The roll runs to its end: the credits go, the menu's buttons come back and Settings opens.
+			Until(() => !credits.rollIt);
 			Assert.Equal("Out", credits.GetComponent<Animator>().triggers.Last());
 			Assert.False(credits.GetComponent<CanvasGroup>().interactable);
-			Engine.Run(1);
+			Engine.Run(1.1f);
 			Assert.Equal(-5083.5f, content.localPosition.y);
 			Assert.False(credits.transform.Find("Rect").GetComponent<ScrollRect>().enabled);
+			Tap(buttons.Find("SettingsButton"));
+			Assert.True(settings.GetComponent<CanvasGroup>().interactable);
+
+			// The same after Exit part way.
+			Tap(settings.Find("BackButton"));
+			Tap(buttons.Find("CreditsButton"));
+			Engine.Run(2);
+			Assert.True(content.localPosition.y > -5083.5f);
+			Tap(credits.transform.Find("ExitButton"));
+			Engine.Run(1.1f);
+			Assert.False(credits.rollIt);
+			Assert.Equal(-5083.5f, content.localPosition.y);
+			Tap(buttons.Find("SettingsButton"));
+			Assert.True(settings.GetComponent<CanvasGroup>().interactable);
 			Assert.Empty(Debug.Errors);
 		}
 
