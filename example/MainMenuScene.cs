@@ -103,6 +103,14 @@ namespace Example
 				SwapButton swap = tab.gameObject.AddComponent<SwapButton>();
 				swap.forceTap = w == 0;
 				tab.onValueChanged.AddListener(FixedArg(tab, swap, nameof(SwapButton.OnTap), tab).Run);
+				tab.onValueChanged.AddListener(FixedArg(tab, mm, nameof(MainMenu.OnSelectWorld), w).Run);
+				// A level button starts its level in its tab's world, whichever world was tapped last.
+				for (int l = 0; l < (w == 0 ? W1Levels : W2Levels); l++)
+				{
+					Button level = SoundControl<Button>(tab.transform, "Level" + (l + 1));
+					level.onClick.AddListener(FixedArg(level, mm, nameof(MainMenu.OnSelectWorld), w).Run);
+					level.onClick.AddListener(FixedArg(level, mm, nameof(MainMenu.OnSelectLevel), l).Run);
+				}
 			}
 			Button settingsButton = SoundControl<Button>(buttons.transform, "SettingsButton");
 			Button creditsButton = SoundControl<Button>(buttons.transform, "CreditsButton");
@@ -142,6 +150,7 @@ namespace Example
 
 			// The credits: the content under Rect/Viewport scrolls up from its start.
 			Animator credits = FadePanel(t, "Credits");
+			credits.gameObject.AddComponent<CreditsInClip>();
 			RollCredits roll = credits.gameObject.AddComponent<RollCredits>();
 			roll.speed = 400f;
 			UiNode(credits.transform, "Background", typeof(Image));
@@ -153,6 +162,7 @@ namespace Example
 			TextLabel(content, "Text", "Credits");
 			exit.onClick.AddListener(FixedArg(exit, mm, nameof(MainMenu.FadeOut), credits).Run);
 			exit.onClick.AddListener(roll.OnDelayExit);
+			exit.onClick.AddListener(FixedArg(exit, mm, nameof(MainMenu.FadeIn), buttons).Run);
 			creditsButton.onClick.AddListener(FixedArg(creditsButton, mm, nameof(MainMenu.FadeOut), buttons).Run);
 			creditsButton.onClick.AddListener(FixedArg(creditsButton, mm, nameof(MainMenu.FadeIn), credits).Run);
 
@@ -310,6 +320,20 @@ namespace Example
 		{
 			while (next < times.Length && Time.timeSinceLevelLoad >= times[next])
 				gameObject.SendMessage(events[next++]);
+		}
+	}
+
+	/// <summary>The credits' "In" clip: it sets the roll going (RollCredits.rollIt), as its curve does in the engine.</summary>
+	public class CreditsInClip : MonoBehaviour
+	{
+		int seen;
+
+		void Update()
+		{
+			Animator a = GetComponent<Animator>();
+			for (; seen < a.triggers.Count; seen++)
+				if (a.triggers[seen] == "In")
+					GetComponent<RollCredits>().rollIt = true;
 		}
 	}
 

@@ -1,5 +1,5 @@
 // Main menu: the menu for the language, title and intro, zoom to world select, music fades, shopkeepers,
-// book and candle, credits, button bounce and click sounds, swap buttons.
+// book and candle, credits, button bounce and click sounds, swap buttons, a level started from the world select.
 using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -28,7 +28,24 @@ namespace Tests
 			GameObject.Find("Level").SendMessage("OnFinishedZoom");
 		}
 
+		/// <summary>The intro plays, Start is tapped and the camera's zoom to the world select ends (its clip's event).</summary>
+		public static MainMenu StartMenu()
+		{
+			Engine.Run(4);
+			MainMenu mm = Object.FindObjectOfType<MainMenu>();
+			Tap(mm.transform.Find("TitleScreen/StartButton"));
+			GameObject.Find("Level").SendMessage("OnFinishedZoom");
+			return mm;
+		}
+
 		public static void Tap(Component c) { c.GetComponent<Button>().OnPointerClick(new PointerEventData(EventSystem.current)); }
+		static string Scene { get { return SceneManager.GetActiveScene().name; } }
+		static void Until(System.Func<bool> done)
+		{
+			for (int f = 0; f < 3000 && !done(); f++)
+				Engine.Frame(0.05f);
+			Assert.True(done());
+		}
 		public static Transform Sounds() { return GameObject.Find("GlobalAudio").transform; }
 		static bool Playing(string clip) { return Sounds().GetComponentsInChildren<AudioSource>().Any(s => s.clip.name == clip); }
 
@@ -122,30 +139,46 @@ namespace Tests
 		}
 
 		[Fact]
-		public void CreditsRollPauseWhileHeldAndResetAtTheEnd()
+		public void CreditsRollPauseWhileHeldAndGiveTheMenuBackAtTheEndOrOnExit()
 		{
 			MainMenu mm = OpenMenu();
 			ShowButtons();
-			Tap(mm.transform.Find("UI/Buttons/CreditsButton"));
+			Transform buttons = mm.transform.Find("UI/Buttons"), settings = mm.transform.Find("Settings/SettingsMenu");
+			Tap(buttons.Find("CreditsButton"));
 			RollCredits credits = mm.GetComponentInChildren<RollCredits>();
 			Transform content = credits.transform.Find("Rect/Viewport/Content");
 			Assert.Equal("In", credits.GetComponent<Animator>().triggers.Last());
-			credits.rollIt = true; // as the credits' "In" clip sets it
+			Engine.Frame(); // the "In" clip sets the roll going
+			float y = content.localPosition.y;
 			Engine.Run(1);
-			Assert.Equal(-5083.5f + credits.speed, content.localPosition.y, 1);
+			Assert.Equal(y + credits.speed, content.localPosition.y, 1);
 			Assert.True(credits.transform.Find("Rect").GetComponent<ScrollRect>().enabled);
 			Input.Press(KeyCode.Mouse0);
 			Engine.Run(1);
-			Assert.Equal(-5083.5f + credits.speed, content.localPosition.y, 1);
+			Assert.Equal(y + credits.speed, content.localPosition.y, 1);
 			Input.Release(KeyCode.Mouse0);
-			content.localPosition = new Vector3(0, 5850, 0);
-			Engine.Run(0.1f);
-			Assert.False(credits.rollIt);
+
+			// The roll runs to its end: the credits go, the menu's buttons come back and Settings opens.
+			Until(() => !credits.rollIt);
 			Assert.Equal("Out", credits.GetComponent<Animator>().triggers.Last());
 			Assert.False(credits.GetComponent<CanvasGroup>().interactable);
-			Engine.Run(1);
+			Engine.Run(1.1f);
 			Assert.Equal(-5083.5f, content.localPosition.y);
 			Assert.False(credits.transform.Find("Rect").GetComponent<ScrollRect>().enabled);
+			Tap(buttons.Find("SettingsButton"));
+			Assert.True(settings.GetComponent<CanvasGroup>().interactable);
+
+			// The same after Exit part way.
+			Tap(settings.Find("BackButton"));
+			Tap(buttons.Find("CreditsButton"));
+			Engine.Run(2);
+			Assert.True(content.localPosition.y > -5083.5f);
+			Tap(credits.transform.Find("ExitButton"));
+			Engine.Run(1.1f);
+			Assert.False(credits.rollIt);
+			Assert.Equal(-5083.5f, content.localPosition.y);
+			Tap(buttons.Find("SettingsButton"));
+			Assert.True(settings.GetComponent<CanvasGroup>().interactable);
 			Assert.Empty(Debug.Errors);
 		}
 
@@ -192,6 +225,55 @@ namespace Tests
 			AudioSource click = Sounds().GetComponentsInChildren<AudioSource>().Single(s => s.clip.name == "Click");
 			Assert.InRange(click.pitch, so.minPitch, so.maxPitch);
 			Assert.InRange(click.volume, so.minVol, so.maxVol);
+		}
+
+		[Fact]
+		public void TheWorldSelectStartsAnUnlockedLevelAndALockedOneStaysInTheMenu()
+		{
+			TestGame.Start();
+			Engine.Frame();
+			Tap(GameObject.Find("Canvas/LanguagePrompt/Languages/English").transform);
+			Tap(GameObject.Find("Canvas/LanguagePrompt/ContinueButton/English").transform);
+			Until(() => Scene == "MainMenu");
+			Transform select = StartMenu().transform.Find("UI/WorldSelect");
+			select.Find("World2").GetComponent<Toggle>().OnPointerClick(new PointerEventData(EventSystem.current));
+			Assert.Equal(1, GameManager.Master.currentWorld);
+			Tap(select.Find("World2/Level1"));
+			Tap(select.Find("World1/Level2"));
+			Engine.Frames(2);
+			Assert.Equal("MainMenu", Scene);
+
+			Tap(select.Find("World1/Level1"));
+			Until(() => Object.FindObjectOfType<GuideMaster>() is GuideMaster g && g.guideActive);
+			LevelMaster lm = Object.FindObjectOfType<LevelMaster>();
+			Assert.Equal(GameManager.Master.worldInfo[0].levelInfo[0].levelName, Scene);
+			Assert.Equal(0, lm.currentWorld);
+			Assert.Equal(0, lm.currentLevel);
+			Assert.Equal(0, lm.currentPath);
+
+			// The run reaches the finish line (the trigger message the engine sends), the level's end counts up, and the player quits.
+			Until(() => lm.running);
+			Collider finish = lm.transform.Find("Level/Obstacles/Path 1/FinishLine").GetComponentInChildren<Collider>();
+			Object.FindObjectOfType<PlayerController>().transform.GetChild(0).Find("HazardCollider").SendMessage("OnTriggerStay", finish);
+			Transform end = GameManager.Master.globalInterface.transform.Find("LevelFinishedPrompt/Panel");
+			end.SendMessage("AddBerries");
+			// The tutorial has no objectives: its three stars slam in turn, each clip calling for the next.
+			foreach (Animator star in new[] { 1, 2, 3 }.Select(i => end.Find("Star" + i).GetComponent<Animator>()))
+			{
+				Until(() => star.triggers.Contains("Slam"));
+				star.SendMessage("LevelEndAwardStar");
+			}
+			Until(() => end.Find("ContinueSection").GetComponent<CanvasGroup>().interactable);
+			Tap(end.Find("ContinueSection/QuitButton"));
+			Until(() => Scene == "MainMenu");
+			Engine.Frame();
+			Assert.False(GameManager.Master.mainMenu.transform.Find("UI/WorldSelect").GetComponent<CanvasGroup>().interactable);
+			select = StartMenu().transform.Find("UI/WorldSelect");
+			Tap(select.Find("World1/Level2"));
+			Until(() => Object.FindObjectOfType<LevelMaster>() is LevelMaster next && next.currentLevel == 1);
+			Assert.Equal(GameManager.Master.worldInfo[0].levelInfo[1].levelName, Scene);
+			Assert.Equal(1, Object.FindObjectOfType<LevelMaster>().currentPath);
+			Assert.Empty(Debug.Errors);
 		}
 
 		[Fact]
