@@ -282,12 +282,15 @@ namespace Tests
 		[Fact]
 		public void StoreWorksInTheMenuMadeByALanguageChange()
 		{
-			Transform settings = OpenMenu().transform.Find("Settings");
-			Tap(settings, "LanguagePrompt/PickÍslenska");
-			Tap(settings, "LanguagePrompt/ContinueButton");
+			OpenMenu();
+			Transform first = StartMenu().transform;
+			Tap(first, "UI/Buttons/SettingsButton");
+			Tap(first, "Settings/SettingsMenu/LanguageButton");
+			Tap(first, "Settings/LanguagePrompt/PickÍslenska");
+			Tap(first, "Settings/LanguagePrompt/ContinueButton");
 			Engine.Frame();
-			ShowButtons();
 			MainMenu mm = UnityEngine.Object.FindObjectOfType<MainMenu>();
+			Assert.Equal("MainMenu_Íslenska(Clone)", mm.name);
 			Tap(mm.transform, "UI/Buttons/StoreButton");
 			Tap(mm.transform, "StoreScreen/Buttons/BerryShopButton");
 			Engine.Run(2.1f);
