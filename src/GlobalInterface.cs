@@ -867,8 +867,8 @@ public class GlobalInterface : MonoBehaviour
             {
                 // The copy is found by name from the multiplier. Unboosted, a multiplier of 1, 2
                 // or 3 picks "x2", "x3" or "x4", and a capped multiplier of 4 picks "x4".
-                // Boosted, the multiplier plus the index picks the shown "x3" (2 at 1) or "x6" (4 at 2).
-                flower = Instantiate(flowerMult.Find("x" + (levelMaster.currentScoreMult + currentFlowerIndex).ToString()), flowerMult).GetComponent<Animator>();
+                // Boosted, the index picks the shown flower: "x2" at 0, "x3" at 1 and "x6" at 2.
+                flower = Instantiate(flowerMult.Find(new[] { "x2", "x3", "x6" }[currentFlowerIndex]), flowerMult).GetComponent<Animator>();
             }
             else
             {

@@ -189,6 +189,11 @@ namespace Tests
 			Touch("Obstacles", "Spikes");
 			Assert.Equal(1, lm.currentScoreMult);
 			Assert.Equal("x6(Clone)", flower.GetChild(5).name);
+			// A second flinch under the buff, after the first one's second of immunity: the shown x2.
+			Until(() => Time.time >= pc.nextTimeForFlinch, 1f / 30f);
+			Touch("Obstacles", "Spikes");
+			Assert.True(pc.buffsActive[2]);
+			Assert.Equal("x2(Clone)", flower.GetChild(5).name);
 			Assert.Empty(Debug.Errors);
 		}
 
