@@ -33,13 +33,17 @@ public class MasterLoader : MonoBehaviour
 		gm.rawData = rawData;
 
 		gm.BuildVersion = rawData.buildVersion;
+		// The stopwatch comes back only at the start, before it has counted; at later loads it counts on.
 		// Stopwatch counts from secondsF, so the seconds go there too.
-		gm.GlobalTime.seconds = rawData.globalSeconds;
-		gm.GlobalTime.secondsF = rawData.globalSeconds;
-		gm.GlobalTime.minutes = rawData.globalMinutes;
-		gm.GlobalTime.hours = rawData.globalHours;
-		gm.GlobalTime.days = rawData.globalDays;
-		gm.GlobalTime.time = rawData.globalTime;
+		if(gm.GlobalTime.trueTime == 0)
+		{
+			gm.GlobalTime.seconds = rawData.globalSeconds;
+			gm.GlobalTime.secondsF = rawData.globalSeconds;
+			gm.GlobalTime.minutes = rawData.globalMinutes;
+			gm.GlobalTime.hours = rawData.globalHours;
+			gm.GlobalTime.days = rawData.globalDays;
+			gm.GlobalTime.time = rawData.globalTime;
+		}
 
 		gm.worldLockState = rawData.worldLockState;
 		gm.worldNewUnlock = rawData.worldNewUnlock;

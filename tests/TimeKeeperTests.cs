@@ -8,11 +8,19 @@ namespace Tests
 		[Fact]
 		public void GlobalStopwatchRunsEveryFrameOnTheGameManager()
 		{
-			TestGame.Start();
+			string root = TestGame.Start();
 			TimeVariables clock = GameManager.Master.GlobalTime;
 			Engine.Run(5.5f);
 			Assert.Equal("00:05", clock.time);
 			Assert.Equal(5, clock.trueTimeInt);
+			// It counts on across a scene load (which reads master.dat and saves it again), and the time
+			// saved there comes back at the next start.
+			UnityEngine.SceneManagement.SceneManager.LoadScene("LoadingScene");
+			Engine.Run(2f);
+			Assert.Equal(7, clock.trueTimeInt);
+			TestGame.Start(root: root);
+			Engine.Frame();
+			Assert.Equal(5, GameManager.Master.GlobalTime.trueTimeInt);
 		}
 
 		[Fact]
