@@ -440,11 +440,11 @@ public class StoreManager : MonoBehaviour
             runeAmountInputField.transform.Find("LessButton").GetChild(0).gameObject.SetActive(true);
         }
 
-        if (currentRuneAmount + GameManager.Master.runeInventory[attemptedRuneIndex] >= 50)
+        if (currentRuneAmount >= Mathf.Min(50 - GameManager.Master.runeInventory[attemptedRuneIndex], GameManager.Master.berries / runePrice))
         {
             runeAmountInputField.transform.Find("MoreButton").GetComponent<Button>().interactable = false;
             runeAmountInputField.transform.Find("MoreButton").GetChild(0).gameObject.SetActive(false);
-            currentRuneAmount = 50 - GameManager.Master.runeInventory[attemptedRuneIndex];
+            currentRuneAmount = Mathf.Min(50 - GameManager.Master.runeInventory[attemptedRuneIndex], GameManager.Master.berries / runePrice);
         }
         else
         {

@@ -143,6 +143,15 @@ namespace Tests
 			Gm.berries = 50;
 			Tap(world, "UpgradeStructure/Rune1/BuyRuneButton");
 			Assert.Equal(0, StoreError());
+			// The berries limit the amount as well: 1,700 buy no more than 17.
+			Gm.berries = 1700;
+			Tap(world, "UpgradeStructure/Rune3/BuyRuneButton");
+			field.ActivateInputField();
+			field.text = "40";
+			field.DeactivateInputField();
+			Assert.Equal(("17", "1700"), (field.text, Text(panel, "BerryPrice")));
+			Tap(Overlay, "BuyRunePrompt/BuyButton");
+			Assert.Equal((0, 17), (Gm.berries, Gm.runeInventory[3]));
 			Assert.Empty(Debug.Errors);
 		}
 
