@@ -85,6 +85,9 @@ public class AdManager : MonoBehaviour
             storeManager.ShowStoreError(5, 0.25f);
             vFailedToLoad = false;
             vLoadFailed = true;
+            // A player waiting for this video waits no longer.
+            StopAllCoroutines();
+            settings.transform.Find("StoreScreen/WaitForAd").gameObject.SetActive(false);
         }
 
         // Rewarded ad was opened

@@ -258,6 +258,13 @@ namespace Tests
 			Engine.Frame();
 			Assert.Equal(5, StoreError());
 			Transform prompt = Overlay.Find("WatchVideoAdPrompt");
+			// A load that fails while the player waits ends the wait with the error; the next tap asks anew.
+			RewardBasedVideoAd.FailNextLoad = "No fill";
+			Tap(world, "Buttons/WatchAdButton");
+			Tap(prompt, "BuyButton");
+			Assert.True(Active(Overlay, "WaitForAd"));
+			Engine.Frames(3);
+			Assert.Equal((false, 2), (Active(Overlay, "WaitForAd"), Anim(Overlay, "StoreErrorText").triggers.Count(t => t == "flare")));
 			Tap(world, "Buttons/WatchAdButton");
 			Tap(prompt, "BuyButton");
 			Engine.Frames(3);
