@@ -27,19 +27,26 @@ namespace Example
 		static partial void AccountParts(Transform settings)
 		{
 			Settings s = settings.GetComponent<Settings>();
-			// What fades the parts in and out: the menu above, or the in-game interface beside Settings.
-			Component fader = (Component)settings.GetComponentInParent<MainMenu>() ?? settings.GetComponent<GlobalInterface>();
+			// What fades the parts in and out: the menu above.
+			Component fader = settings.GetComponentInParent<MainMenu>();
 			Transform menu = settings.Find("SettingsMenu");
 			Button logIn = SoundControl<Button>(menu, "LogInButton");
 			Button signOut = SoundControl<Button>(menu, "SignOutButton");
 			signOut.gameObject.SetActive(false);
+			Animator signOutPrompt = FadePanel(settings, "SignOutPrompt");
+			TextLabel(signOutPrompt.transform, "NameText", "");
+			// Accounts belong to the main menu, through which Settings' account calls go: a level's settings hold only
+			// what Settings switches on a sign-in, and its buttons open nothing there.
+			if (fader == null)
+			{
+				logIn.interactable = signOut.interactable = false;
+				return;
+			}
 
 			Animator create = AccountMenu(settings, "CreateAccountMenu", s.OnCreateNewAcceptButton, s, fader);
 			Animator login = AccountMenu(settings, "LogInMenu", s.OnLogInAcceptButton, s, fader);
 			Animator sync = FadePanel(settings, "SyncSavePrompt");
 			Animator signUp = FadePanel(settings, "SignUpPrompt");
-			Animator signOutPrompt = FadePanel(settings, "SignOutPrompt");
-			TextLabel(signOutPrompt.transform, "NameText", "");
 
 			logIn.onClick.AddListener(FixedArg(logIn, fader, "FadeIn", login).Run);
 			signOut.onClick.AddListener(FixedArg(signOut, fader, "FadeIn", signOutPrompt).Run);
