@@ -1,5 +1,5 @@
 // The content download's part of "LoadingScene": the "Canvas" with GetAssetBundles, the language prompt
-// and the loading screen; the init menu prefabs (one per language) on GameManager; the 18 blank
+// and the loading screen; the init menu prefabs (one per language) that every scene's GameManager holds; the 18 blank
 // placeholder packs on the local content server, with their sizes per platform.
 using System;
 using System.Collections.Generic;
@@ -78,7 +78,6 @@ namespace Example
 			}
 			Child(canvas, "BuildType", typeof(Text)).GetComponent<Text>().enabled = false;
 
-			gm.InitMenuPrefabs = Enumerable.Range(0, Languages).Select(InitMenu).ToArray();
 			new GameObject("ScreenWatch").AddComponent<LoadingScreenWatch>();
 		}
 
@@ -126,7 +125,7 @@ namespace Example
 		}
 
 		/// <summary>The download's menu for a language: stickers 1 to 12 after the background, texts, bars and prompts.</summary>
-		static GameObject InitMenu(int language)
+		public static GameObject InitMenu(int language)
 		{
 			GameObject menu = Engine.Prefab("InitMenu " + LanguageNames[language]);
 			Transform m = menu.transform;

@@ -59,6 +59,7 @@ namespace Example
 			gm.worldInfo = new[] { World("World 1", W1Levels), World("World 2", W2Levels) };
 			gm.mixer = Mixer();
 			sm.audioChannels = gm.mixer.groups;
+			gm.InitMenuPrefabs = Enumerable.Range(0, Languages).Select(LoadingContent.InitMenu).ToArray();
 			MenuAssets(gm);
 			LevelAssets(gm);
 			return gm;

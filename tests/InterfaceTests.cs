@@ -329,7 +329,9 @@ namespace Tests
 		[Fact]
 		public void FailAndCaughtPromptsStopTheRunAndRetryAndQuitReloadThroughTheLoadingScene()
 		{
-			Play(level: 3);
+			// A player who picked a language, in a game started at the level (the editor's Play): the loading scene
+			// on the way opens the download's menu.
+			Play(level: 3, before: gm => PlayerPrefs.SetInt("DidPickLanguage", 1));
 			Until(() => pc.done4);
 			Touch("Obstacles", "Roots");
 			Until(() => Shown("FailPrompt"));
