@@ -238,6 +238,10 @@ namespace Example
 			{
 				debug.onClick.AddListener(FixedArg(debug, gi, nameof(GlobalInterface.FadeOut), anim).Run);
 				debug.onClick.AddListener(FixedArg(debug, gi, nameof(GlobalInterface.FadeIn), debugMenu.GetComponent<Animator>()).Run);
+				// Back to the pause menu, as the settings' back button goes.
+				Button back = Tap(debugMenu, "BackButton");
+				back.onClick.AddListener(FixedArg(back, gi, nameof(GlobalInterface.FadeOut), debugMenu.GetComponent<Animator>()).Run);
+				back.onClick.AddListener(FixedArg(back, gi, nameof(GlobalInterface.FadeIn), anim).Run);
 			}
 			Button pauseButton = root.Find("InGame/PauseButton").GetComponent<Button>();
 			pauseButton.onClick.AddListener(FixedArg(pauseButton, gi, nameof(GlobalInterface.FadeIn), anim).Run);

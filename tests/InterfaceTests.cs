@@ -431,6 +431,14 @@ namespace Tests
 			Play();
 			Assert.True(Active("PauseMenu/DebugButton"));
 			Assert.True(Active("InGame/Debug"));
+			// Pause, the debug menu, back to the pause menu and on with the game.
+			Tap("InGame/PauseButton");
+			Tap("PauseMenu/DebugButton");
+			Assert.True(Shown("DebugMenu") && !Shown("PauseMenu"));
+			Tap("DebugMenu/BackButton");
+			Assert.True(Shown("PauseMenu") && !Shown("DebugMenu"));
+			Tap("PauseMenu/ResumeButton");
+			Until(() => lm.running);
 			UI<Toggle>("DebugMenu/TimerToggle").isOn = true;
 			UI<Toggle>("DebugMenu/FPSToggle").isOn = true;
 			Engine.Frames(20, 0.1f);
