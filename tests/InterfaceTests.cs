@@ -189,6 +189,11 @@ namespace Tests
 			Touch("Obstacles", "Spikes");
 			Assert.Equal(1, lm.currentScoreMult);
 			Assert.Equal("x6(Clone)", flower.GetChild(5).name);
+			// A second flinch under the buff, after the first one's second of immunity: the shown x2.
+			Until(() => Time.time >= pc.nextTimeForFlinch, 1f / 30f);
+			Touch("Obstacles", "Spikes");
+			Assert.True(pc.buffsActive[2]);
+			Assert.Equal("x2(Clone)", flower.GetChild(5).name);
 			Assert.Empty(Debug.Errors);
 		}
 
@@ -324,7 +329,9 @@ namespace Tests
 		[Fact]
 		public void FailAndCaughtPromptsStopTheRunAndRetryAndQuitReloadThroughTheLoadingScene()
 		{
-			Play(level: 3);
+			// A player who picked a language, in a game started at the level (the editor's Play): the loading scene
+			// on the way opens the download's menu.
+			Play(level: 3, before: gm => PlayerPrefs.SetInt("DidPickLanguage", 1));
 			Until(() => pc.done4);
 			Touch("Obstacles", "Roots");
 			Until(() => Shown("FailPrompt"));
@@ -426,6 +433,14 @@ namespace Tests
 			Play();
 			Assert.True(Active("PauseMenu/DebugButton"));
 			Assert.True(Active("InGame/Debug"));
+			// Pause, the debug menu, back to the pause menu and on with the game.
+			Tap("InGame/PauseButton");
+			Tap("PauseMenu/DebugButton");
+			Assert.True(Shown("DebugMenu") && !Shown("PauseMenu"));
+			Tap("DebugMenu/BackButton");
+			Assert.True(Shown("PauseMenu") && !Shown("DebugMenu"));
+			Tap("PauseMenu/ResumeButton");
+			Until(() => lm.running);
 			UI<Toggle>("DebugMenu/TimerToggle").isOn = true;
 			UI<Toggle>("DebugMenu/FPSToggle").isOn = true;
 			Engine.Frames(20, 0.1f);

@@ -143,6 +143,15 @@ namespace Tests
 			Gm.berries = 50;
 			Tap(world, "UpgradeStructure/Rune1/BuyRuneButton");
 			Assert.Equal(0, StoreError());
+			// The berries limit the amount as well: 1,700 buy no more than 17.
+			Gm.berries = 1700;
+			Tap(world, "UpgradeStructure/Rune3/BuyRuneButton");
+			field.ActivateInputField();
+			field.text = "40";
+			field.DeactivateInputField();
+			Assert.Equal(("17", "1700"), (field.text, Text(panel, "BerryPrice")));
+			Tap(Overlay, "BuyRunePrompt/BuyButton");
+			Assert.Equal((0, 17), (Gm.berries, Gm.runeInventory[3]));
 			Assert.Empty(Debug.Errors);
 		}
 
@@ -249,6 +258,13 @@ namespace Tests
 			Engine.Frame();
 			Assert.Equal(5, StoreError());
 			Transform prompt = Overlay.Find("WatchVideoAdPrompt");
+			// A load that fails while the player waits ends the wait with the error; the next tap asks anew.
+			RewardBasedVideoAd.FailNextLoad = "No fill";
+			Tap(world, "Buttons/WatchAdButton");
+			Tap(prompt, "BuyButton");
+			Assert.True(Active(Overlay, "WaitForAd"));
+			Engine.Frames(3);
+			Assert.Equal((false, 2), (Active(Overlay, "WaitForAd"), Anim(Overlay, "StoreErrorText").triggers.Count(t => t == "flare")));
 			Tap(world, "Buttons/WatchAdButton");
 			Tap(prompt, "BuyButton");
 			Engine.Frames(3);
