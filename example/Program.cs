@@ -52,6 +52,8 @@ namespace Example
 			root = root ?? System.IO.Path.Combine(System.IO.Path.GetTempPath(), "runner-example");
 			Application.persistentDataPath = System.IO.Path.Combine(root, "persistent");
 			Application.dataPath = System.IO.Path.Combine(root, "data");
+			// The project's assets hold the folder of the lane files.
+			System.IO.Directory.CreateDirectory(System.IO.Path.Combine(Application.dataPath, "LanePositions"));
 			Application.platform = RuntimePlatform.Android;
 			Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 			PlayerPrefs.FilePath = null;

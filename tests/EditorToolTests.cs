@@ -85,8 +85,6 @@ namespace Tests
 		{
 			string root = Path.Combine(Path.GetTempPath(), "runner-tests", Path.GetRandomFileName());
 			Open(1, root);
-			// The project's Assets folder holds the LanePositions folder.
-			Directory.CreateDirectory(Path.Combine(Application.dataPath, "LanePositions"));
 			drawer.additionalDataPathText = "_B";
 			Engine.Run(2f);
 			Menu(drawer, "RecordPositions");
