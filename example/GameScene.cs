@@ -94,6 +94,9 @@ namespace Example
 				editor.GetComponent<iTweenPath>().nodes = nodes.ToList();
 				editor.GetComponent<iTweenPath>().nodeCount = nodes.Length;
 				editor.GetComponent<iTweenTweaks>().groundMask = 1 << GroundLayer;
+				// The last editor path holds a rope (its path and line), which its tweaks lay out in rope mode.
+				if (p == Paths - 1)
+					Child(Child(editor.transform, "Rope Path", typeof(iTweenPath)).transform, "Rope", typeof(LineRenderer));
 
 				// Only the current path's obstacles and pickups are switched on by the LevelMaster.
 				Transform obstacleSet = Child(obstacles, "Path " + (p + 1)).transform;

@@ -145,23 +145,23 @@ namespace Tests
 		{
 			Open(0);
 			Vector3 rigAt = lm.transform.Find("PlayerMaster/PlayerRoot").position;
-			Transform level = lm.transform.Find("Level");
-			GameObject editor = Scenes.Child(level, "Rope Editor", typeof(iTweenPath), typeof(iTweenTweaks));
-			editor.GetComponent<iTweenPath>().nodes = new[] { new Vector3(0, 5, 10), new Vector3(3, 4, 14), new Vector3(6, 5, 18) }.ToList();
+			// The editor path that holds the rope, lifted off the ground, with rope ticked.
+			Transform editors = lm.transform.Find("SplineControllerEditors"), editor = editors.GetChild(2);
+			iTweenPath source = editor.GetComponent<iTweenPath>();
+			source.nodes = source.nodes.Select(n => n + Vector3.up * 3f).ToList();
 			editor.GetComponent<iTweenTweaks>().rope = true;
-			GameObject path = Scenes.Child(editor.transform, "Rope Path", typeof(iTweenPath));
-			LineRenderer rope = Scenes.Child(path.transform, "Rope", typeof(LineRenderer)).GetComponent<LineRenderer>();
 			Menu(editor.GetComponent<iTweenTweaks>(), "TweakPath");
 
-			var nodes = path.GetComponent<iTweenPath>().nodes;
-			Assert.InRange(nodes.Count, 5, 7);
-			Near(new Vector3(6, 5, 18), nodes.Last());
-			Assert.True(nodes[1].y > 4f);
+			var nodes = editor.GetChild(0).GetComponent<iTweenPath>().nodes;
+			LineRenderer rope = editor.GetChild(0).GetChild(0).GetComponent<LineRenderer>();
+			Assert.InRange(nodes.Count, 125, 135);
+			Near(source.nodes.Last(), nodes.Last());
+			Assert.All(nodes, n => Assert.Equal(3f, n.y, 4));
 			Assert.Equal(nodes, Points(rope));
 			Assert.Equal(rigAt, lm.transform.Find("PlayerMaster/PlayerRoot").position);
 
 			Engine.Frame();
-			Assert.Same(level, rope.transform.parent);
+			Assert.Same(editors, rope.transform.parent);
 			Assert.True(editor == null);
 			Assert.Empty(Debug.Errors);
 		}
