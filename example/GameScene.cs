@@ -405,6 +405,7 @@ namespace Example
 				Hazard(obstacles, "TwoHumps", 0, 60, HazardType.JumpOver, ReactionType.Flinch);
 				Hazard(obstacles, "All3Lanes", 0, 90, HazardType.SlideUnder, ReactionType.Instafail, full);
 				Row(pickups, "Berry", 1, 0, 10, 10);
+				Row(pickups, "RuneShard", 8, 0, 22, 6);
 				Pickup(pickups, "Melon", 2, 0, 40);
 			}
 			GameObject finish = Child(obstacles, "FinishLine", typeof(BoxCollider));

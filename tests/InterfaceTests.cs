@@ -249,11 +249,9 @@ namespace Tests
 		[Fact]
 		public void LevelEndCountsBerriesSlamsStarsCombinesShardsAndGoesOnToTheNextLevel()
 		{
-			Play(before: gm => gm.berries = 100);
-			lm.AddBerries(20);
-			lm.currentRuneShards = 7;
-			lm.AwardStar(0);
-			lm.AwardStar(1);
+			// The third path: the run carries the player over its berries and its six rune shards.
+			Play(2, before: gm => gm.berries = 100);
+			Until(() => lm.currentRuneShards == 6);
 			int runes = GameManager.Master.runeInventory.Sum();
 			Touch("Obstacles", "FinishLine");
 			Assert.True(Shown("LevelFinishedPrompt"));
@@ -262,8 +260,8 @@ namespace Tests
 			Send("LevelFinishedPrompt/Panel", "AddBerries");
 			Assert.True(Shown(End + "BerryCountSection"));
 			Engine.Frames(5, 0.1f);
-			Assert.InRange(int.Parse(Text(End + "BerryCountSection/BerryCount")), 101, 119);
-			Until(() => Text(End + "BerryCountSection/BerryCount") == "120", 1f / 30f);
+			Assert.InRange(int.Parse(Text(End + "BerryCountSection/BerryCount")), 101, 109);
+			Until(() => Text(End + "BerryCountSection/BerryCount") == "110", 1f / 30f);
 			Engine.Frame();
 			Assert.Equal("Slam", Last(End + "Star1"));
 			Assert.Null(Last(End + "Star2"));
@@ -273,11 +271,11 @@ namespace Tests
 			Assert.Equal(1.0f, Pitch("Star"), 3);
 			Assert.False(Shown("CombineRunesPrompt"));
 
-			// The third star was not earned: on to the shards, three at a time.
+			// The third star (a melon) was not earned: on to the shards, three at a time.
 			Send(End + "Star2", "LevelEndAwardStar");
 			Assert.Null(Last(End + "Star3"));
 			Assert.True(Shown("CombineRunesPrompt"));
-			Assert.Equal("7", Text("CombineRunesPrompt/ShardCount"));
+			Assert.Equal("6", Text("CombineRunesPrompt/ShardCount"));
 			Engine.Run(1.1f, 0.1f);
 			Assert.Equal("Combo", Last(Rock));
 			Assert.Equal(runes + 1, GameManager.Master.runeInventory.Sum());
@@ -295,8 +293,10 @@ namespace Tests
 
 			Tap(End + "ContinueSection/NextButton");
 			Until(() => Scene == "LoadingScene");
-			Until(() => Scene == Scenes.Level && Object.FindObjectOfType<LevelMaster>().currentLevel == 1);
-			Assert.Equal(1, Object.FindObjectOfType<LevelMaster>().currentPath);
+			Until(() => Scene == Scenes.Level && Object.FindObjectOfType<LevelMaster>().currentLevel == 3);
+			Assert.Equal(0, Object.FindObjectOfType<LevelMaster>().currentPath);
+			// The new runes came back from the save as the level loaded.
+			Assert.Equal(runes + 2, GameManager.Master.runeInventory.Sum());
 			Assert.Empty(Debug.Errors);
 		}
 
