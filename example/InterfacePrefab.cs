@@ -65,6 +65,9 @@ namespace Example
 			GuideMaster guide = level.gameObject.AddComponent<GuideMaster>();
 			guide.guideTextStrings = Enumerable.Range(0, Languages).Select(l => new GuideStrings { guideStrings = GuideTexts.Select(t => t[l]).ToArray() }).ToArray();
 			level.GetComponent<LevelMaster>().useObjectives = false;
+			// No tail race: without objectives a picked-up tail earns no star, so its trigger would stop every run.
+			foreach (string set in new[] { "Obstacles", "Pickups" })
+				UnityEngine.Object.DestroyImmediate(level.Find("Level/" + set + "/Path 1/Tail").gameObject);
 			for (int p = 0; p < GuideVolumes.Length; p++)
 				foreach ((float z, int action) in GuideVolumes[p])
 				{

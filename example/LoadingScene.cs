@@ -11,7 +11,7 @@ namespace Example
 		public const int W1Levels = 14, W2Levels = 10, Skins = 4;
 		/// <summary>The level scene's name, as worldInfo names it for every level.</summary>
 		public const string Level = "Game";
-		/// <summary>World 1's first level: the level scene with the tutorial.</summary>
+		/// <summary>World 1's first two levels: the level scene with the tutorial.</summary>
 		public const string Tutorial = "Tutorial";
 		/// <summary>The paths of the level scene, "New Path 1" and on.</summary>
 		public const int Paths = 3;
@@ -68,7 +68,7 @@ namespace Example
 		{
 			var w = new WorldInfo { name = name, levelInfo = new LevelInfo[levels] };
 			for (int i = 0; i < levels; i++)
-				w.levelInfo[i] = new LevelInfo { pathIndex = i % Paths, levelName = name == "World 1" && i == 0 ? Tutorial : Level };
+				w.levelInfo[i] = new LevelInfo { pathIndex = i % Paths, levelName = name == "World 1" && i < 2 ? Tutorial : Level };
 			return w;
 		}
 

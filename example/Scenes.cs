@@ -15,7 +15,7 @@ namespace Example
 			SceneManager.Register("LoadingScene", LoadingScene);
 			SceneManager.Register("MainMenu", () => MainMenuScene());
 			SceneManager.Register(Level, () => GameScene());
-			// The first level is the level scene with the tutorial's guide.
+			// The first two levels are the level scene with the tutorial's guide.
 			SceneManager.Register(Tutorial, () => { GameScene(); TutorialParts(Object.FindObjectOfType<LevelMaster>().transform); });
 		}
 

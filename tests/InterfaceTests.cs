@@ -23,22 +23,17 @@ namespace Tests
 
 		public void Dispose() { Debug.isDebugBuild = false; }
 
-		// The level (world 0 unless asked; with the example's tutorial parts if asked) as the editor's Play
-		// starts it, for a returning player, up to where the interface lets the run go.
+		// The level (world 0 unless asked; in the tutorial's scene if asked) as the editor's Play starts it,
+		// for a returning player, up to where the interface lets the run go.
 		void Play(int level = 0, int world = 0, Action<GameManager> before = null, bool run = true, bool tutorial = false)
 		{
-			TestGame.Start(Scenes.Level);
+			TestGame.Start(tutorial ? Scenes.Tutorial : Scenes.Level);
 			GameManager gm = GameManager.Master;
 			gm.currentWorld = world;
 			gm.currentLevel = level;
 			gm.currentPath = gm.worldInfo[world].levelInfo[level].pathIndex;
 			gm.w1WarningPromptsSeen = Enumerable.Repeat(1, Scenes.W1Levels).ToArray();
 			gm.w2WarningPromptsSeen = Enumerable.Repeat(1, Scenes.W2Levels).ToArray();
-			if (tutorial)
-			{
-				gm.runeInventory = new[] { 2, 2, 2, 2 };
-				Scenes.TutorialParts(Object.FindObjectOfType<LevelMaster>().transform);
-			}
 			before?.Invoke(gm);
 			Loaded();
 			Until(() => pc.done2);
@@ -79,6 +74,16 @@ namespace Tests
 		{
 			Collider other = lm.transform.Find("Level/" + set + "/Path " + (lm.currentPath + 1) + "/" + name).GetComponentInChildren<Collider>();
 			pc.transform.GetChild(0).Find(trigger).SendMessage("OnTriggerStay", other);
+		}
+
+		// A finger's quick stroke across the screen by (x, y), once the player has run to z.
+		void Swipe(float z, float x, float y)
+		{
+			Until(() => pc.transform.position.z >= z);
+			Input.SetTouches(new Touch { fingerId = 1, position = new Vector2(500, 900), phase = TouchPhase.Began });
+			Engine.Frame();
+			Input.SetTouches(new Touch { fingerId = 1, position = new Vector2(500 + x, 900 + y), phase = TouchPhase.Ended });
+			Engine.Frame();
 		}
 
 		[Fact]
@@ -453,7 +458,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void TheTutorialOpensAsTheLoadingScreenGoesAndItsVolumesLeadThroughTheStages()
+		public void TheTutorialOpensItsVolumesLeadThroughTheStagesToTheFinishAndTheSecondLevelResumesAtTheRunes()
 		{
 			Play(tutorial: true);
 			Assert.Equal(0, Guide.stage);
@@ -489,6 +494,43 @@ namespace Tests
 			Volumes(6);
 			Assert.Equal(14, Guide.stage);
 			Assert.Equal(10, lm.transform.Find("Grimmer").GetComponent<Grimmer>().gap);
+
+			// The player swipes past the hazards on the way to the finish line, meeting the last volumes.
+			Swipe(22, 0, 150);
+			Swipe(30, -150, 0);
+			Swipe(37, 0, -150);
+			Swipe(97, 0, 150);
+			Until(() => Shown("LevelFinishedPrompt"));
+			Assert.Equal(16, Guide.stage);
+			// Without objectives the finish earns the three stars; then on to the second level.
+			Send("LevelFinishedPrompt/Panel", "AddBerries");
+			Until(() => Last(End + "Star1") == "Slam", 1f / 30f);
+			foreach (string star in new[] { "Star1", "Star2", "Star3" })
+				Send(End + star, "LevelEndAwardStar");
+			Tap(End + "ContinueSection/NextButton");
+			Until(() => Scene == "LoadingScene");
+			Until(() => Scene == Scenes.Tutorial);
+			Loaded();
+
+			// The second level resumes at stage 17 without the Grimmer; its run (over spikes, a log and a mound)
+			// leads on to the runes.
+			Until(() => Guide.stage == 17);
+			Assert.False(lm.transform.Find("Grimmer").gameObject.activeSelf);
+			Until(() => Guide.stage == 19);
+			Assert.Equal("PulseOnce", Last(Hot + "Rune_Special"));
+			Swipe(27, 0, 150);
+			Swipe(47, 0, -150);
+			Swipe(67, 0, 150);
+			Until(() => Guide.stage == 25);
+			Assert.Equal(new bool[4], Slots());
+			Until(() => Guide.stage == 26);
+			Assert.Equal(new[] { true, true, true, true }, Slots());
+			Assert.Equal("PulseSlow", Last(Hot + "Rune_Magnet"));
+			Tap(Hot + "Rune_Magnet");
+			Assert.Equal(0, pc.usableRunes[1]);
+			Assert.Equal(new int[4], GameManager.Master.runeInventory);
+			Until(() => Shown("LevelFinishedPrompt"));
+			Assert.Equal(29, Guide.stage);
 			Assert.Empty(Debug.Errors);
 		}
 
@@ -502,29 +544,9 @@ namespace Tests
 		}
 
 		[Fact]
-		public void TheSecondPathResumesAtTheRunesAndUnlocksThemAtStage26WithoutTakingFromTheInventory()
-		{
-			Play(1, tutorial: true, run: false);
-			Assert.Equal(17, Guide.stage);
-			Assert.False(lm.transform.Find("Grimmer").gameObject.activeSelf);
-			Volumes(2);
-			Assert.Equal("PulseOnce", Last(Hot + "Rune_Special"));
-			Volumes(6);
-			Assert.Equal(25, Guide.stage);
-			Assert.Equal(new bool[4], Slots());
-			Volumes(1);
-			Assert.Equal(new[] { true, true, true, true }, Slots());
-			Assert.Equal("PulseSlow", Last(Hot + "Rune_Magnet"));
-			Tap(Hot + "Rune_Magnet");
-			Assert.Equal(0, pc.usableRunes[1]);
-			Assert.Equal(new[] { 2, 2, 2, 2 }, GameManager.Master.runeInventory);
-			Assert.Empty(Debug.Errors);
-		}
-
-		[Fact]
 		public void LaterPathsSkipTheTutorial()
 		{
-			Play(2, tutorial: true, run: false);
+			Play(2, before: gm => gm.runeInventory = new[] { 2, 2, 2, 2 }, run: false, tutorial: true);
 			Assert.True(Guide == null);
 			Assert.True(lm.useObjectives);
 			Assert.Equal(new[] { true, true, true, true }, Slots());
