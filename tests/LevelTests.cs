@@ -6,6 +6,7 @@ using Example;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
+using static Tests.TestGame;
 
 namespace Tests
 {
@@ -45,13 +46,6 @@ namespace Tests
 		{
 			Until(() => pc.done2, 0.1f);
 			Until(() => Time.timeScale > 0f, 0.1f);
-		}
-
-		static void Until(Func<bool> done, float dt = 1f / 30f, float seconds = 60f)
-		{
-			for (float t = 0; t < seconds && !done(); t += dt)
-				Engine.Frame(dt);
-			Assert.True(done());
 		}
 
 		static void Key(KeyCode key)

@@ -6,6 +6,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static Tests.TestGame;
 
 namespace Tests
 {
@@ -40,12 +41,6 @@ namespace Tests
 
 		public static void Tap(Component c) { c.GetComponent<Button>().OnPointerClick(new PointerEventData(EventSystem.current)); }
 		static string Scene { get { return SceneManager.GetActiveScene().name; } }
-		static void Until(System.Func<bool> done)
-		{
-			for (int f = 0; f < 3000 && !done(); f++)
-				Engine.Frame(0.05f);
-			Assert.True(done());
-		}
 		public static Transform Sounds() { return GameObject.Find("GlobalAudio").transform; }
 		static bool Playing(string clip) { return Sounds().GetComponentsInChildren<AudioSource>().Any(s => s.clip.name == clip); }
 

@@ -24,5 +24,13 @@ namespace Tests
 		}
 
 		public static T Find<T>(string path) where T : Component { return GameObject.Find(path).GetComponent<T>(); }
+
+		/// <summary>Frames of dt until done, for at most the given seconds of game time.</summary>
+		public static void Until(System.Func<bool> done, float dt = 1f / 30f, float seconds = 60f)
+		{
+			for (float t = 0; t < seconds && !done(); t += dt)
+				Engine.Frame(dt);
+			Assert.True(done());
+		}
 	}
 }
