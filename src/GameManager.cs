@@ -328,7 +328,8 @@ public class GameManager : MonoBehaviour
 		rawData.signUpPromptResetTime = signUpPromptResetTime;
 
 		rawData.username = csm.username;
-		rawData.password = csm.password;
+		// The password stays out of the save, which is also uploaded to the cloud.
+		rawData.password = string.Empty;
 
 		rawData.w1WarningPromptsSeen = w1WarningPromptsSeen;
 		rawData.w2WarningPromptsSeen = w2WarningPromptsSeen;

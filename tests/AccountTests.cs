@@ -132,6 +132,7 @@ namespace Tests
 			Engine.Frame();
 			Assert.Equal((1, "Ann1", 40), (GameManager.Master.rawData.isAccountLocked, GameManager.Master.rawData.username, GameManager.Master.rawData.berries));
 			Assert.Equal(File.ReadAllBytes(Local()), File.ReadAllBytes(Cloud("Ann1")));
+			Assert.DoesNotContain("secret1", System.Text.Encoding.UTF8.GetString(File.ReadAllBytes(Cloud("Ann1"))));
 			// Accounts belong to the menu: a level's settings have no account menus, and the signed-in player plays on.
 			SceneManager.LoadScene(Example.Scenes.Level);
 			Engine.Frames(3);
