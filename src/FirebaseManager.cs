@@ -129,7 +129,7 @@ public class FirebaseManager : MonoBehaviour
                         // A failure is only logged, and masterURL keeps its previous value.
                         if (task.IsFaulted || task.IsCanceled)
                         {
-                            Debug.Log(task.Exception.ToString());
+                            Debug.Log(task.IsCanceled ? "Upload canceled." : task.Exception.ToString());
                             // Uh-oh, an error occurred!
                         }
                         else
@@ -146,8 +146,8 @@ public class FirebaseManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Same platform, sign-in and network checks as the upload; when all pass, the local master.dat
-    /// is replaced by the downloaded copy and handed to masterLoader.
+    /// Same platform, sign-in and network checks as the upload; when all pass and the download
+    /// succeeds, the local master.dat is replaced by the downloaded copy and handed to masterLoader.
     /// </summary>
     public IEnumerator DownloadMasterFile()
     {
@@ -162,13 +162,23 @@ public class FirebaseManager : MonoBehaviour
                 {
                     user_ref = storage_ref.Child(username);
                     StorageReference master_ref = user_ref.Child("master.dat");
-                    string uri = user_ref.Child("master.dat").ToString();
+                    // The storage path is no web address; the service gives the file's download URL.
+                    Task<Uri> urlTask = master_ref.GetDownloadUrlAsync();
+                    yield return new WaitUntil(() => urlTask.IsCompleted);
+                    if (urlTask.IsFaulted || urlTask.IsCanceled)
+                        yield break;
+                    string uri = urlTask.Result.ToString();
 
                     request = UnityWebRequest.Get(uri);
                     // Yielding here resumes the coroutine once the request has finished.
                     yield return request.SendWebRequest();
 
+                    bool failed = request.error != null;
                     byte[] rawBytes = request.downloadHandler.data;
+                    request.Dispose();
+                    // A failed download (no network, an error page) leaves the local save as it is.
+                    if (failed)
+                        yield break;
 
                     File.WriteAllBytes(Application.persistentDataPath + "/master.dat", rawBytes);
 

@@ -185,6 +185,23 @@ namespace Tests
 		}
 
 		[Fact]
+		public void ACloudDownloadCutOffByTheNetworkKeepsTheDeviceSave()
+		{
+			string root = AccountInCloud(500);
+			Settings s = OpenLogIn(root);
+			GameManager.Master.berries = 3;
+			Send(s, LogIn, "Ann1", "secret1");
+			Until(() => Fades(s, "SyncSavePrompt").Length == 1);
+			byte[] local = File.ReadAllBytes(Local());
+			Tap(s.transform.Find("SyncSavePrompt/UseCloudButton"));
+			Application.internetReachability = NetworkReachability.NotReachable;
+			Engine.Frames(5);
+			Assert.Equal(local, File.ReadAllBytes(Local()));
+			Assert.Equal(3, GameManager.Master.berries);
+			Assert.Empty(Debug.Errors);
+		}
+
+		[Fact]
 		public void KeepLocalUploadsTheDeviceSaveToTheAccount()
 		{
 			string root = AccountInCloud(500);

@@ -2,8 +2,7 @@
 // gs://<bucket>/<path> lives at <FirebaseStorage.LocalRoot>/<bucket>/<path>.
 // LocalRoot is a setting for the host; unset, it is the folder "cloud" beside
 // Application.persistentDataPath (persistentDataPath/../cloud), worked out on each use.
-// FirebaseStorage.LocalPathOf(gsUrl) gives the local file of a gs:// address, so other
-// stand-ins (UnityWebRequest) read what was stored here.
+// A stored file's download URL is its file:// address, which UnityWebRequest reads.
 using System;
 using System.IO;
 using System.Threading.Tasks;
@@ -71,10 +70,14 @@ namespace Firebase.Storage
 			}
 		}
 
-		/// <summary>The gs:// address of this reference.</summary>
-		public override string ToString()
+		/// <summary>Where the stored file can be fetched (a file:// address of the local store); the task
+		/// fails when nothing is stored here.</summary>
+		public Task<Uri> GetDownloadUrlAsync()
 		{
-			return url;
+			string target = FirebaseStorage.LocalPathOf(url);
+			if (!File.Exists(target))
+				return Task.FromException<Uri>(new FirebaseException(-13010, "Object does not exist at location " + url));
+			return Task.FromResult(new Uri(target));
 		}
 	}
 

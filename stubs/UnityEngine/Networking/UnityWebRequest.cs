@@ -1,7 +1,7 @@
 // Stand-in for the engine's web request (UnityEngine.Networking.UnityWebRequest and its async
 // operation) against a local content server: never the network. An https:// address is served
-// from the file at <LocalServerRoot>/<path after the host>; a gs:// address from the file the
-// storage stand-in keeps (FirebaseStorage.LocalPathOf). The body arrives BytesPerFrame bytes per
+// from the file at <LocalServerRoot>/<path after the host>; a file:// address from that file (as
+// the storage stand-in's download URLs are). The body arrives BytesPerFrame bytes per
 // frame after the frame it was sent in, and a request ends one frame after sending at the
 // earliest. With Application.internetReachability NotReachable a request fails with a network
 // error; a missing file answers HTTP 404. GetAssetBundle keeps each downloaded pack in Caching and
@@ -11,7 +11,7 @@ using System.IO;
 
 namespace UnityEngine.Networking
 {
-	public class UnityWebRequest
+	public class UnityWebRequest : IDisposable
 	{
 		static string localServerRoot;
 
@@ -92,6 +92,12 @@ namespace UnityEngine.Networking
 			return SendWebRequest();
 		}
 
+		/// <summary>Lets go of the body; the request is not to be used after this.</summary>
+		public void Dispose()
+		{
+			body = null;
+		}
+
 		public bool isDone { get { Advance(); return done; } }
 		public bool isNetworkError { get { Advance(); return done && networkFailure; } }
 		/// <summary>The older name of isNetworkError.</summary>
@@ -135,8 +141,8 @@ namespace UnityEngine.Networking
 
 		static string LocalFileOf(string address)
 		{
-			if (address.StartsWith("gs://", StringComparison.OrdinalIgnoreCase))
-				return Firebase.Storage.FirebaseStorage.LocalPathOf(address);
+			if (address.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
+				return new Uri(address).LocalPath;
 			string[] parts = Uri.UnescapeDataString(new Uri(address).AbsolutePath).Split('/', StringSplitOptions.RemoveEmptyEntries);
 			return Path.Combine(LocalServerRoot, Path.Combine(parts));
 		}
