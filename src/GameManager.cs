@@ -311,6 +311,12 @@ public class GameManager : MonoBehaviour
 		rawData.w2LevelNewUnlock = w2LevelNewUnlock;
 		rawData.w1LevelData = w1LevelData;
 		rawData.w2LevelData = w2LevelData;
+		rawData.dw1LevelLockState = dw1LevelLockState;
+		rawData.dw1LevelNewUnlock = dw1LevelNewUnlock;
+		rawData.dw2LevelLockState = dw2LevelLockState;
+		rawData.dw2LevelNewUnlock = dw2LevelNewUnlock;
+		rawData.dw1LevelData = dw1LevelData;
+		rawData.dw2LevelData = dw2LevelData;
 
 		rawData.berries = berries;
 		rawData.runeInventory = runeInventory;

@@ -22,6 +22,12 @@ public class MasterRawData
 	public int[] w2LevelNewUnlock;
 	public LevelData[] w1LevelData;
 	public LevelData[] w2LevelData;
+	public int[] dw1LevelLockState;
+	public int[] dw1LevelNewUnlock;
+	public int[] dw2LevelLockState;
+	public int[] dw2LevelNewUnlock;
+	public LevelData[] dw1LevelData;
+	public LevelData[] dw2LevelData;
 
 	public int berries;
 	public int[] runeInventory;

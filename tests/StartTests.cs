@@ -77,7 +77,7 @@ namespace Tests
 		[Fact]
 		public void LevelCompleteOpensTheNextLevelAndTheDarkOneAfterThreeStars()
 		{
-			TestGame.Start(Scenes.Level);
+			string root = TestGame.Start(Scenes.Level);
 			Engine.Frame();
 			GameManager gm = GameManager.Master;
 			gm.currentLevel = 2;
@@ -89,6 +89,11 @@ namespace Tests
 			Assert.Equal(1, gm.dw1LevelLockState[2]);
 			Assert.Equal(500, gm.w1LevelData[2].score);
 			Assert.True(gm.saveGame);
+			// The dark level stays open at the next start.
+			Engine.Frame();
+			TestGame.Start(root: root);
+			Engine.Frame();
+			Assert.Equal((1, 1), (GameManager.Master.dw1LevelLockState[2], GameManager.Master.dw1LevelNewUnlock[2]));
 		}
 
 		[Fact]
