@@ -129,6 +129,12 @@ namespace Tests
 			Assert.Equal(x + 15, UI("InGame/Score").localPosition.x);
 			Assert.Equal(new Vector3(-2, 2, 1), UI("InGame/ScoreFlyUp(Clone)").localScale);
 			Assert.True(UI("InGame/BerryFlyUp(Clone)/Text").localScale.x < 0);
+			// Restored defaults turn the interface back to the right hand once, when applied.
+			Tap("InGame/PauseButton");
+			Tap("PauseMenu/SettingsButton");
+			Tap("SettingsMenu/DefaultsButton");
+			Tap("SettingsMenu/ApplyButton");
+			Assert.Equal(1, UI("InGame").localScale.x);
 		}
 
 		[Fact]
