@@ -812,7 +812,7 @@ public class Settings : MonoBehaviour
 		}
 
 		// update pause screen if mute was toggled
-		if (transform.Find("PauseMenu") && activeSettings.isMuted == 1)
+		if (transform.Find("PauseMenu"))
 			transform.Find("PauseMenu/MuteButton").GetComponent<Toggle>().isOn = GameManager.Master.IntToBool(activeSettings.isMuted);
 		// if theres a change in gameplay hand settings, we need to reverse the interface; the cache
 		// keeps the hand of the interface, so it is reversed only when the cache takes the change
