@@ -336,6 +336,13 @@ public class GetAssetBundles : MonoBehaviour {
             // download.
             request = UnityWebRequest.GetAssetBundle(uri, (uint)GameManager.Master.BuildVersion, 0);
             yield return request.Send();
+            // A pack that failed (the network dropped, a server error) is not kept; trying again
+            // asks for the same pack.
+            if (request.error != null)
+            {
+                PromptTryAgain();
+                yield break;
+            }
             AssetBundle bundle = DownloadHandlerAssetBundle.GetContent(request);
             bundles.Add(bundle);
             // Each finished pack advances the step and starts the next one, so the packs load in a

@@ -147,6 +147,26 @@ namespace Tests
 		}
 
 		[Fact]
+		public void ANetworkDropDuringAPackAsksToTryAgainForThatPack()
+		{
+			TestGame.Start();
+			PickLanguage(0);
+			Transform menu = Menu();
+			Engine.Frames(20);
+			string pack = Text(menu, "CurrentBundleText");
+			Application.internetReachability = NetworkReachability.NotReachable;
+			Engine.Frames(3);
+			Assert.Equal(new[] { "In" }, menu.Find("TryAgainPrompt").GetComponent<Animator>().triggers);
+			Assert.Equal(pack, Text(menu, "CurrentBundleText"));
+			Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+			Tap(menu, "TryAgainPrompt/TryAgain");
+			for (int f = 0; f < 600 && SceneManager.GetActiveScene().name == "LoadingScene"; f++)
+				Engine.Frame();
+			Assert.Equal(18, Directory.GetDirectories(Path.Combine(Application.persistentDataPath, "BundleCache")).Length);
+			Assert.Empty(Debug.Errors);
+		}
+
+		[Fact]
 		public void ClearCachePrefEmptiesTheCacheAtTheNextStartOnce()
 		{
 			string root = TestGame.Start();
