@@ -60,6 +60,27 @@ public class TimeKeeper : MonoBehaviour
 		else
             tv.secondsF += Time.deltaTime * tv.timeMultiplier;
 
+        //===========================================================================
+        if (tv.secondsF >= 60)
+        {
+            // Carry: a full minute is counted and the float seconds start again from zero.
+            tv.minutes++;
+            tv.secondsF = 0;
+        }
+
+        if (tv.minutes >= 60)
+        {
+            tv.hours++;
+            tv.minutes = 0;
+        }
+
+        if (tv.hours >= 24)
+        {
+            tv.days++;
+            tv.hours = 0;
+        }
+        //===========================================================================
+
         tv.seconds = (int)tv.secondsF;
         // Values under 10 get a leading zero, so 5 becomes "05"; 10 and above print as they are.
         if (tv.seconds < 10)
@@ -81,29 +102,6 @@ public class TimeKeeper : MonoBehaviour
             tv.daysS = "0" + tv.days;
 		else
             tv.daysS = tv.days.ToString();
-
-        //===========================================================================
-        if (tv.seconds >= 60)
-        {
-            // Carry: a full minute is counted and the float seconds start again from zero.
-            tv.minutes++;
-            tv.secondsF = 0;
-        }
-
-        if (tv.minutes >= 60)
-        {
-            tv.hours++;
-            tv.minutes = 0;
-        }
-
-        if (tv.hours >= 24)
-        {
-            tv.days++;
-            tv.hours = 0;
-        }
-        //===========================================================================
-
-
 
         tv.trueTime = tv.secondsF + (tv.minutes * 60) + (tv.hours * 3600) + (tv.days * 86400);
         // Only the seconds part is floored, so 2 minutes and 5.7 seconds gives trueTime 125.7 and
@@ -138,6 +136,31 @@ public class TimeKeeper : MonoBehaviour
             else
                 tv.secondsF -= Time.deltaTime * tv.timeMultiplier;
 
+            //===========================================================================
+            // Borrowing comes before the label is written, so the label shows the new values.
+            if (tv.secondsF < 0 && tv.minutes > 0)
+            {
+                // Borrow: when the seconds run out and minutes remain, one minute becomes a fresh
+                // 60 seconds.
+                tv.minutes--;
+                tv.secondsF += 60;                  // Keeps what this frame ran past zero
+            }
+
+            if (tv.minutes <= 0 && tv.hours > 0)
+            {
+                // Borrow from hours when the minutes run out.
+                tv.hours--;
+                tv.minutes = 60;
+            }
+
+            if (tv.hours <= 0 && tv.days > 0)
+            {
+                // Borrow from days when the hours run out.
+                tv.days--;
+                tv.hours = 24;
+            }
+            //===========================================================================
+
             // The cast truncates toward zero, so a secondsF slightly below zero on the last frame
             // still shows 00.
             tv.seconds = (int) tv.secondsF;
@@ -160,31 +183,6 @@ public class TimeKeeper : MonoBehaviour
                 tv.daysS = "0" + tv.days;
             else
                 tv.daysS = tv.days.ToString ();
-
-            //===========================================================================
-            // Accuracy is partially compromised in this bit. Try resetting the time at certain points and make sure the user is unaware of it.
-            if (tv.seconds <= 0 && tv.minutes > 0)
-            {
-                // Borrow: when the seconds run out and minutes remain, one minute becomes a fresh
-                // 60 seconds.
-                tv.minutes--;
-                tv.secondsF = 60;                   // Because you just ran the Time.deltaTime 
-            }
-
-            if (tv.minutes <= 0 && tv.hours > 0)
-            {
-                // Borrow from hours when the minutes run out.
-                tv.hours--;
-                tv.minutes = 60;
-            }
-
-            if (tv.hours <= 0 && tv.days > 0)
-            {
-                // Borrow from days when the hours run out.
-                tv.days--;
-                tv.hours = 24;
-            }
-            //===========================================================================
 
             tv.trueTime = tv.secondsF + (tv.minutes * 60) + (tv.hours * 3600) + (tv.days * 86400);
             tv.trueTimeInt = (int)tv.secondsF + (tv.minutes * 60) + (tv.hours * 3600) + (tv.days * 86400);

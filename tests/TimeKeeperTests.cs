@@ -29,7 +29,9 @@ namespace Tests
 			TestGame.Start();
 			TimeKeeper keeper = GameManager.Master.timeKeeper;
 			var tv = new TimeVariables();
-			Run(keeper.Stopwatch, tv, 125.5f);
+			Run(keeper.Stopwatch, tv, 60f);
+			Assert.Equal("01:00", tv.time);
+			Run(keeper.Stopwatch, tv, 65.5f);
 			Assert.Equal("02:05", tv.time);
 			Run(keeper.Stopwatch, tv, 3600f);
 			Assert.Equal("01:02:05", tv.time);
@@ -46,7 +48,8 @@ namespace Tests
 			var tv = new TimeVariables { minutes = 1, hours = 1, secondsF = 2f };
 			Run(keeper.Timer, tv, 3f);
 			Assert.Equal(0, tv.hours);
-			Assert.Equal("60:58", tv.time);
+			Assert.Equal("60:59", tv.time);
+			Assert.Equal(3659f, tv.trueTime);
 			Run(keeper.Timer, tv, 3700f);
 			Assert.Equal("00:00", tv.time);
 			Assert.True(tv.trueTime <= 0f);
