@@ -828,9 +828,11 @@ public class PlayerController : MonoBehaviour
 
     IEnumerator CleanUpExplosion()
     {
+        // This shot's objects, so a shot fired within the second is not taken with them.
+        GameObject explosion = explosionObject, projectile = specialObject;
         yield return new WaitForSeconds(1);
-        Destroy(explosionObject);
-        Destroy(specialObject);
+        Destroy(explosion);
+        Destroy(projectile);
     }
 
     public void OnSpecial()
@@ -869,8 +871,9 @@ public class PlayerController : MonoBehaviour
         specialAttackExpiration = Time.time + specialAttackDuration;
 
         // The progress at the moment of firing is frozen, and all later placement is measured from
-        // it.
+        // it; a new shot starts at the player.
         levelProgressCache = levelProgress;
+        saOffset = 0;
 
         specialActive = true;
     }

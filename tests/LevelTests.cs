@@ -379,11 +379,23 @@ namespace Tests
 			Engine.Run(1f);
 			Assert.True(shot.transform.position.z > body.position.z + 3f);
 			Assert.True(beetle == null);
+			// Fired again in flight, the new shot starts at the player.
+			Key(KeyCode.Space);
+			shot = GameObject.Find("Projectile(Clone)");
+			Assert.InRange(shot.transform.position.z - body.position.z, -1f, 1f);
 			Until(() => GameObject.Find("Explosion(Clone)") != null, seconds: 3f);
 			Assert.Equal(2f, GameObject.Find("Explosion(Clone)").transform.localScale.x, 3);
 			Engine.Run(1.1f);
 			Assert.True(shot == null);
 			Assert.Null(GameObject.Find("Explosion(Clone)"));
+			// A shot fired in the second after an explosion is not cleaned up with it.
+			Key(KeyCode.Space);
+			Until(() => GameObject.Find("Explosion(Clone)") != null, seconds: 4f);
+			Key(KeyCode.Space);
+			shot = GameObject.Find("Projectile(Clone)");
+			Engine.Run(1.1f);
+			Assert.True(shot != null);
+			Assert.Empty(Debug.Errors);
 		}
 
 		[Fact]
