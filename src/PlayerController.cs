@@ -1149,9 +1149,10 @@ public class PlayerController : MonoBehaviour
     public void Caught()
     {
         StartCoroutine(DelayGrimmerSound(2));
-        // This needs the tween list that PrepareCharacters fills at its last stage, where index 4
-        // is the LaneDrawer tween.
-        tweens[4].GetComponent<LaneDrawer>().finished = true;
+        // PrepareCharacters fills the tween list at its last stage, where index 4 is the LaneDrawer
+        // tween; caught before that, or with no lane drawer, there are no lanes to finish.
+        if (tweens.Count > 4 && tweens[4].GetComponent<LaneDrawer>())
+            tweens[4].GetComponent<LaneDrawer>().finished = true;
         
         foreach (iTween tween in tweens)
         {

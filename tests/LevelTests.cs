@@ -228,6 +228,19 @@ namespace Tests
 		}
 
 		[Fact]
+		public void TheGrimmerCatchingThePlayerDuringTheIntroStillEndsTheRun()
+		{
+			Load();
+			bool caught = false;
+			pc.e_OnCaught += () => caught = true;
+			Until(() => Grimmer.gameObject.activeSelf, 0.1f);
+			Grimmer.transform.position = body.position;
+			Engine.Run(1.1f, 0.1f);
+			Assert.True(caught);
+			Assert.Empty(Debug.Errors);
+		}
+
+		[Fact]
 		public void AnInstafailStopsTheRunAndFailsASecondLater()
 		{
 			Run();
