@@ -3,18 +3,18 @@ using UnityEngine;
 public class snakeAnimTrigger : MonoBehaviour
 {
     Animator animator;
-    Vector3 targetPosition;
+    Transform target;
 
     void Start()
     {
         animator = transform.GetChild(0).GetChild(0).GetComponent<Animator>();
-        // Read once, so strikes aim at the player's starting position, not its current one.
-        targetPosition = transform.root.Find("PlayerMaster").Find("PlayerRoot").GetChild(0).transform.position;
+        // The player is found once; each strike aims at where the player is at that moment.
+        target = transform.root.Find("PlayerMaster").Find("PlayerRoot").GetChild(0).transform;
     }
 
     public void OnAttackPlayer()
     {
         animator.SetTrigger("strike");
-        transform.GetChild(0).LookAt(targetPosition);
+        transform.GetChild(0).LookAt(target.position);
     }
 }

@@ -308,9 +308,12 @@ namespace Tests
 			Engine.Run(0.2f);
 			Assert.True(bird.GetChild(0).GetChild(0).GetComponent<Animator>().enabled);
 			Assert.True(bird.GetChild(0).GetComponent<iTween>().isRunning);
+			// A snake beside the player's lane strikes across at the player, not back to where the run began.
 			Transform snake = Place("Obstacles", "Snake");
+			snake.position += Vector3.right;
 			Engine.Run(0.2f);
 			Assert.Contains("strike", snake.GetChild(0).GetChild(0).GetComponent<Animator>().triggers);
+			Assert.True(snake.GetChild(0).forward.x < -0.7f);
 			Assert.Equal(10, bird.Find("Hitbox").GetComponent<HazardObject>().id);
 			Assert.Equal(11, snake.Find("Hitbox").GetComponent<HazardObject>().id);
 		}
