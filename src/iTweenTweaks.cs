@@ -169,6 +169,9 @@ public class iTweenTweaks : MonoBehaviour
         {
             two.nodes[i] = pathTwo[i];
         }
+        // The copies came with all the original nodes; each keeps only its part.
+        one.nodes.RemoveRange(pathone.Length, one.nodes.Count - pathone.Length);
+        two.nodes.RemoveRange(pathTwo.Length, two.nodes.Count - pathTwo.Length);
     }
 #pragma warning restore IDE0051
 

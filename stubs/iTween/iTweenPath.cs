@@ -12,21 +12,8 @@ public class iTweenPath : MonoBehaviour
 	public string pathName = "";
 	public List<Vector3> nodes = new List<Vector3>();
 
-	int count;
-	/// <summary>The node count the scene stores beside the nodes; setting it grows (with copies of
-	/// the last node, or zero) or cuts the node list to that length, as the inspector does.</summary>
-	public int nodeCount
-	{
-		get { return count; }
-		set
-		{
-			count = value;
-			if (value < nodes.Count)
-				nodes.RemoveRange(value, nodes.Count - value);
-			while (nodes.Count < value)
-				nodes.Add(nodes.Count > 0 ? nodes[nodes.Count - 1] : Vector3.zero);
-		}
-	}
+	/// <summary>The node count the scene stores beside the nodes (the path's inspector sizes the list by it).</summary>
+	public int nodeCount;
 
 	void OnEnable()
 	{
