@@ -102,6 +102,16 @@ public class LevelMaster : MonoBehaviour
                 }
             }
         }
+        else
+        {
+            // An empty saved star array gets room for the stars this run may earn, on the master
+            // too, where the interface reads them.
+            data.stars = new int[3];
+            if (currentWorld == 0)
+                GameManager.Master.w1LevelData[currentLevel].stars = data.stars;
+            else
+                GameManager.Master.w2LevelData[currentLevel].stars = data.stars;
+        }
 
 
 

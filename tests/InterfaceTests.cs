@@ -319,7 +319,8 @@ namespace Tests
 		[Fact]
 		public void TheWorldsLastLevelShowsTheWorldPromptWithItsText()
 		{
-			Play(level: Scenes.W2Levels - 1, world: 1);
+			// A save whose star lists are empty (a case the level allows for).
+			Play(level: Scenes.W2Levels - 1, world: 1, before: gm => gm.w2LevelData = new LevelData[Scenes.W2Levels].Select(d => new LevelData { stars = new int[0] }).ToArray());
 			lm.currentRuneShards = 3;
 			Touch("Obstacles", "FinishLine");
 			Assert.True(Shown("WorldFinishedPrompt"));
