@@ -73,6 +73,10 @@ public class LoadingTextChange : MonoBehaviour
                 vertexAnims[j] = vertAnim;
             }
 
+            // The moved vertices go to the text's mesh, and the wave goes on at the next frame.
+            loadingText.mesh.vertices = vertices;
+            loadingText.canvasRenderer.SetMesh(loadingText.mesh);
+            yield return null;
         }
 
         yield break;

@@ -15,6 +15,7 @@ namespace UnityEngine
 	public class Sprite : Object { }
 	public class Shader : Object { public static Shader Find(string name) { return new Shader { name = name }; } }
 	public class Mesh : Object { public Vector3[] vertices = new Vector3[0]; }
+	public class CanvasRenderer { public Mesh mesh; public void SetMesh(Mesh mesh) { this.mesh = mesh; } }
 
 	public class Material : Object
 	{

@@ -9,6 +9,7 @@ namespace UnityEngine.UI
         Color m_Color = Color.white;
 
         public virtual Color color { get { return m_Color; } set { m_Color = value; } }
+        public CanvasRenderer canvasRenderer { get; } = new CanvasRenderer();
     }
 
     public class Image : Graphic
