@@ -1,6 +1,7 @@
 // Stand-in for the game engine's player loop: the one static entry (Engine.Frame) that a host (the
 // example, the tests) calls to run frames. It keeps the scene's objects, calls Awake, OnEnable, Start,
-// FixedUpdate, Update and LateUpdate, runs coroutines, sends trigger messages,
+// FixedUpdate, Update and LateUpdate, runs coroutines, sends trigger messages, answers scene searches
+// on the thread that runs the frames only,
 // destroys objects at the end of the frame and loads scenes through the builders the host registered.
 using System;
 using System.Collections;
@@ -19,6 +20,14 @@ namespace UnityEngine
 		static readonly List<Coroutine> running = new List<Coroutine>();
 		static bool building;
 		static readonly List<GameObject> builtDuringLoad = new List<GameObject>();
+		static System.Threading.Thread mainThread;
+
+		/// <summary>The engine's scene API answers only the thread that runs the frames.</summary>
+		internal static void MainThreadOnly(string api)
+		{
+			if (mainThread != null && System.Threading.Thread.CurrentThread != mainThread)
+				throw new InvalidOperationException(api + " can only be called from the main thread.");
+		}
 
 		/// <summary>Forgets every object, scene, pref change in memory and the clock (for tests).</summary>
 		public static void Reset()
@@ -51,6 +60,7 @@ namespace UnityEngine
 		/// <summary>Runs one frame of dt real seconds.</summary>
 		public static void Frame(float dt = 1f / 60f)
 		{
+			mainThread = System.Threading.Thread.CurrentThread;
 			Time.Advance(dt);
 			Input.BeginFrame();
 			// What is made during the frame starts and updates from the next one.

@@ -159,6 +159,7 @@ namespace UnityEngine
 		public static T FindObjectOfType<T>() where T : class { return FindObjectOfType(typeof(T)) as T; }
 		public static Object FindObjectOfType(Type type)
 		{
+			Engine.MainThreadOnly("FindObjectOfType");
 			foreach (GameObject go in Engine.LiveObjects())
 				foreach (Component c in go.components)
 					if (!c.destroyed && type.IsInstanceOfType(c)) return c;
