@@ -53,12 +53,16 @@ public class MasterLoader : MonoBehaviour
 		gm.w2LevelNewUnlock = rawData.w2LevelNewUnlock;
 		gm.w1LevelData = rawData.w1LevelData;
 		gm.w2LevelData = rawData.w2LevelData;
-		gm.dw1LevelLockState = rawData.dw1LevelLockState;
-		gm.dw1LevelNewUnlock = rawData.dw1LevelNewUnlock;
-		gm.dw2LevelLockState = rawData.dw2LevelLockState;
-		gm.dw2LevelNewUnlock = rawData.dw2LevelNewUnlock;
-		gm.dw1LevelData = rawData.dw1LevelData;
-		gm.dw2LevelData = rawData.dw2LevelData;
+		// A save written before the dark levels were kept holds none; GameManager's own stay.
+		if(rawData.dw1LevelLockState != null)
+		{
+			gm.dw1LevelLockState = rawData.dw1LevelLockState;
+			gm.dw1LevelNewUnlock = rawData.dw1LevelNewUnlock;
+			gm.dw2LevelLockState = rawData.dw2LevelLockState;
+			gm.dw2LevelNewUnlock = rawData.dw2LevelNewUnlock;
+			gm.dw1LevelData = rawData.dw1LevelData;
+			gm.dw2LevelData = rawData.dw2LevelData;
+		}
 
 		gm.berries = rawData.berries;
 		gm.runeInventory = rawData.runeInventory;
