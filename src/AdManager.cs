@@ -220,11 +220,7 @@ public class AdManager : MonoBehaviour
     private IEnumerator WaitForVideoToLoad()
     {
         // Checked once per frame; Update hides the wait overlay when the ad opens.
-        yield return new WaitUntil(() =>
-        {
-            bool initialValue = true;
-            return (rewardedAd.IsLoaded() == initialValue);
-        });
+        yield return new WaitUntil(() => rewardedAd.IsLoaded());
 
         rewardedAd.Show();
     }

@@ -261,8 +261,6 @@ public class FirebaseManager : MonoBehaviour
                     {
                         authErrorCode = String.Format("AuthError.{0}: ", ((AuthError)firebaseEx.ErrorCode).ToString());
 
-                        AuthError errorCode = (AuthError)firebaseEx.ErrorCode;
-
                         settings.AccountManagementFeedback(authErrorCode, 1);
                     }
 

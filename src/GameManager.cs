@@ -133,7 +133,7 @@ public class GameManager : MonoBehaviour
 	void Start()
 	{
 		Screen.sleepTimeout = SleepTimeout.NeverSleep;
-		Application.targetFrameRate = (60);
+		Application.targetFrameRate = 60;
 
 		#region Fix Arrays and variables just in case
 		if(runeInventory.Length == 0)

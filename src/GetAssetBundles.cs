@@ -207,7 +207,7 @@ public class GetAssetBundles : MonoBehaviour {
         // Bytes of earlier packs plus the current one. For example, with 300000 done and 50000 of
         // the current pack, the total is 350000.
         totalDownloaded = (int)request.downloadedBytes + cachedBytes;
-        totalFill.fillAmount = (float)totalDownloaded / (float)totalDownloadSize;
+        totalFill.fillAmount = (float)totalDownloaded / totalDownloadSize;
 
         if (Application.platform == RuntimePlatform.Android)
         {
@@ -291,8 +291,8 @@ public class GetAssetBundles : MonoBehaviour {
 
         // Each pack decides again. The network state is read fresh, and a cached pack needs no
         // network at all.
-        bool wifiAccessible = (Application.internetReachability == NetworkReachability.ReachableViaLocalAreaNetwork) ? true : false;
-        bool carrierDataAccessible = (Application.internetReachability == NetworkReachability.ReachableViaCarrierDataNetwork) ? true : false;
+        bool wifiAccessible = Application.internetReachability == NetworkReachability.ReachableViaLocalAreaNetwork;
+        bool carrierDataAccessible = Application.internetReachability == NetworkReachability.ReachableViaCarrierDataNetwork;
         bool isCached = Caching.IsVersionCached(uri, GameManager.Master.BuildVersion);
 
         // With only mobile data and no saved consent, this shows the prompt. OnCellularDataYes

@@ -872,7 +872,7 @@ public class GlobalInterface : MonoBehaviour
             }
             else
             {
-                flower = Instantiate(flowerMult.Find("x" + (levelMaster.currentScoreMult).ToString()), flowerMult).GetComponent<Animator>();
+                flower = Instantiate(flowerMult.Find("x" + levelMaster.currentScoreMult.ToString()), flowerMult).GetComponent<Animator>();
             }
         }
         else
@@ -883,7 +883,7 @@ public class GlobalInterface : MonoBehaviour
             }
             else
             {
-                flower = Instantiate(flowerMult.Find("x" + (levelMaster.currentScoreMult).ToString()), flowerMult).GetComponent<Animator>();
+                flower = Instantiate(flowerMult.Find("x" + levelMaster.currentScoreMult.ToString()), flowerMult).GetComponent<Animator>();
             }
         }
         // The copy is moved to sibling position 5, which decides its draw order among the flower
@@ -1254,7 +1254,7 @@ public class GlobalInterface : MonoBehaviour
         if (remainingShards >= 3)
         {
             // Deactivate button
-            continueButton.gameObject.SetActive(false);
+            continueButton.SetActive(false);
 
             // Set animations for the light and trigger the animation for combining runes
             combineRunesPrompt.Find("RuneShardAnimation").GetChild(0).GetComponent<Animator>().SetTrigger("Combo");
@@ -1740,7 +1740,7 @@ public class GlobalInterface : MonoBehaviour
     private void TrackFPS()
     {
         // Update data about in-game stats
-        float fps = (Mathf.Round(10f * (1f / Time.unscaledDeltaTime))) / 10f;
+        float fps = Mathf.Round(10f * (1f / Time.unscaledDeltaTime)) / 10f;
 
         // Update numbers every so often to prevent graphic artifacting
         if (Time.time > FPS_UpdateDelay) {

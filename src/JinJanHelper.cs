@@ -32,7 +32,7 @@ public class JinJanHelper : MonoBehaviour {
         {
             // Integer Random.Range excludes its maximum, so this trigger is "1" or "2"; "3" comes
             // only from Approval.
-            a.SetTrigger((Random.Range(1,3)).ToString());
+            a.SetTrigger(Random.Range(1,3).ToString());
             jjNextIdle = Time.time + Random.Range(20.0f, 40.0f);
         }
     }

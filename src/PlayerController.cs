@@ -1506,7 +1506,7 @@ public class PlayerController : MonoBehaviour
             {
                 // The remaining fraction is measured against the full duration. With a 10 s
                 // duration and 4 s left it reads 0.4.
-                buffRemainingPercents[i] = ((buffExpirationTime[i] - Time.time) / (buffCooldowns[i]));
+                buffRemainingPercents[i] = (buffExpirationTime[i] - Time.time) / buffCooldowns[i];
 
                 // One flag is shared by all buffs, so the warning plays once in the last second of
                 // whichever buff gets there first. Only a forced buff clears it again.

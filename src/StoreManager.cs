@@ -212,7 +212,7 @@ public class StoreManager : MonoBehaviour
                 worldSpaceStoreRoot.Find("UpgradeStructure").GetChild(r).GetChild(i).GetComponent<Animator>().SetTrigger("Go");
             }
 
-            runesWorldRoot.GetChild(r).Find("PriceText").GetComponent<TextMeshProUGUI>().text = upgradePriceTiers[(int)GameManager.Master.upgradeStages[r]].ToString();
+            runesWorldRoot.GetChild(r).Find("PriceText").GetComponent<TextMeshProUGUI>().text = upgradePriceTiers[GameManager.Master.upgradeStages[r]].ToString();
 			if (r < 3)
 				runesWorldRoot.GetChild(r).Find("StatChangeText").GetComponent<TextMeshProUGUI>().text = runeUpgradeDescriptions[0].strings[GameManager.Master.upgradeStages[r]];
 			else
@@ -333,7 +333,7 @@ public class StoreManager : MonoBehaviour
 		{
 			return;
 		}
-		if (GameManager.Master.berries >= upgradePriceTiers[(int)GameManager.Master.upgradeStages[rIndex]])
+		if (GameManager.Master.berries >= upgradePriceTiers[GameManager.Master.upgradeStages[rIndex]])
 		{
 			mm.FadeIn(buyUpgradePrompt.GetComponent<Animator>());
 			mm.FadeOut(worldSpaceStoreRoot.GetComponent<Animator>());
@@ -354,7 +354,7 @@ public class StoreManager : MonoBehaviour
 			else
 				buyUpgradePrompt.Find("UpgradeDescription/DynamicText").GetComponent<TextMeshProUGUI>().text = runeUpgradeDescriptions[1].strings[GameManager.Master.upgradeStages[rIndex]];
 
-			buyUpgradePrompt.Find("BerryPrice").GetComponent<TextMeshProUGUI>().text = upgradePriceTiers[(int)GameManager.Master.upgradeStages[rIndex]].ToString();
+			buyUpgradePrompt.Find("BerryPrice").GetComponent<TextMeshProUGUI>().text = upgradePriceTiers[GameManager.Master.upgradeStages[rIndex]].ToString();
 		}
 		else
 		{
@@ -365,11 +365,11 @@ public class StoreManager : MonoBehaviour
 	{
 		int rIndex = attemptedUpgradeIndex;
 
-		GameManager.Master.berries -= upgradePriceTiers[(int)GameManager.Master.upgradeStages[rIndex]];
+		GameManager.Master.berries -= upgradePriceTiers[GameManager.Master.upgradeStages[rIndex]];
 
         runesWorldRoot.GetChild(rIndex).GetChild(GameManager.Master.upgradeStages[rIndex]).gameObject.SetActive(true);
 		runesWorldRoot.GetChild(rIndex).GetChild(GameManager.Master.upgradeStages[rIndex]).GetComponent<Animator>().SetTrigger("Go");
-        runesWorldRoot.GetChild(rIndex).Find("PriceText").GetComponent<TextMeshProUGUI>().text = upgradePriceTiers[(int)GameManager.Master.upgradeStages[rIndex] + 1].ToString();
+        runesWorldRoot.GetChild(rIndex).Find("PriceText").GetComponent<TextMeshProUGUI>().text = upgradePriceTiers[GameManager.Master.upgradeStages[rIndex] + 1].ToString();
 		if (rIndex < 3)
 			runesWorldRoot.GetChild(rIndex).Find("StatChangeText").GetComponent<TextMeshProUGUI>().text = runeUpgradeDescriptions[0].strings[GameManager.Master.upgradeStages[rIndex] + 1];
 		else
@@ -538,7 +538,7 @@ public class StoreManager : MonoBehaviour
 
 		while (Time.time < breakTime)
 		{
-			skin.localRotation = Quaternion.Lerp(skin.localRotation, new Quaternion(0, 0, 0, 1), 3f * Time.deltaTime);
+			skin.localRotation = Quaternion.Lerp(skin.localRotation, Quaternion.identity, 3f * Time.deltaTime);
 
 			yield return null;
 		}
@@ -576,8 +576,8 @@ public class StoreManager : MonoBehaviour
                 ownedText.SetActive(true);
 			}
 
-			OnSelectSkin((int)GameManager.Master.currentTrymSkin);
-			changingRoomOverlayRoot.Find("SkinWheel").GetChild(currentCharacterPreview + 1).GetChild(0).GetChild(0).GetChild((int)GameManager.Master.currentTrymSkin).GetComponent<Toggle>().isOn = true;
+			OnSelectSkin(GameManager.Master.currentTrymSkin);
+			changingRoomOverlayRoot.Find("SkinWheel").GetChild(currentCharacterPreview + 1).GetChild(0).GetChild(0).GetChild(GameManager.Master.currentTrymSkin).GetComponent<Toggle>().isOn = true;
 		}
 		else
 		{
@@ -592,8 +592,8 @@ public class StoreManager : MonoBehaviour
                 ownedText.SetActive(true);
 			}
 
-			OnSelectSkin((int)GameManager.Master.currentFreiaSkin);
-			changingRoomOverlayRoot.Find("SkinWheel").GetChild(currentCharacterPreview + 1).GetChild(0).GetChild(0).GetChild((int)GameManager.Master.currentFreiaSkin).GetComponent<Toggle>().isOn = true;
+			OnSelectSkin(GameManager.Master.currentFreiaSkin);
+			changingRoomOverlayRoot.Find("SkinWheel").GetChild(currentCharacterPreview + 1).GetChild(0).GetChild(0).GetChild(GameManager.Master.currentFreiaSkin).GetComponent<Toggle>().isOn = true;
 		}
 	}
 

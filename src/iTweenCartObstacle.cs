@@ -9,7 +9,7 @@ public class iTweenCartObstacle : MonoBehaviour
     void Start()
     {
         // Replaces the Inspector value with the first child; needs at least one child.
-        cartObstacle = transform.gameObject.transform.GetChild(0).gameObject;
+        cartObstacle = transform.GetChild(0).gameObject;
     }
 
     // Update is called once per frame

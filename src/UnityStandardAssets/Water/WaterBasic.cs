@@ -27,7 +27,7 @@ namespace UnityStandardAssets.Water
 
             float waveScale = material.GetFloat("_WaveScale");
 
-            var t = (Time.time / 20.0f);
+            var t = Time.time / 20.0f;
 
             var offsetVector = v * (t* waveScale);
 
