@@ -166,17 +166,17 @@ public class AdManager : MonoBehaviour
 
     public void RequestInterstitial()
     {
-        string buildRequestID = null;
+        string adUnitID = null;
 
         print("requesting new video ad");
 
         if (useTestAds)
         {
-            buildRequestID = "ca-app-pub-3940256099942544/5224354917";
+            adUnitID = "ca-app-pub-3940256099942544/5224354917";
         }
         else
         {
-            buildRequestID = "YOUR_REWARDED_AD_UNIT_ID";
+            adUnitID = "YOUR_REWARDED_AD_UNIT_ID";
         }
 
 
@@ -191,7 +191,7 @@ public class AdManager : MonoBehaviour
         }
 
         // Loads into the shared RewardBasedVideoAd instance with the unit ID chosen above.
-        rewardedAd.LoadAd(buildRequest, buildRequestID);
+        rewardedAd.LoadAd(buildRequest, adUnitID);
     }
 
     public void ShowRewardedVideoAd()

@@ -130,20 +130,20 @@ public class GetAssetBundles : MonoBehaviour {
 
     private void CreateInitMenu()
     {
-        Transform i = Instantiate(GameManager.Master.InitMenuPrefabs[currentSelectedLanguage], c).transform;
+        Transform initMenu = Instantiate(GameManager.Master.InitMenuPrefabs[currentSelectedLanguage], c).transform;
         // Index 2 places the menu at a fixed layer among the canvas children.
-        i.SetSiblingIndex(2);
-        currentBundleText = i.Find("CurrentBundleText").GetComponent<Text>();
-        bytesText = i.Find("BytesText").GetComponent<Text>();
-        stepFill = i.Find("LoadBarBG/StepFillMask/StepFill").GetComponent<Image>();
-        totalFill = i.Find("LoadBarBG/TotalFillMask/TotalFill").GetComponent<Image>();
-        dataPrompt = i.Find("UseCellularDataPrompt").gameObject;
-        tryAgainPrompt = i.Find("TryAgainPrompt").gameObject;
-        loadingText = i.Find("LoadingText").GetComponent<TextMeshProUGUI>();
+        initMenu.SetSiblingIndex(2);
+        currentBundleText = initMenu.Find("CurrentBundleText").GetComponent<Text>();
+        bytesText = initMenu.Find("BytesText").GetComponent<Text>();
+        stepFill = initMenu.Find("LoadBarBG/StepFillMask/StepFill").GetComponent<Image>();
+        totalFill = initMenu.Find("LoadBarBG/TotalFillMask/TotalFill").GetComponent<Image>();
+        dataPrompt = initMenu.Find("UseCellularDataPrompt").gameObject;
+        tryAgainPrompt = initMenu.Find("TryAgainPrompt").gameObject;
+        loadingText = initMenu.Find("LoadingText").GetComponent<TextMeshProUGUI>();
 
         // The sticker animation uses the new menu, so it must run after the menu is instantiated.
         stickerAnim s = c.GetComponent<stickerAnim>();
-        s.init = i;
+        s.init = initMenu;
         s.Init();
         s.canAnim = true;
     }

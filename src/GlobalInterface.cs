@@ -310,22 +310,22 @@ public class GlobalInterface : MonoBehaviour
         FadeOut(loadingScreen.GetComponent<Animator>());
 
         // Display watch out prompts
-        bool check = false;
+        bool promptSeen = false;
 
         // Check if we've seen the prompt before
         if (GameManager.Master.currentWorld == 0)
         {
             // The seen-flags are indexed by level. World 0 uses the first list, and every other
             // world uses the second.
-            check = GameManager.Master.IntToBool(GameManager.Master.w1WarningPromptsSeen[GameManager.Master.currentLevel]);
+            promptSeen = GameManager.Master.IntToBool(GameManager.Master.w1WarningPromptsSeen[GameManager.Master.currentLevel]);
         }
         else
         {
-            check = GameManager.Master.IntToBool(GameManager.Master.w2WarningPromptsSeen[GameManager.Master.currentLevel]);
+            promptSeen = GameManager.Master.IntToBool(GameManager.Master.w2WarningPromptsSeen[GameManager.Master.currentLevel]);
         }
 
         // If we haven't seen the level prompt before, display informatino
-        if (!check)
+        if (!promptSeen)
         {
             // A null entry means this path has no warning prompt, so play resumes straight away.
             if (levelMaster.watchOutPrompts[GameManager.Master.currentPath] != null)
@@ -923,27 +923,27 @@ public class GlobalInterface : MonoBehaviour
 
         // The x scale is multiplied by this value, so -1 mirrors the fly-up horizontally in
         // left-hand mode.
-        int badCode = 1;
+        int mirror = 1;
 
         // Flip for Left Hand Mode
         if (settings.activeSettings.isLeftHandMode == 1)
-            badCode = -1;
+            mirror = -1;
 
         // Sizing based on points gained. More points gained, bigger and brighter the burst of points
         if (severity == 1)
         {
             // Severities 1, 2 and 3 scale the text to 1, 2 and 4, with a random tilt of up to 15
             // degrees above 1. Any other value keeps the prefab's scale.
-            flyUp.localScale = new Vector3(1 * badCode, 1, 1);
+            flyUp.localScale = new Vector3(1 * mirror, 1, 1);
         }
         else if (severity == 2)
         {
-            flyUp.localScale = new Vector3(2 * badCode, 2, 1);
+            flyUp.localScale = new Vector3(2 * mirror, 2, 1);
             flyUp.localEulerAngles = new Vector3(0, 0, UnityEngine.Random.Range(-15f, 15f));
         }
         else if (severity == 3)
         {
-            flyUp.localScale = new Vector3(4 * badCode, 4, 1);
+            flyUp.localScale = new Vector3(4 * mirror, 4, 1);
             flyUp.localEulerAngles = new Vector3(0, 0, UnityEngine.Random.Range(-15f, 15f));
         }
     }
@@ -966,11 +966,11 @@ public class GlobalInterface : MonoBehaviour
         Transform flyUp = Instantiate(berryFlyUp, berryFlyUp.parent);
         flyUp.GetComponent<Animator>().enabled = true;
 
-        int badCode = 1;
+        int mirror = 1;
 
         // Flip for left hand mode
         if (settings.activeSettings.isLeftHandMode == 1)
-            badCode = -1;
+            mirror = -1;
         
         // Melon fly-ups get their own color, amount and a bigger size
         if (amount > 1)
@@ -980,11 +980,11 @@ public class GlobalInterface : MonoBehaviour
             // Scale is severity plus 1.5 for melons and severity plus 0.5 for berries. At zero
             // severity a berry shows at 0.5 and a melon at 1.5. A negative x mirrors the text for
             // left-hand mode.
-            flyUp.GetChild(0).localScale = new Vector3((berryFlyUpSeverity + 1.5f) * badCode, berryFlyUpSeverity + 1.5f, 1);
+            flyUp.GetChild(0).localScale = new Vector3((berryFlyUpSeverity + 1.5f) * mirror, berryFlyUpSeverity + 1.5f, 1);
         }
         else
         {
-            flyUp.GetChild(0).localScale = new Vector3((berryFlyUpSeverity + .5f) * badCode, berryFlyUpSeverity + .5f, 1);
+            flyUp.GetChild(0).localScale = new Vector3((berryFlyUpSeverity + .5f) * mirror, berryFlyUpSeverity + .5f, 1);
         }
     }
 
@@ -1009,15 +1009,15 @@ public class GlobalInterface : MonoBehaviour
     {
         if (addBerries)
         {
-            int smile = 0;
+            int worldLevels = 0;
             // Get total levels contained in the world the player is playing in
             if (GameManager.Master.currentWorld == 0)
             {
-                smile = GameManager.Master.totalW1Levels;
+                worldLevels = GameManager.Master.totalW1Levels;
             }
             else
             {
-                smile = GameManager.Master.totalW2Levels;
+                worldLevels = GameManager.Master.totalW2Levels;
             }
 
             // Check multiplier to properly move between values. The lower the number, the
@@ -1035,7 +1035,7 @@ public class GlobalInterface : MonoBehaviour
                 int roundValue = Mathf.RoundToInt(currentTotalBerries);
 
                 // Set total berries based on level,
-                if (GameManager.Master.currentLevel < smile - 1)
+                if (GameManager.Master.currentLevel < worldLevels - 1)
                 {
                     levelFinishedPrompt.GetChild(0).Find("BerryCountSection/BerryCount").GetComponent<TextMeshProUGUI>().text = roundValue.ToString();
                 }
@@ -1063,19 +1063,19 @@ public class GlobalInterface : MonoBehaviour
         Screen.sleepTimeout = SleepTimeout.SystemSetting;
 
         // Get total levels in world
-        int smile = 0;
+        int worldLevels = 0;
 
         if (GameManager.Master.currentWorld == 0)
         {
-            smile = GameManager.Master.totalW1Levels;
+            worldLevels = GameManager.Master.totalW1Levels;
         }
         else
         {
-            smile = GameManager.Master.totalW2Levels;
+            worldLevels = GameManager.Master.totalW2Levels;
         }
 
         // Check if it's the last level in the world and display the appropriate prompt
-        if (GameManager.Master.currentLevel < smile - 1)
+        if (GameManager.Master.currentLevel < worldLevels - 1)
         {
             levelFinishedPrompt.GetChild(0).Find("Score").GetComponent<TextMeshProUGUI>().text = Mathf.RoundToInt(levelMaster.currentScore).ToString();
             levelFinishedPrompt.GetChild(0).GetComponent<Animator>().enabled = true;
@@ -1098,19 +1098,19 @@ public class GlobalInterface : MonoBehaviour
     public void AddBerries()
     {
         // Get total levels
-        int smile = 0;
+        int worldLevels = 0;
         // Get total levels contained in the current world
         if (GameManager.Master.currentWorld == 0)
         {
-            smile = GameManager.Master.totalW1Levels;
+            worldLevels = GameManager.Master.totalW1Levels;
         }
         else
         {
-            smile = GameManager.Master.totalW2Levels;
+            worldLevels = GameManager.Master.totalW2Levels;
         }
 
         // Check if we're on the last level and obtain the appropriate variables
-        if (GameManager.Master.currentLevel < smile - 1)
+        if (GameManager.Master.currentLevel < worldLevels - 1)
         {
             FadeIn(levelFinishedPrompt.GetChild(0).Find("BerryCountSection").GetComponent<Animator>());
         }
@@ -1142,19 +1142,19 @@ public class GlobalInterface : MonoBehaviour
                     GameManager.Master.soundManager.NewSound(associatedAudio[0], 0, false, false, 0.9f + starPitch, 1f);
                     // The pitch rises by 0.1 for each earned star: 0.9, then 1.0, then 1.1.
                     starPitch += 0.1f;
-                    int smile = 0;
+                    int worldLevels = 0;
                     // Get total levels contained in the current world
                     if (GameManager.Master.currentWorld == 0)
                     {
-                        smile = GameManager.Master.totalW1Levels;
+                        worldLevels = GameManager.Master.totalW1Levels;
                     }
                     else
                     {
-                        smile = GameManager.Master.totalW2Levels;
+                        worldLevels = GameManager.Master.totalW2Levels;
                     }
 
                     // Check what level we're on to adjust the star animation properly
-                    if (GameManager.Master.currentLevel < smile - 1)
+                    if (GameManager.Master.currentLevel < worldLevels - 1)
                     {
                         levelFinishedPrompt.GetChild(0).Find("Star" + (currentStar + 1)).GetComponent<Animator>().SetTrigger("Slam");
                     }
@@ -1209,17 +1209,17 @@ public class GlobalInterface : MonoBehaviour
         } else
         {
             // Get the level we're on for appropriate continuing prompt display
-            int smile = 0;
+            int worldLevels = 0;
             // Get total levels contained in the current world
             if (GameManager.Master.currentWorld == 0)
             {
-                smile = GameManager.Master.totalW1Levels;
+                worldLevels = GameManager.Master.totalW1Levels;
             }
             else
             {
-                smile = GameManager.Master.totalW2Levels;
+                worldLevels = GameManager.Master.totalW2Levels;
             }
-            if (GameManager.Master.currentLevel < smile - 1)
+            if (GameManager.Master.currentLevel < worldLevels - 1)
             {
                 FadeIn(levelFinishedPrompt.GetChild(0).Find("ContinueSection").GetComponent<Animator>());
             }

@@ -40,8 +40,8 @@ public class GuideMaster : MonoBehaviour {
         // hidden; later paths skip the tutorial, reset the creature and remove this component.
         if (GameManager.Master.currentPath == 1) {
             stage = 16;
-            Grimmer getm = transform.Find("Grimmer").GetComponent<Grimmer>();
-            getm.gameObject.SetActive(false);
+            Grimmer grimmer = transform.Find("Grimmer").GetComponent<Grimmer>();
+            grimmer.gameObject.SetActive(false);
         } else if (GameManager.Master.currentPath > 1) {
             EnableRuneButtons();
             OnActivateGrimmer(1);
@@ -113,14 +113,14 @@ public class GuideMaster : MonoBehaviour {
     /// value only resets gap to 10 and turns chasing on.
     /// </summary>
     public void OnActivateGrimmer(int i) {
-        Grimmer getm = transform.Find("Grimmer").GetComponent<Grimmer>();
+        Grimmer grimmer = transform.Find("Grimmer").GetComponent<Grimmer>();
         if (i == 1) {
-            getm.gameObject.SetActive(false);
-            getm.transform.position = pc.firstNode;
-            getm.transform.LookAt(pc.secondNode);
+            grimmer.gameObject.SetActive(false);
+            grimmer.transform.position = pc.firstNode;
+            grimmer.transform.LookAt(pc.secondNode);
         }
-        getm.gap = 10f;
-        getm.chase = true;
+        grimmer.gap = 10f;
+        grimmer.chase = true;
     }
 
     /// <summary>

@@ -330,16 +330,16 @@ public class LevelMaster : MonoBehaviour
         //Instantiate selected skin into PlayerController
         if (currentCharacter == (int)PlayerController.Characters.Tryggvi)
         {
-            Transform pl = Instantiate(trymSkins[GameManager.Master.currentTrymSkin], pc.transform.GetChild(0)).transform;
+            Transform skin = Instantiate(trymSkins[GameManager.Master.currentTrymSkin], pc.transform.GetChild(0)).transform;
             pc.head = GameObject.FindGameObjectWithTag("TrymHead").transform;
             // The skin becomes the first child under the model root.
-            pl.SetAsFirstSibling();
+            skin.SetAsFirstSibling();
         }
         else if (currentCharacter == (int)PlayerController.Characters.Freydis)
         {
-            Transform pl = Instantiate(freiaSkins[GameManager.Master.currentFreiaSkin], pc.transform.GetChild(0)).transform;
+            Transform skin = Instantiate(freiaSkins[GameManager.Master.currentFreiaSkin], pc.transform.GetChild(0)).transform;
             pc.head = GameObject.FindGameObjectWithTag("FreiaHead").transform;
-            pl.SetAsFirstSibling();
+            skin.SetAsFirstSibling();
             // For Freydis the placeholder takes index 0, which pushes the skin to index 1.
             GameObject placeholder = new GameObject("Placeholder");
             placeholder.transform.SetParent(pc.transform.GetChild(0));

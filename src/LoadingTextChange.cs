@@ -40,14 +40,14 @@ public class LoadingTextChange : MonoBehaviour
             {
                 VertexAnim vertAnim = vertexAnims[j];
 
-                TMP_CharacterInfo meshInfo = loadingText.textInfo.characterInfo[j];
+                TMP_CharacterInfo charInfo = loadingText.textInfo.characterInfo[j];
 
-                if (!meshInfo.isVisible)
+                if (!charInfo.isVisible)
                     continue;
 
-                int index = meshInfo.vertexIndex;
+                int index = charInfo.vertexIndex;
 
-                Vector2 pivot = new Vector2((vertices[index + 0].x + vertices[index + 2].x) / 2f, meshInfo.topRight.y);
+                Vector2 pivot = new Vector2((vertices[index + 0].x + vertices[index + 2].x) / 2f, charInfo.topRight.y);
 
                 Vector3 pivotToZero = pivot;
 

@@ -72,7 +72,7 @@ public class PlayerController : MonoBehaviour
 
     //shift direction (horizontal)
     int hDir;
-    int hDir2;
+    int shiftDir;
     //jump/slide direction (vertical)
     int vDir;
     //the current lane that the player is in 
@@ -500,11 +500,11 @@ public class PlayerController : MonoBehaviour
         if (hDir != 0)
         {
             // hDir is a pending lane request and is cleared as soon as the target lane changes.
-            // hDir2 keeps the slide toward that lane going across frames.
+            // shiftDir keeps the slide toward that lane going across frames.
             AttemptShiftLane();
         }
 
-        if (hDir2 != 0)
+        if (shiftDir != 0)
         {
             ShiftLane();
         }
@@ -619,9 +619,9 @@ public class PlayerController : MonoBehaviour
     
     void AttemptShiftLane()
     {
-        // hDir2 is copied before hDir is cleared, so the movement direction survives even when the
+        // shiftDir is copied before hDir is cleared, so the movement direction survives even when the
         // lane is already at the edge.
-        hDir2 = hDir;
+        shiftDir = hDir;
 
         //if right direction we're checking and in a valid lane
         if(hDir == 1)
@@ -670,7 +670,7 @@ public class PlayerController : MonoBehaviour
     void ShiftLane()
     {
         //test right position is less than into currentLane going right
-        if(hDir2 == 1)
+        if(shiftDir == 1)
         {
             // Lane centres sit 3 local units apart, so lane 1 is at x = 3. Once the body passes
             // the target it snaps to the centre, and the shift ends.
@@ -681,12 +681,12 @@ public class PlayerController : MonoBehaviour
             }
             else {
                 transform.GetChild(0).localPosition = new Vector3(currentLane * 3, transform.GetChild(0).localPosition.y, 0);
-                hDir2 = 0;
+                shiftDir = 0;
                 forcePosition = true;
             }
         }
         //test left position is less than into currentLane going left
-        else if(hDir2 == -1)
+        else if(shiftDir == -1)
         {
             if (transform.GetChild(0).localPosition.x > currentLane * 3)
             {
@@ -696,7 +696,7 @@ public class PlayerController : MonoBehaviour
             else
             {
                 transform.GetChild(0).localPosition = new Vector3(currentLane * 3, transform.GetChild(0).localPosition.y, 0);
-                hDir2 = 0;
+                shiftDir = 0;
                 forcePosition = true;
             }
         }
@@ -906,7 +906,7 @@ public class PlayerController : MonoBehaviour
     }
     
     //reactions based on hazard types/reaction types
-    public void OnHazardInteract(HazardObject hz, GameObject O)
+    public void OnHazardInteract(HazardObject hz, GameObject hitObject)
     {
         // Hazard-specific reactions, such as the snake attack, run before any damage is decided.
         UniqueHazardInteraction(hz);
@@ -998,11 +998,11 @@ public class PlayerController : MonoBehaviour
         }
         else if(hz.hazardType == HazardType.Trigger)
         {
-            if (O.transform.parent.GetComponent<BirdTrigger>())
+            if (hitObject.transform.parent.GetComponent<BirdTrigger>())
             {
-                O.transform.parent.GetComponent<BirdTrigger>().OnTrigger();
+                hitObject.transform.parent.GetComponent<BirdTrigger>().OnTrigger();
             }
-            else if(O.transform.parent.name == "Tail" && levelMaster.stars[0] == 0)
+            else if(hitObject.transform.parent.name == "Tail" && levelMaster.stars[0] == 0)
             {
                 GameManager.Master.soundManager.NewSound(associatedAudio[UnityEngine.Random.Range(10, 14)], 0, false);
                 if (e_OnMissedTail != null)
@@ -1126,20 +1126,20 @@ public class PlayerController : MonoBehaviour
             e_OnFlinch();
     }
 
-    IEnumerator DelayGrimmerSound(int i)
+    IEnumerator DelayGrimmerSound(int type)
     {
         yield return new WaitForSeconds(1f);
 
-        if(i == 0)
+        if(type == 0)
         {
             // Integer Random.Range excludes its upper bound, so this picks clips 0 to 7.
             GameManager.Master.soundManager.NewSound(associatedAudio[UnityEngine.Random.Range(0, 8)], 0, false, true, 0.9f);
         }
-        else if(i == 1)
+        else if(type == 1)
         {
             GameManager.Master.soundManager.NewSound(associatedAudio[UnityEngine.Random.Range(8, 14)], 0, false, true, 0.9f);
         }
-        else if(i == 2)
+        else if(type == 2)
         {
             GameManager.Master.soundManager.NewSound(associatedAudio[UnityEngine.Random.Range(6, 14)], 0, false, true, 0.9f);
         }

@@ -466,13 +466,13 @@ public class Settings : MonoBehaviour
 		}
 
 		// also clear the feedback message
-		Transform temp = inputField.transform.parent.Find("FeedbackMessage");
+		Transform feedbackMessage = inputField.transform.parent.Find("FeedbackMessage");
 		// clear
-		temp.GetChild(0).GetComponent<TextMeshProUGUI>().text = string.Empty;
-		for (int i = 0; i < temp.childCount - 1; i++)
+		feedbackMessage.GetChild(0).GetComponent<TextMeshProUGUI>().text = string.Empty;
+		for (int i = 0; i < feedbackMessage.childCount - 1; i++)
 		{
 			// smol optmimization lol
-			temp.GetChild(i + 1).gameObject.SetActive(false);
+			feedbackMessage.GetChild(i + 1).gameObject.SetActive(false);
 		}
 
 		// also clear the highlight
@@ -797,17 +797,17 @@ public class Settings : MonoBehaviour
 		for (int i = 0; i < 4; i++)
 		{
 			// get references
-			Slider masterSlider = menu.Find("AudioBlock").GetChild(i).GetComponent<Slider>();
+			Slider audioSlider = menu.Find("AudioBlock").GetChild(i).GetComponent<Slider>();
 			// then get references
 			float newVal = 0;
 			// The slider minimum is assumed to be -3 here, while OnAudioSlider compares against
 			// s.minValue; the two only agree when every audio slider's minimum is -3. A slider at
 			// -3 writes -80 rather than -45, so the bottom notch means silence.
-			if (masterSlider.value != -3) { newVal = masterSlider.value * 15; }
+			if (audioSlider.value != -3) { newVal = audioSlider.value * 15; }
 			else { newVal = -80; }
 			// write to active settings, if audio is unmuted then set to mixer
 			activeSettings.volume[i] = -newVal;
-			PlayerPrefs.SetFloat(masterSlider.name, -newVal);
+			PlayerPrefs.SetFloat(audioSlider.name, -newVal);
 			if (activeSettings.isMuted == 0) { mixer.SetFloat(i.ToString(), newVal); }
 		}
 
@@ -839,14 +839,14 @@ public class Settings : MonoBehaviour
 		for (int i = 0; i < 4; i++)
 		{
 			// get references
-			Slider masterSlider = menu.Find("AudioBlock").GetChild(i).GetComponent<Slider>();
+			Slider audioSlider = menu.Find("AudioBlock").GetChild(i).GetComponent<Slider>();
 			// Stored volumes are the negated mixer level, so negating back and dividing by 15
-			// recovers the slider position. A stored 30 gives temp = -30 and a slider of -2; a
+			// recovers the slider position. A stored 30 gives mixerLevel = -30 and a slider of -2; a
 			// stored 80 gives -5.33, which the slider clamps to its own range.
-			float temp = -activeSettings.volume[i];
-			masterSlider.value = temp / 15.0f;
+			float mixerLevel = -activeSettings.volume[i];
+			audioSlider.value = mixerLevel / 15.0f;
 			// workaround because the slider doesnt update correctly unless we iterate multiple times
-			StartCoroutine(WaitFrame(i, temp));
+			StartCoroutine(WaitFrame(i, mixerLevel));
 		}
 
 		// left hand mode
@@ -902,10 +902,10 @@ public class Settings : MonoBehaviour
 		for (int i = 0; i < 4; i++)
 		{
 			// get references
-			Slider masterSlider = menu.Find("AudioBlock").GetChild(i).GetComponent<Slider>();
+			Slider audioSlider = menu.Find("AudioBlock").GetChild(i).GetComponent<Slider>();
 			// Each volume is read under its slider's object name, so renaming a slider loses its
 			// saved volume.
-			activeSettings.volume[i] = PlayerPrefs.GetFloat(masterSlider.name, defaults.volume[i]);
+			activeSettings.volume[i] = PlayerPrefs.GetFloat(audioSlider.name, defaults.volume[i]);
 		}
 		// get cached values from PlayerPrefs class
 		activeSettings.isLeftHandMode = PlayerPrefs.GetInt("Gameplay_leftHandMode", defaults.isLeftHandMode);
@@ -1159,8 +1159,8 @@ public class Settings : MonoBehaviour
 		// enable pickup animations
 		if (GameManager.Master.IntToBool(activeDebugSettings.pickupAnimsEnabled))
 		{
-			InteractableObject[] temp = FindObjectsOfType<InteractableObject>();
-			for (int i = 0; i < temp.Length; i++) { temp[i].StartAnim(); }
+			InteractableObject[] interactables = FindObjectsOfType<InteractableObject>();
+			for (int i = 0; i < interactables.Length; i++) { interactables[i].StartAnim(); }
 		}
 
 		// switch the debug prop states

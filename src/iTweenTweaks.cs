@@ -115,12 +115,12 @@ public class iTweenTweaks : MonoBehaviour
     {
         if(this.transform.GetChild(0) && this.transform.GetChild(0).GetChild(0) && this.transform.GetChild(0).GetChild(0).GetComponent<LineRenderer>())
         {
-            LineRenderer rope = this.transform.GetChild(0).GetChild(0).GetComponent<LineRenderer>();
+            LineRenderer ropeLine = this.transform.GetChild(0).GetChild(0).GetComponent<LineRenderer>();
             Vector3[] points = this.transform.GetChild(0).GetComponent<iTweenPath>().nodes.ToArray();
-            rope.positionCount = points.Length;
+            ropeLine.positionCount = points.Length;
             for (int i = 0; i < points.Length; i++)
             {
-                rope.SetPosition(i, points[i]);
+                ropeLine.SetPosition(i, points[i]);
             }
         }
     }
