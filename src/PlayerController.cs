@@ -1,4 +1,3 @@
-// --- Unity Class Start ---
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -1598,4 +1597,3 @@ public class PlayerController : MonoBehaviour
 {
     public List<AudioClip> playerSounds;
 }
-// --- Unity Class End ---
